@@ -1,0 +1,38 @@
+using System;
+using System.ComponentModel;
+using System.Web;
+using System.Web.UI.WebControls;
+
+namespace Dynamsoft.ITA.Web
+{
+	public partial class  HomeRightFrame : System.Web.UI.Page
+	{
+        /// <summary>
+        /// Nothing runs on the server. The frame content comes only from the markup.
+        /// </summary>
+        private void Page_Load(object sender, System.EventArgs e)
+        {
+
+        }
+
+		#region Web Form Designer generated code
+		override protected void OnInit(EventArgs e)
+		{
+			//
+			// CODEGEN: This call is required by the ASP.NET Web Form Designer.
+			//
+			InitializeComponent();
+			base.OnInit(e);
+		}
+		
+		/// <summary>
+		/// Required method for Designer support - do not modify
+		/// the contents of this method with the code editor.
+		/// </summary>
+		private void InitializeComponent()
+		{    
+            this.Load += new System.EventHandler(this.Page_Load);
+		}
+		#endregion
+	}
+}
