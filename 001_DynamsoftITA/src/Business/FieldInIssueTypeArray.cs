@@ -1,5 +1,4 @@
 using System;
-using Dynamsoft.ITA.Common;
 using Dynamsoft.ITA.Framework;
 
 namespace Dynamsoft.ITA.Business

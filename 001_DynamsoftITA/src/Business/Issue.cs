@@ -2,7 +2,6 @@ using System.Collections;
 
 using Dynamsoft.ITA.DataAccess ;
 using Dynamsoft.ITA.Framework ;
-using Dynamsoft.ITA.Framework.Query ;
 
 namespace Dynamsoft.ITA.Business
 {

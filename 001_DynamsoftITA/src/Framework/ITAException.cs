@@ -1,7 +1,6 @@
 namespace Dynamsoft.ITA.Framework {
     using System;
     using System.Collections;
-    using Dynamsoft.ITA.Utility;
 
     /// <summary>
     /// The exceoption thrown by ITA application

@@ -4,7 +4,6 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
-using Dynamsoft.ITA.UI;
 using Dynamsoft.ITA.Framework;
 using Dynamsoft.ITA.Business;
 using Dynamsoft.ITA.DataAccess;

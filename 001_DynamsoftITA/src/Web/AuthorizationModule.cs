@@ -300,7 +300,7 @@ namespace Dynamsoft.ITA.Web
                     if (!hasGlobalPermission)
                     {
                         Projects projects = new Projects(db);
-                        List<Project> allProject = projects.GetAllProjects();
+                        ProjectArray allProject = projects.GetAllProjects();
                         foreach (Project project in allProject)
                         {
                             try

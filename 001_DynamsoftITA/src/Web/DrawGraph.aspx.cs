@@ -1,6 +1,5 @@
 using System;
 using Dynamsoft.ITA.Framework;
-using Dynamsoft.ITA.Framework.EventMsg;
 using System.Text;
 using Dynamsoft.ITA.Business;
 using Dynamsoft.ITA.UISupport;

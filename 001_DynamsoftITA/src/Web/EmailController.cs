@@ -30,8 +30,8 @@ namespace Dynamsoft.ITA.Web
 			myThread.Start();	
 		}
 		
-		private static SmtpServer m_objSmtpServer;
-		public static SmtpServer SmtpServer{
+		private static Dynamsoft.ITA.Business.SmtpServer m_objSmtpServer;
+		public static Dynamsoft.ITA.Business.SmtpServer SmtpServer{
 			get{return m_objSmtpServer;}
 			set{m_objSmtpServer= value;}
 		}
@@ -53,7 +53,7 @@ namespace Dynamsoft.ITA.Web
 					objDbProvider.BeginTransaction(IsolationLevel.RepeatableRead);
 					
 					#region Get SmtpServer
-					SmtpServer objSmtpServer = null;
+					Dynamsoft.ITA.Business.SmtpServer objSmtpServer = null;
 					
 					// The SmtpServer settings are loaded from the database once and then cached
 					// for the life of the process. Changes made elsewhere only take effect if that
@@ -66,7 +66,7 @@ namespace Dynamsoft.ITA.Web
 					{
 						lock (typeof(EmailController))
 						{
-							objSmtpServer = new SmtpServer(objDbProvider);
+							objSmtpServer = new Dynamsoft.ITA.Business.SmtpServer(objDbProvider);
 							m_objSmtpServer = objSmtpServer;
 						}
 					}

@@ -8,16 +8,6 @@ using System.Web.UI.HtmlControls;
 using Dynamsoft.ITA.Framework;
 using Dynamsoft.ITA.Business;
 using Dynamsoft.ITA.UISupport;
-using Dynamsoft.ITA.Framework.Query;
-using Dynamsoft.ITA.Framework.Log;
-using Dynamsoft.ITA.Framework.Log.Issue;
-using Dynamsoft.ITA.Framework.Log.User;
-using Dynamsoft.ITA.Framework.Log.ProjectTemplate;
-using Dynamsoft.ITA.Framework.Log.DistinctIssueType;
-using Dynamsoft.ITA.Framework.Log.Field;
-using Dynamsoft.ITA.Framework.Log.Group;
-using Dynamsoft.ITA.Framework.Log.Project;
-using Dynamsoft.ITA.Framework.Log.Query;
 namespace Dynamsoft.ITA.Web
 {
 	public partial class  FieldAdd1 : System.Web.UI.Page

@@ -7,6 +7,7 @@ using System.Web.UI.WebControls;
 
 using Dynamsoft.ITA.Framework;
 using Dynamsoft.ITA.Business;
+using Rule = Dynamsoft.ITA.Business.Rule;
 using Dynamsoft.ITA.UISupport;
 
 namespace Dynamsoft.ITA.Web

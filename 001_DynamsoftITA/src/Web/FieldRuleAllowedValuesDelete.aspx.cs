@@ -6,6 +6,7 @@ using System.Web.SessionState;
 using System.Web.UI;
 
 using Dynamsoft.ITA.Business;
+using Rule = Dynamsoft.ITA.Business.Rule;
 using Dynamsoft.ITA.Framework;
 
 namespace Dynamsoft.ITA.Web

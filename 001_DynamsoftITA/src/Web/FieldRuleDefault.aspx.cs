@@ -5,8 +5,8 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Dynamsoft.ITA.Framework;
-using Dynamsoft.ITA.Data;
 using Dynamsoft.ITA.Business;
+using Rule = Dynamsoft.ITA.Business.Rule;
 
 namespace Dynamsoft.ITA.Web
 {

@@ -7,6 +7,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using Dynamsoft.ITA.Business;
+using Rule = Dynamsoft.ITA.Business.Rule;
 using Dynamsoft.ITA.Framework;
 using Dynamsoft.ITA.UISupport;
 

@@ -9,6 +9,7 @@ using System.Web.UI.HtmlControls;
 using Dynamsoft.ITA.Framework;
 using Dynamsoft.ITA.UISupport;
 using Dynamsoft.ITA.Business;
+using Rule = Dynamsoft.ITA.Business.Rule;
 
 namespace Dynamsoft.ITA.Web
 {

@@ -8,18 +8,9 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using Dynamsoft.ITA.Framework;
 using Dynamsoft.ITA.Business;
+using Rule = Dynamsoft.ITA.Business.Rule;
 using Dynamsoft.ITA.UISupport;
 using Dynamsoft.ITA.Web;
-using Dynamsoft.ITA.Framework.Query;
-using Dynamsoft.ITA.Framework.Log;
-using Dynamsoft.ITA.Framework.Log.Issue;
-using Dynamsoft.ITA.Framework.Log.User;
-using Dynamsoft.ITA.Framework.Log.ProjectTemplate;
-using Dynamsoft.ITA.Framework.Log.DistinctIssueType;
-using Dynamsoft.ITA.Framework.Log.Field;
-using Dynamsoft.ITA.Framework.Log.Group;
-using Dynamsoft.ITA.Framework.Log.Project;
-using Dynamsoft.ITA.Framework.Log.Query;
 namespace Dynamsoft.ITA.Web
 {
 	public partial class  FieldRuleWhenOrWhenNot : Page

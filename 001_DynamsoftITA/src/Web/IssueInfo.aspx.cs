@@ -6,7 +6,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 
 using Dynamsoft.ITA.Framework;
-using Dynamsoft.ITA.Framework.Data;
 using Dynamsoft.ITA.UISupport;
 using Dynamsoft.ITA.Business;
 using System.Web.UI.HtmlControls;

@@ -5,6 +5,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 
 using Dynamsoft.ITA.Business;
+using Dynamsoft.ITA.Framework;
 
 /// <summary>
 ///		HomeManage_IssueMenu 的摘要说明。

@@ -4,7 +4,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Dynamsoft.ITA.Framework;
-using Dynamsoft.ITA.Data;
 using Dynamsoft.ITA.Business;
 
 namespace Dynamsoft.ITA.Web
@@ -41,7 +40,7 @@ namespace Dynamsoft.ITA.Web
             DbProvider objDb = null;
             EnumFlag enumFlag = EnumFlag.Init;
             string strComfirm;
-            User objCurrentUser = this.AccountController.GetCurrentUser();
+            User objCurrentUser = AccountController.GetCurrentUser();
             try
             {
                 strComfirm = "Are you sure to ";
@@ -169,7 +168,7 @@ namespace Dynamsoft.ITA.Web
             DbProvider objDb = null;
             string strTitle="";
             EnumFlag enumFlag = EnumFlag.Init;
-            User objCurrentUser = this.AccountController.GetCurrentUser();
+            User objCurrentUser = AccountController.GetCurrentUser();
             try
             {
                 objDb = new DbProvider();
@@ -183,7 +182,7 @@ namespace Dynamsoft.ITA.Web
                 }
                 else
                 {
-                    objIssueWatches.Add(this.AccountController.GetCurrentUserId(), this.GetIssueId());
+                    objIssueWatches.Add(AccountController.GetCurrentUserId(), this.GetIssueId());
                 }
                 enumFlag = EnumFlag.Success;
             }
@@ -256,7 +255,7 @@ namespace Dynamsoft.ITA.Web
             {
                 objDb = new DbProvider();
                 IssueWatches objIssueWatches = new IssueWatches(objDb);
-                isExist = objIssueWatches.IsExist(this.AccountController.GetCurrentUserId(), GetIssueId());
+                isExist = objIssueWatches.IsExist(AccountController.GetCurrentUserId(), GetIssueId());
             }
             catch
             {

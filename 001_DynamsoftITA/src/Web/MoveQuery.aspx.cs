@@ -6,7 +6,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 
-using Dynamsoft.ITA.Common;
 using Dynamsoft.ITA.Business;
 using Dynamsoft.ITA.Framework;
 

@@ -448,7 +448,7 @@ namespace Dynamsoft.ITA.Web
 			{
 				this.imgCalendar.Visible=true;
 			}
-			string[] strAlloweValues=objQueryHelper.GetAllowedValues(iFieldId,GetIsGlobal());
+			StringArray strAlloweValues=objQueryHelper.GetAllowedValues(iFieldId,GetIsGlobal());
 			foreach(string sValue in strAlloweValues)
 			{
 				this.ddlValue.Items.Add(sValue);

@@ -5,7 +5,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using Dynamsoft.ITA.Framework;
 using Dynamsoft.ITA.Business;
-using Dynamsoft.ITA.Business.CollectionClass;
 using Dynamsoft.ITA.UISupport;
 
 namespace Dynamsoft.ITA.Web

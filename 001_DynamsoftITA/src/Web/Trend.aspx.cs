@@ -10,7 +10,6 @@ using System.Web.UI.WebControls.WebParts;
 using Dynamsoft.ITA.Business;
 using Dynamsoft.ITA.Framework;
 using Dynamsoft.ITA.UISupport;
-using ZedGraph;
 
 namespace Dynamsoft.ITA.Web {
     /// <summary>

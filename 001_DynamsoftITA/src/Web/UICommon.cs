@@ -2,8 +2,8 @@ using System;
 using System.Web;
 using Dynamsoft.ITA;
 using Dynamsoft.ITA.Business;
+using Rule = Dynamsoft.ITA.Business.Rule;
 using Dynamsoft.ITA.Framework;
-using Dynamsoft.ITA.DataService;
 using System.Net.Mail;
 using System.Data.OleDb;
 using System.Data.Odbc;
@@ -13,7 +13,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Dynamsoft.ITA.UISupport;
-using Dynamsoft.ITA.SecurityService;
 using System.Resources;
 
 

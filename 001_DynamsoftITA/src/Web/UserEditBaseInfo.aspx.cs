@@ -2,7 +2,6 @@ using System;
 using Dynamsoft.ITA.Framework;
 using Dynamsoft.ITA.Business;
 using Dynamsoft.ITA.UISupport;
-using Dynamsoft.ITA.Framework.EventMsg;
 using Dynamsoft.ITA.DataAccess;
 
 

@@ -1,0 +1,1 @@
+<%@ Application Inherits="Dynamsoft.ITA.Web.Global" Language="C#" %>
