@@ -115,11 +115,11 @@ namespace ITADBConfig
 			{
 				"IIsWebVirtualDir",
 				publicFun.WebVirtualDir
-			}, null, new bool[]
+			}, null, null, new bool[]
 			{
 				false,
 				true
-			}, null);
+			});
 
                 // Doubled backslashes are collapsed and one trailing backslash is ensured, e.g.
                 // "C:\\App" becomes "C:\App\".

@@ -167,7 +167,7 @@ namespace ITADBConfig
 		[System.Diagnostics.DebuggerStepThrough()]
 		private void InitializeComponent()
 		{
-			ITADBConfig.frmInputDbOwnerInfo._controlfp(524319, 16);
+			frmInputDbOwnerInfo._controlfp(524319, 16);
 			this.label2 = new System.Windows.Forms.Label();
 			this.txtUser = new System.Windows.Forms.TextBox();
 			this.txtPassword = new System.Windows.Forms.TextBox();

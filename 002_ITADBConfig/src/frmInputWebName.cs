@@ -111,7 +111,7 @@ namespace ITADBConfig
 		[System.Diagnostics.DebuggerStepThrough()]
 		private void InitializeComponent()
 		{
-			ITADBConfig.frmInputWebName._controlfp(524319, 16);
+			frmInputWebName._controlfp(524319, 16);
 			this.label1 = new System.Windows.Forms.Label();
 			this.txtWebName = new System.Windows.Forms.TextBox();
 			this.btnOk = new System.Windows.Forms.Button();

@@ -67,7 +67,7 @@ namespace Dynamsoft.ITA.Business
 		{
 			for(int i = 0; i < m_aryFieldIdList.Length; i++)
 			{
-				if((int)EnumFieldPredefined.enumIssueTitle == m_aryFieldIdList[i])
+				if((int)EnumSystemAndCommonField.enumTitle == m_aryFieldIdList[i])
 				{
 					return m_aryFieldValueList[i] as string;
 				}
@@ -80,7 +80,7 @@ namespace Dynamsoft.ITA.Business
 		{
 			for(int i = 0; i < m_aryFieldIdList.Length; i++)
 			{
-				if((int)EnumFieldPredefined.enumState == m_aryFieldIdList[i])
+				if((int)EnumSystemAndCommonField.enumState == m_aryFieldIdList[i])
 				{
 					return m_aryFieldValueList[i] as string;
 				}
@@ -95,11 +95,11 @@ namespace Dynamsoft.ITA.Business
 		/// </summary>
 		public object GetFieldValue(int iFieldId)
 		{
-			if((int)EnumFieldPredefined.enumProject == iFieldId) 
+			if((int)EnumSystemAndCommonField.enumProject == iFieldId) 
 			{
 				return m_strProjectName;
 			}
-			if((int)EnumFieldPredefined.enumIssueType == iFieldId) 
+			if((int)EnumSystemAndCommonField.enumIssueType == iFieldId) 
 			{
 				return m_strIssueTypeName;
 			}
@@ -117,11 +117,11 @@ namespace Dynamsoft.ITA.Business
 
 		public object GetFieldOldValue(int iFieldId)
 		{
-			if((int)EnumFieldPredefined.enumProject == iFieldId) 
+			if((int)EnumSystemAndCommonField.enumProject == iFieldId) 
 			{
 				return m_strProjectName;
 			}
-			if((int)EnumFieldPredefined.enumIssueType == iFieldId) 
+			if((int)EnumSystemAndCommonField.enumIssueType == iFieldId) 
 			{
 				return m_strIssueTypeName;
 			}
@@ -179,37 +179,37 @@ namespace Dynamsoft.ITA.Business
 		/// </summary>
 		private void SetFieldValue(int iFieldId, object objValue, bool isSystemSet)
 		{
-			if((int)EnumFieldPredefined.enumProject == iFieldId)
+			if((int)EnumSystemAndCommonField.enumProject == iFieldId)
 			{
 				AssertHelper.Assert(false, "FieldId cannot be project.");
 				return;
 			}
 						
-			if((int)EnumFieldPredefined.enumIssueType == iFieldId)
+			if((int)EnumSystemAndCommonField.enumIssueType == iFieldId)
 			{
 				AssertHelper.Assert(false, "FieldId cannot be issue type.");
 				return;
 			}
 
-			if((int)EnumFieldPredefined.enumComment == iFieldId)
+			if((int)EnumSystemAndCommonField.enumComment == iFieldId)
 			{
 				AssertHelper.Assert(false, "FieldId cannot be comment.");
 				return;
 			}
 
-			if((int)EnumFieldPredefined.enumIssueId ==iFieldId)
+			if((int)EnumSystemAndCommonField.enumIssueId ==iFieldId)
 			{
 				AssertHelper.Assert(false, "FieldId cannot be issue Id.");
 				return;
 			}
 
-			if((int)EnumFieldPredefined.enumCreatedBy == iFieldId)
+			if((int)EnumSystemAndCommonField.enumCreatedBy == iFieldId)
 			{
 				AssertHelper.Assert(false, "FieldId cannot be ceated by.");
 				return;
 			}
 
-			if((int)EnumFieldPredefined.enumCreatedDate == iFieldId)
+			if((int)EnumSystemAndCommonField.enumCreatedDate == iFieldId)
 			{
 				AssertHelper.Assert(false, "FieldId cannot be created date.");
 				return;
@@ -217,25 +217,25 @@ namespace Dynamsoft.ITA.Business
 						
 			if(!isSystemSet)
 			{
-				if((int)EnumFieldPredefined.enumAttachedFileCount == iFieldId)
+				if((int)EnumSystemAndCommonField.enumAttachedFileCount == iFieldId)
 				{
 					AssertHelper.Assert(false, "FieldId cannot be attached file count.");
 					return;
 				}
 				
-				if((int)EnumFieldPredefined.enumRev == iFieldId)
+				if((int)EnumSystemAndCommonField.enumRev == iFieldId)
 				{
 					AssertHelper.Assert(false, "FieldId cannot be rev.");
 					return;
 				}
 
-				if((int)EnumFieldPredefined.enumChangedBy == iFieldId)
+				if((int)EnumSystemAndCommonField.enumChangedBy == iFieldId)
 				{
 					AssertHelper.Assert(false, "FieldId cannot be changed by.");
 					return;
 				}
 
-				if((int)EnumFieldPredefined.enumChangedDate == iFieldId)
+				if((int)EnumSystemAndCommonField.enumChangedDate == iFieldId)
 				{
 					AssertHelper.Assert(false, "FieldId cannot be changed date.");
 					return;
@@ -302,8 +302,8 @@ namespace Dynamsoft.ITA.Business
 				{
 					int iFieldId = objFieldNode.GetFieldId();
 
-					// Getting rid of "Project", EnumFieldPredefined.enumComment
-					if(iFieldId > 0 && iFieldId != (int)EnumFieldPredefined.enumProject && iFieldId != (int)EnumFieldPredefined.enumComment)
+					// Getting rid of "Project", EnumSystemAndCommonField.enumComment
+					if(iFieldId > 0 && iFieldId != (int)EnumSystemAndCommonField.enumProject && iFieldId != (int)EnumSystemAndCommonField.enumComment)
 					{
 						string strColumn = StringHelper.GetFieldColumnById(iFieldId);
 
@@ -344,7 +344,7 @@ namespace Dynamsoft.ITA.Business
 						m_aryFieldValueList[i] = objRow.GetValue(i);
 						m_aryOldFieldValueList[i] = objRow.GetValue(i);
 
-						if(iFieldId == (int)EnumFieldPredefined.enumRev)
+						if(iFieldId == (int)EnumSystemAndCommonField.enumRev)
 						{
 							// Cached so Update can check concurrency without re-reading the row.
 							m_lRev = objRow.GetInt64(DataAccess.IssueAccess.Rev);
@@ -531,7 +531,7 @@ namespace Dynamsoft.ITA.Business
 									case DBTYPE.NVarChar:
 										// The title column gets a parameter size of 512, while
 										// other NVarChar columns get 256.
-										if(m_aryFieldIdList[i] == (int)EnumFieldPredefined.enumIssueTitle)
+										if(m_aryFieldIdList[i] == (int)EnumSystemAndCommonField.enumTitle)
 										{
 											objUpdateState.AddDbParameter(new DbParameter(strColumnName, enumDBType, 512, objValue));
 										}
@@ -554,14 +554,14 @@ namespace Dynamsoft.ITA.Business
 				}
 
 				// The parameters updated and controled by system.
-				objUpdateState.AddDbParameter(new DbParameter(StringHelper.GetFieldColumnById((int)EnumFieldPredefined.enumChangedBy), 
+				objUpdateState.AddDbParameter(new DbParameter(StringHelper.GetFieldColumnById((int)EnumSystemAndCommonField.enumChangedBy), 
 					DBTYPE.NVarChar, 256, strUserName));
-				objUpdateState.AddDbParameter(new DbParameter(StringHelper.GetFieldColumnById((int)EnumFieldPredefined.enumChangedDate), 
+				objUpdateState.AddDbParameter(new DbParameter(StringHelper.GetFieldColumnById((int)EnumSystemAndCommonField.enumChangedDate), 
 					DBTYPE.BigInt, 8, lNow));
 
-				objUpdateState.AddDbParameter(new DbParameter(StringHelper.GetFieldColumnById((int)EnumFieldPredefined.enumRev), DBTYPE.BigInt, 8, lRev + 1));
+				objUpdateState.AddDbParameter(new DbParameter(StringHelper.GetFieldColumnById((int)EnumSystemAndCommonField.enumRev), DBTYPE.BigInt, 8, lRev + 1));
 			
-				objUpdateState.AddDbParameter(new DbParameter(StringHelper.GetFieldColumnById((int)EnumFieldPredefined.enumAttachedFileCount), iAttachmentCount));
+				objUpdateState.AddDbParameter(new DbParameter(StringHelper.GetFieldColumnById((int)EnumSystemAndCommonField.enumAttachedFileCount), iAttachmentCount));
 				
 				DataAccess.IssueAccess objAccess = new DataAccess.IssueAccess(m_objDbProvider);
 				objAccess.Update(objUpdateState);				
@@ -683,7 +683,7 @@ namespace Dynamsoft.ITA.Business
 							strNew = (lRev + 1).ToString();
 							isModifySystemField = true;
 						}
-						else if(iEventFieldId == (int)EnumFieldPredefined.enumAttachedFileCount)
+						else if(iEventFieldId == (int)EnumSystemAndCommonField.enumAttachedFileCount)
 						{
 							strNew = iAttachmentCount.ToString();
 							// Treated as modified when the add and delete list lengths differ.
@@ -696,7 +696,7 @@ namespace Dynamsoft.ITA.Business
 								isModifySystemField = true;
 							}
 						}
-						else if(isAddComment && (iEventFieldId == (int)EnumFieldPredefined.enumComment))
+						else if(isAddComment && (iEventFieldId == (int)EnumSystemAndCommonField.enumComment))
 						{							
 							strNew = strComment;
 							if(isAddComment)
@@ -724,9 +724,9 @@ namespace Dynamsoft.ITA.Business
 
 				// isSystemSet bypasses the guards that block callers from setting these system
 				// fields.
-				this.SetFieldValue((int)EnumFieldPredefined.enumChangedBy, strUserName, true);
-				this.SetFieldValue((int)EnumFieldPredefined.enumChangedDate, lNow, true);
-				this.SetFieldValue((int)EnumFieldPredefined.enumRev, lRev + 1, true);
+				this.SetFieldValue((int)EnumSystemAndCommonField.enumChangedBy, strUserName, true);
+				this.SetFieldValue((int)EnumSystemAndCommonField.enumChangedDate, lNow, true);
+				this.SetFieldValue((int)EnumSystemAndCommonField.enumRev, lRev + 1, true);
 				this.m_lRev = lRev+ 1;
 
 				// Copies all elements of m_aryFieldValueList to m_aryOldFieldValueList
@@ -795,7 +795,7 @@ namespace Dynamsoft.ITA.Business
 			for(int i = 0; i < iCount; i++)
 			{
 				int iFieldId = m_aryFieldIdList[i];
-				if(iFieldId != (int)EnumFieldPredefined.enumState)
+				if(iFieldId != (int)EnumSystemAndCommonField.enumState)
 				{
 					continue;
 				}

@@ -342,7 +342,7 @@ namespace Dynamsoft.ITA.Business
                 string strModifier = "";
 
                 // modified date
-                int iModifiedDateId = (int)EnumBuiltinSingleSelectField.enummodifieddate;
+                int iModifiedDateId = (int)EnumSystemAndCommonField.enumChangedDate;
 
                 //get current issue data, 
                 IssueAccess issueAccess = new IssueAccess(m_objDbProvider);
@@ -759,8 +759,8 @@ namespace Dynamsoft.ITA.Business
 
                                 // The issue id and comment id fields are never shown as changes,
                                 // even when they are listed as changed.
-                                if ((strColumnName != null) && (iChangedId > 0) && (iChangedId != (int)EnumBuiltinSingleSelectField.enumissueid) 
-                                    && (iChangedId != (int)EnumBuiltinSingleSelectField.enumcommentids)) 
+                                if ((strColumnName != null) && (iChangedId > 0) && (iChangedId != (int)EnumSystemAndCommonField.enumIssueId) 
+                                    && (iChangedId != (int)EnumSystemAndCommonField.enumComment)) 
                                 {
                                     string strChangedColumn;
 
@@ -781,8 +781,8 @@ namespace Dynamsoft.ITA.Business
                                         eFdt = field.GetFieldDataType();
                                     }
 
-                                    if (iChangedId == (int)EnumBuiltinSingleSelectField.enumremainingestimate
-                                        || iChangedId == (int)EnumBuiltinSingleSelectField.enumworkinghour)
+                                    if (iChangedId == (int)EnumSystemAndCommonField.enumEstimatedWork
+                                        || iChangedId == (int)EnumSystemAndCommonField.enumActualWork)
                                     {
                                         // Both of these numeric fields are labelled as hours, for
                                         // example "Remaining Estimate(hours)".
@@ -1028,26 +1028,26 @@ namespace Dynamsoft.ITA.Business
                         string strFieldColumn = StringHelper.GetFieldColumnById(iFieldId);
 
 
-                        if (iFieldId == (int)EnumBuiltinSingleSelectField.enumremainingestimate || 
-                            iFieldId == (int)EnumBuiltinSingleSelectField.enumworkinghour)
+                        if (iFieldId == (int)EnumSystemAndCommonField.enumEstimatedWork || 
+                            iFieldId == (int)EnumSystemAndCommonField.enumActualWork)
                         {
                             strFieldName = strFieldName + "(hours)";
                         }
 
                         // Attachment ids are always left out of the created detail.
-                        if (iFieldId > 0 && iFieldId != (int)EnumBuiltinSingleSelectField.enumattachmentids)
+                        if (iFieldId > 0 && iFieldId != (int)EnumSystemAndCommonField.enumAttachedFileCount)
                         {
                             object objValue = null;
                             
                             // issue type
-                            if (iFieldId == (int)EnumBuiltinSingleSelectField.enumissuetypename)
+                            if (iFieldId == (int)EnumSystemAndCommonField.enumIssueType)
                             {
                                 string strIssueTypeName = issueQuickAccess.GetIssueTypeName(iIssueType);
                                 objValue = strIssueTypeName;
                             }
                             
                             // project
-                            else if (iFieldId == (int)EnumBuiltinSingleSelectField.enumprojectname)
+                            else if (iFieldId == (int)EnumSystemAndCommonField.enumProject)
                             {
                                 string strProjectName = issueQuickAccess.GetProjectNameByIssueTypeId(iIssueType);
                                 objValue = strProjectName;

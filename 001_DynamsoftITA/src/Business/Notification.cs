@@ -55,10 +55,10 @@ namespace Dynamsoft.ITA.Business
                 // unknown value in the table becomes an undefined enum value rather than an error.
                 m_enumEventType = (EnumEventType)(rowNotification.GetInt32(NotificationAccess.EventType));
                 m_iEventFieldId = rowNotification.GetInt32(NotificationAccess.EventFieldId);
-                // The stored IsHTML flag maps true to enumHTML and false to enumPlainText. No
+                // The stored IsHTML flag maps true to HTML and false to PLAINTEXT. No
                 // other body format can come from the database.
                 m_enumEmailBodyFormat = rowNotification.GetBoolean(NotificationAccess.IsHTML) == true ? 
-                    EnumEmailBodyFormat.enumHTML : EnumEmailBodyFormat.enumPlainText;
+                    EnumEmailBodyFormat.HTML : EnumEmailBodyFormat.PLAINTEXT;
                 m_isIncludeComment = rowNotification.GetBoolean(NotificationAccess.IsIncludeComment);
 	        }
 	        catch (ITAException e)
@@ -110,7 +110,7 @@ namespace Dynamsoft.ITA.Business
                 m_enumEventType = (EnumEventType)(rowNotification.GetInt32(NotificationAccess.EventType));
                 m_iEventFieldId = rowNotification.GetInt32(NotificationAccess.EventFieldId);
                 m_enumEmailBodyFormat = rowNotification.GetBoolean(NotificationAccess.IsHTML) == true ? 
-                    EnumEmailBodyFormat.enumHTML : EnumEmailBodyFormat.enumPlainText;
+                    EnumEmailBodyFormat.HTML : EnumEmailBodyFormat.PLAINTEXT;
                 m_isIncludeComment = rowNotification.GetBoolean(NotificationAccess.IsIncludeComment);
             }
             catch (ITAException e)

@@ -47,8 +47,8 @@ namespace Dynamsoft.ITA.Business
                 foreach (DataResultRow objDataResultRow in objResultTable.GetRows()) 
 				{
                     // Only the stored IsHTML flag decides the format: true gives HTML, anything
-                    // else gives TEXT.
-                    EnumEmailBodyFormat enumEmailBodyFormat = (objDataResultRow.GetBoolean(NotificationAccess.IsHTML)) ? EnumEmailBodyFormat.HTML : EnumEmailBodyFormat.TEXT;
+                    // else gives PLAINTEXT.
+                    EnumEmailBodyFormat enumEmailBodyFormat = (objDataResultRow.GetBoolean(NotificationAccess.IsHTML)) ? EnumEmailBodyFormat.HTML : EnumEmailBodyFormat.PLAINTEXT;
                     // Casts the stored integer to EnumEventType without a range check, so an
                     // unknown value passes through as an unnamed enum value.
                     EnumEventType enumEventType = (EnumEventType)objDataResultRow.GetInt32(NotificationAccess.EventType);
@@ -98,7 +98,7 @@ namespace Dynamsoft.ITA.Business
 
                 foreach (DataResultRow objDataResultRow in objResultTable.GetRows()) 
 				{
-                    EnumEmailBodyFormat enumEmailBodyFormat = (objDataResultRow.GetBoolean(NotificationAccess.IsHTML)) ? EnumEmailBodyFormat.HTML : EnumEmailBodyFormat.TEXT;
+                    EnumEmailBodyFormat enumEmailBodyFormat = (objDataResultRow.GetBoolean(NotificationAccess.IsHTML)) ? EnumEmailBodyFormat.HTML : EnumEmailBodyFormat.PLAINTEXT;
                     EnumEventType enumEventType = (EnumEventType)objDataResultRow.GetInt32(NotificationAccess.EventType);
 
                     Notification notification = new Notification(objDataResultRow.GetInt32(NotificationAccess.NotificationId),

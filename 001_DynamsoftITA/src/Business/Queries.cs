@@ -300,9 +300,9 @@ namespace Dynamsoft.ITA.Business
 				// AddQuery already wrote default conditions. They are cleared first so that only
 				// the two conditions below remain.
 				objQueryConditions.Delete();
-				objQueryConditions.AddQueryCondition("And" , ""  , (int)EnumColumnName.enumProject  , 
+				objQueryConditions.AddQueryCondition("And" , ""  , (int)EnumSystemAndCommonField.enumProject  , 
 					"=" , "@project" , "");
-				objQueryConditions.AddQueryCondition("And" , ""  , (int)EnumColumnName.enumCreator  , 
+				objQueryConditions.AddQueryCondition("And" , ""  , (int)EnumSystemAndCommonField.enumCreatedBy  , 
 					"=" , "@me" , "");
 
 				QueryDisplayColumns objQueryDisplayColumns = 
@@ -310,25 +310,25 @@ namespace Dynamsoft.ITA.Business
 				objQueryDisplayColumns.Delete();
 				// Display positions run from 1 in display order, and the last argument is the
 				// column width. Summary gets 360 and the narrow type column gets 30.
-				objQueryDisplayColumns.AddDisplayColumn((int)EnumColumnName.enumType , 
+				objQueryDisplayColumns.AddDisplayColumn((int)EnumSystemAndCommonField.enumIssueId , 
 					1 , 30);
-				objQueryDisplayColumns.AddDisplayColumn((int)EnumColumnName.enumBuild , 
+				objQueryDisplayColumns.AddDisplayColumn((int)EnumSystemAndCommonField.enumIssueType , 
 					2 , 60);
-				objQueryDisplayColumns.AddDisplayColumn((int)EnumColumnName.enumSummary , 
+				objQueryDisplayColumns.AddDisplayColumn((int)EnumSystemAndCommonField.enumTitle , 
 					3 , 360);
-				objQueryDisplayColumns.AddDisplayColumn((int)EnumColumnName.enumResolution , 
+				objQueryDisplayColumns.AddDisplayColumn((int)EnumSystemAndCommonField.enumState , 
 					4 , 60);
-				objQueryDisplayColumns.AddDisplayColumn((int)EnumColumnName.enumOwner , 
+				objQueryDisplayColumns.AddDisplayColumn((int)EnumSystemAndCommonField.enumAssignedTo , 
 					5 , 80);
-				objQueryDisplayColumns.AddDisplayColumn((int)EnumColumnName.enumCreated , 
+				objQueryDisplayColumns.AddDisplayColumn((int)EnumSystemAndCommonField.enumCreatedDate , 
 					6 , 80);
-				objQueryDisplayColumns.AddDisplayColumn((int)EnumColumnName.enumStatus , 
+				objQueryDisplayColumns.AddDisplayColumn((int)EnumSystemAndCommonField.enumChangedDate , 
 					7 , 80);
 
 				QueryOrder objQueryOrder = objQuery.GetQueryOrder();
 				objQueryOrder.Delete();
 				// Newest created issues come first.
-				objQueryOrder.InitQueryOrder((int)EnumColumnName.enumCreated , 
+				objQueryOrder.InitQueryOrder((int)EnumSystemAndCommonField.enumCreatedDate , 
 					EnumOrderType.enumDescending);
 				#endregion
 
@@ -338,31 +338,31 @@ namespace Dynamsoft.ITA.Business
 				objQuery = new Query(iQueryId , m_objDbProvider);
 				objQueryConditions = objQuery.GetQueryConditions();
 				objQueryConditions.Delete();
-				objQueryConditions.AddQueryCondition("And" , ""  , (int)EnumColumnName.enumProject  , 
+				objQueryConditions.AddQueryCondition("And" , ""  , (int)EnumSystemAndCommonField.enumProject  , 
 					"=" , "@project" , "");
-				objQueryConditions.AddQueryCondition("And" , ""  , (int)EnumColumnName.enumOwner , 
+				objQueryConditions.AddQueryCondition("And" , ""  , (int)EnumSystemAndCommonField.enumAssignedTo , 
 					"=" , "@me" , "");
 				objQueryDisplayColumns = objQuery.GetQueryDisplayColumns();
 				objQueryDisplayColumns.Delete();
-				objQueryDisplayColumns.AddDisplayColumn((int)EnumColumnName.enumType , 
+				objQueryDisplayColumns.AddDisplayColumn((int)EnumSystemAndCommonField.enumIssueId , 
 					1 , 30);
-				objQueryDisplayColumns.AddDisplayColumn((int)EnumColumnName.enumBuild , 
+				objQueryDisplayColumns.AddDisplayColumn((int)EnumSystemAndCommonField.enumIssueType , 
 					2 , 60);
-				objQueryDisplayColumns.AddDisplayColumn((int)EnumColumnName.enumSummary , 
+				objQueryDisplayColumns.AddDisplayColumn((int)EnumSystemAndCommonField.enumTitle , 
 					3 , 360);
-				objQueryDisplayColumns.AddDisplayColumn((int)EnumColumnName.enumResolution , 
+				objQueryDisplayColumns.AddDisplayColumn((int)EnumSystemAndCommonField.enumState , 
 					4 , 60);
-				objQueryDisplayColumns.AddDisplayColumn((int)EnumColumnName.enumCreator , 
+				objQueryDisplayColumns.AddDisplayColumn((int)EnumSystemAndCommonField.enumCreatedBy , 
 					5 , 80);
-				objQueryDisplayColumns.AddDisplayColumn((int)EnumColumnName.enumCreated , 
+				objQueryDisplayColumns.AddDisplayColumn((int)EnumSystemAndCommonField.enumCreatedDate , 
 					6 , 80);
-				objQueryDisplayColumns.AddDisplayColumn((int)EnumColumnName.enumStatus , 
+				objQueryDisplayColumns.AddDisplayColumn((int)EnumSystemAndCommonField.enumChangedDate , 
 					7 , 80);
 				objQueryOrder = objQuery.GetQueryOrder();
 				objQueryOrder.Delete();
 				// This query sorts by last update, unlike My Create and All Issues, which sort by
 				// creation.
-				objQueryOrder.InitQueryOrder((int)EnumColumnName.enumUpdated , 
+				objQueryOrder.InitQueryOrder((int)EnumSystemAndCommonField.enumChangedDate , 
 					EnumOrderType.enumDescending);
 				#endregion
 
@@ -372,30 +372,30 @@ namespace Dynamsoft.ITA.Business
 				objQuery = new Query(iQueryId , m_objDbProvider);
 				objQueryConditions = objQuery.GetQueryConditions();
 				objQueryConditions.Delete();
-				objQueryConditions.AddQueryCondition("And" , ""  , (int)EnumColumnName.enumProject  , 
+				objQueryConditions.AddQueryCondition("And" , ""  , (int)EnumSystemAndCommonField.enumProject  , 
 					"=" , "@project" , "");
 				// All Issues filters only on the project, so it lists every issue in it.
 				objQueryDisplayColumns = objQuery.GetQueryDisplayColumns();
 				objQueryDisplayColumns.Delete();
-				objQueryDisplayColumns.AddDisplayColumn((int)EnumColumnName.enumType , 
+				objQueryDisplayColumns.AddDisplayColumn((int)EnumSystemAndCommonField.enumIssueId , 
 					1 , 30);
-				objQueryDisplayColumns.AddDisplayColumn((int)EnumColumnName.enumBuild , 
+				objQueryDisplayColumns.AddDisplayColumn((int)EnumSystemAndCommonField.enumIssueType , 
 					2 , 60);
-				objQueryDisplayColumns.AddDisplayColumn((int)EnumColumnName.enumSummary , 
+				objQueryDisplayColumns.AddDisplayColumn((int)EnumSystemAndCommonField.enumTitle , 
 					3 , 360);
-				objQueryDisplayColumns.AddDisplayColumn((int)EnumColumnName.enumResolution, 
+				objQueryDisplayColumns.AddDisplayColumn((int)EnumSystemAndCommonField.enumState, 
 					4 , 60);
-				objQueryDisplayColumns.AddDisplayColumn((int)EnumColumnName.enumOwner , 
+				objQueryDisplayColumns.AddDisplayColumn((int)EnumSystemAndCommonField.enumAssignedTo , 
 					5 , 80);
-				objQueryDisplayColumns.AddDisplayColumn((int)EnumColumnName.enumCreator , 
+				objQueryDisplayColumns.AddDisplayColumn((int)EnumSystemAndCommonField.enumCreatedBy , 
 					6 , 80);
-				objQueryDisplayColumns.AddDisplayColumn((int)EnumColumnName.enumCreated , 
+				objQueryDisplayColumns.AddDisplayColumn((int)EnumSystemAndCommonField.enumCreatedDate , 
 					7 , 80);
-				objQueryDisplayColumns.AddDisplayColumn((int)EnumColumnName.enumUpdated , 
+				objQueryDisplayColumns.AddDisplayColumn((int)EnumSystemAndCommonField.enumChangedDate , 
 					8 , 80);
 				objQueryOrder = objQuery.GetQueryOrder();
 				objQueryOrder.Delete();
-				objQueryOrder.InitQueryOrder((int)EnumColumnName.enumCreated , EnumOrderType.enumDescending);
+				objQueryOrder.InitQueryOrder((int)EnumSystemAndCommonField.enumCreatedDate , EnumOrderType.enumDescending);
 				#endregion
 
                 #region My Watch
@@ -406,7 +406,7 @@ namespace Dynamsoft.ITA.Business
                 objQuery = new Query(iQueryId, m_objDbProvider);
                 objQueryOrder = objQuery.GetQueryOrder();
                 objQueryOrder.Delete();
-                objQueryOrder.InitQueryOrder((int)EnumColumnName.enumUpdated,
+                objQueryOrder.InitQueryOrder((int)EnumSystemAndCommonField.enumChangedDate,
                     EnumOrderType.enumDescending);
                 #endregion
 

@@ -180,8 +180,8 @@ namespace Dynamsoft.ITA.Business
 				this.m_iQueryId = drrQuery.GetInt32(QueryAccess.QueryId);
 
 				this.m_enumQueryType = 
-					drrQuery.GetInt32(QueryAccess.QueryType) == (int)EnumQueryType.enumDefault
-					? EnumQueryType.enumDefault
+					drrQuery.GetInt32(QueryAccess.QueryType) == (int)EnumQueryType.enumCommon
+					? EnumQueryType.enumCommon
 					: EnumQueryType.enumMyWatch;
 
 				this.m_iOwnerId = drrQuery.GetInt32(QueryAccess.OwnerId);
@@ -668,7 +668,7 @@ namespace Dynamsoft.ITA.Business
 
 				string strQueryText = "";
 
-				string strIssueId = StringHelper.GetFieldViewColumnById((int)EnumISSUEVIEWFIELD.enumISSUEVIEWFIELDISSUEID);
+				string strIssueId = StringHelper.GetFieldViewColumnById((int)EnumSystemAndCommonField.enumIssueId);
 
 				//Begin access database,the following operate database can do as a transaction.
 
@@ -745,7 +745,7 @@ namespace Dynamsoft.ITA.Business
 
 					foreach(QueryCondition queryCondition in queryConditionArray)
 					{
-						if(queryCondition.GetFieldId() == (int)EnumISSUEVIEWFIELD.enumISSUEVIEWFIELDCOMMENTS)
+						if(queryCondition.GetFieldId() == (int)EnumSystemAndCommonField.enumComment)
 						{
 							isHaveComments = true;
 						}
@@ -1254,7 +1254,7 @@ namespace Dynamsoft.ITA.Business
 			out long iRecordsCount, out LongArray aryIssueId)
 		{
 			DataResultTable drt = new DataResultTable();
-			string strIssueId = StringHelper.GetFieldViewColumnById((int)EnumISSUEVIEWFIELD.enumISSUEVIEWFIELDISSUEID);
+			string strIssueId = StringHelper.GetFieldViewColumnById((int)EnumSystemAndCommonField.enumIssueId);
 			string strIssueIdFieldName = "IssueId";//Modify the field name form ISSUEID to IssueId, because the Issue attribute's name is IssueId.
 			iRecordsCount = 0;
 			aryIssueId = new LongArray();
@@ -1304,7 +1304,7 @@ namespace Dynamsoft.ITA.Business
 			
 				foreach(QueryCondition queryCondition in withOtherConditions)
 				{
-					if(queryCondition.GetFieldId() == (int)EnumISSUEVIEWFIELD.enumISSUEVIEWFIELDCOMMENTS)
+					if(queryCondition.GetFieldId() == (int)EnumSystemAndCommonField.enumComment)
 					{
 						isHaveComments = true;
 					}
@@ -1400,7 +1400,7 @@ namespace Dynamsoft.ITA.Business
 			{
 				strOrderBy += this.GetOrderByCondtion(iOrderByFieldId, enumOrderType);
 
-				if(iOrderByFieldId != (int)EnumISSUEVIEWFIELD.enumISSUEVIEWFIELDISSUEID)
+				if(iOrderByFieldId != (int)EnumSystemAndCommonField.enumIssueId)
 				{
                     strFieldViewOrderByColumn = "," + StringHelper.GetFieldViewColumnById(iOrderByFieldId);
 				}
@@ -1411,7 +1411,7 @@ namespace Dynamsoft.ITA.Business
 
 				strOrderBy += this.GetOrderByCondtion(iQueryOrderFieldId, this.GetQueryOrder().GetOrderType());
 
-				if(iQueryOrderFieldId != (int)EnumISSUEVIEWFIELD.enumISSUEVIEWFIELDISSUEID)
+				if(iQueryOrderFieldId != (int)EnumSystemAndCommonField.enumIssueId)
 				{
 					strFieldViewOrderByColumn = "," + StringHelper.GetFieldViewColumnById(iQueryOrderFieldId);
 				}
@@ -1521,7 +1521,7 @@ namespace Dynamsoft.ITA.Business
 		{
 			DataResultTable drt = new DataResultTable();
 
-			string strIssueId = StringHelper.GetFieldViewColumnById((int)EnumISSUEVIEWFIELD.enumISSUEVIEWFIELDISSUEID);
+			string strIssueId = StringHelper.GetFieldViewColumnById((int)EnumSystemAndCommonField.enumIssueId);
 
 			string strIssueIdFieldName = "IssueId";//Modify the field name form ISSUEID to IssueId, because the Issue attribute's name is IssueId.
 
@@ -1575,7 +1575,7 @@ namespace Dynamsoft.ITA.Business
 			
 				foreach(QueryCondition queryCondition in withOtherConditions)
 				{
-					if(queryCondition.GetFieldId() == (int)EnumISSUEVIEWFIELD.enumISSUEVIEWFIELDCOMMENTS)
+					if(queryCondition.GetFieldId() == (int)EnumSystemAndCommonField.enumComment)
 					{
 						isHaveComments = true;
 					}
@@ -1671,7 +1671,7 @@ namespace Dynamsoft.ITA.Business
 			{
 				strOrderBy += this.GetOrderByCondtion(iOrderByFieldId, enumOrderType);
 
-				if(iOrderByFieldId != (int)EnumISSUEVIEWFIELD.enumISSUEVIEWFIELDISSUEID)
+				if(iOrderByFieldId != (int)EnumSystemAndCommonField.enumIssueId)
 				{
                     strFieldViewOrderByColumn = "," + StringHelper.GetFieldViewColumnById(iOrderByFieldId);
 				}
@@ -1682,7 +1682,7 @@ namespace Dynamsoft.ITA.Business
 
 				strOrderBy += this.GetOrderByCondtion(iQueryOrderFieldId, this.GetQueryOrder().GetOrderType());
 
-				if(iQueryOrderFieldId != (int)EnumISSUEVIEWFIELD.enumISSUEVIEWFIELDISSUEID)
+				if(iQueryOrderFieldId != (int)EnumSystemAndCommonField.enumIssueId)
 				{
 					strFieldViewOrderByColumn = "," + StringHelper.GetFieldViewColumnById(iQueryOrderFieldId);
 				}

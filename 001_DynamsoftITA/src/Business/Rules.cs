@@ -921,7 +921,7 @@ namespace Dynamsoft.ITA.Business
                 RuleAccess objRuleAccess = new RuleAccess(m_objDbProvider);
                 int iRuleId = objRuleAccess.Insert(m_iFieldConfigurationId,
                                                         EnumFieldRuleType.enumAllowValues,
-                                                        (int)EnumAllowedValueType.enumAllowAll,
+                                                        (int)EnumAllowedValueFrom.enumAllowedValue,
                                                         0,
                                                         "",
                                                         0,
@@ -988,7 +988,7 @@ namespace Dynamsoft.ITA.Business
                 RuleAccess objRuleAccess = new RuleAccess(m_objDbProvider);
                 int iRuleId = objRuleAccess.Insert(m_iFieldConfigurationId,
                                                         EnumFieldRuleType.enumAllowValues,
-                                                        (int)EnumAllowedValueType.enumAllowUserOrGroup,
+                                                        (int)EnumAllowedValueFrom.enumAllowedValueUser,
                                                         0,
                                                         "",
                                                         0,

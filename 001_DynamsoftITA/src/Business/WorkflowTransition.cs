@@ -925,7 +925,7 @@ namespace Dynamsoft.ITA.Business
             }
             // The built-in fields are added after the deduplication loop, so they would appear
             // twice if GetAllowedValuesFieldId ever returned their ids.
-            Field objProjectNameField = new Field((int)EnumIssueBuildInFieldId.enumProject, m_objDbProvider);
+            Field objProjectNameField = new Field((int)EnumSystemAndCommonField.enumProject, m_objDbProvider);
             objAllFieldArray.Add(objProjectNameField);                        
 
             Field objOriginatedEmailField = new Field((int)EnumIssueBuildInFieldId.enumOriginatedEmail, m_objDbProvider);

@@ -96,7 +96,7 @@ namespace Dynamsoft.ITA.DataAccess
 			{
 				return GetAllowedUsersAndGroups();
 			}
-			AssertHelper.Assert(expression: false, "Allowed rule value type must be from enumAllowedValue or enumAllowedValueUser.");
+			AssertHelper.Assert(condition: false, "Allowed rule value type must be from enumAllowedValue or enumAllowedValueUser.");
 			return new StringArray();
 		}
 

@@ -20,6 +20,10 @@ namespace Dynamsoft.ITA.DataAccess
 		static public string DigitNum = "DigitNum";
 		static public string FieldCategory = "FieldCategory";
 		static public string CanAddRules = "CanAddRules";
+		/// <summary>
+		/// Column name of the field's data type in the history detail tables.
+		/// </summary>
+		static public string FieldDataType = "FieldDataType";
 		private DbProvider m_objDbProvider;
 
 		public DbProvider GetDbProvider()

@@ -60,7 +60,7 @@ namespace Dynamsoft.ITA.DataAccess
 			// The id column is shared by issue types, states and transitions. The FromType filter
 			// on the next line is what limits rows to issue types.
 			sbdSQL.AppendFormat(" WHERE {0}={1}", FieldConfigurationAccess.IssueTypeOrStateOrTransitionId, m_iIssueTypeId);
-			sbdSQL.AppendFormat(" AND {0}={1}", FieldConfigurationAccess.FromType, (int)FromType.IssueType);
+			sbdSQL.AppendFormat(" AND {0}={1}", FieldConfigurationAccess.FromType, (int)EnumFieldsConfigurationFromType.enumIssueType);
 			// strOrderBy is concatenated unquoted, so callers pass only the FieldAccess
 			// column-name constants.
 			sbdSQL.AppendFormat(" ORDER BY {0}", strOrderBy);

@@ -31,6 +31,17 @@ namespace Dynamsoft.ITA.DataAccess
         static public string ChangedBy = "ChangedBy";
         static public string ChangedDate = "ChangedDate";
         static public string Priority = "Priority";
+        static public string Rev = "Rev";
+        static public string ChangedFields = "ChangedFields";
+
+        /// <summary>
+        /// Column names of the change and creation detail tables built from history rows.
+        /// </summary>
+        static public string ChangedField = "ChangedField";
+        static public string OldValue = "OldValue";
+        static public string NewValue = "NewValue";
+        static public string CreatedField = "CreatedField";
+        static public string CreateNewValue = "CreateNewValue";
 
         static public string GetTableName()
         {

@@ -25,6 +25,7 @@ namespace Dynamsoft.ITA.DataAccess
         public static string IssueId = "IssueId";
         public static string Title = "Title";
         public static string Rev = "Rev";
+        public static string IssueTypeId = "IssueTypeId";
 
         public static string GetTableName()
         {

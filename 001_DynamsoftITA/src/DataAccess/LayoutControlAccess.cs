@@ -78,8 +78,8 @@ namespace Dynamsoft.ITA.DataAccess
 		}
 		public DataTable GetListByIssueTypeForChangeHeight(int iIssueTypeId)
 		{
-			int textType = (int)(EnumDataType.edtString);
-			int memoType = (int)(EnumDataType.edtMemo);
+			int textType = (int)(EnumFieldDataType.enumString);
+			int memoType = (int)(EnumFieldDataType.enumPlainText);
 			// The filter text follows the FROM clause, so the leading comma joins ITA_Field; this
 			// keeps only entries whose field holds string or memo data, the ones whose height can
 			// change.
@@ -250,7 +250,7 @@ namespace Dynamsoft.ITA.DataAccess
 		public void MoveUp(int iIssueTypeId, int iYPosition)
 		{
 			// Only content entries move, so other layout control types keep their positions.
-			string strMoveUpSql="update ITA_LayoutControl set Y_Position = Y_Position-1 where IssueTypeId="+iIssueTypeId.ToString()+" and LayoutControlType="+((int)EnumLayoutControlType.el_Content).ToString()+
+			string strMoveUpSql="update ITA_LayoutControl set Y_Position = Y_Position-1 where IssueTypeId="+iIssueTypeId.ToString()+" and LayoutControlType="+((int)EnumLayoutControlType.enumControl).ToString()+
 				" and Y_Position>"+iYPosition;
 			SqlStatement objSqlStatement = new SqlStatement(strMoveUpSql);
 			m_objDbProvider.Run(objSqlStatement);
@@ -262,7 +262,7 @@ namespace Dynamsoft.ITA.DataAccess
 		/// </summary>
 		public void MoveDown(int iIssueTypeId, int iYPosition)
 		{
-			string strMoveDownSql="update ITA_LayoutControl set Y_Position = Y_Position+1 where IssueTypeId="+iIssueTypeId.ToString()+" and LayoutControlType="+((int)EnumLayoutControlType.el_Content).ToString()+
+			string strMoveDownSql="update ITA_LayoutControl set Y_Position = Y_Position+1 where IssueTypeId="+iIssueTypeId.ToString()+" and LayoutControlType="+((int)EnumLayoutControlType.enumControl).ToString()+
 				" and Y_Position>="+iYPosition;
 			SqlStatement objSqlStatement = new SqlStatement(strMoveDownSql);
 			m_objDbProvider.Run(objSqlStatement);

@@ -223,7 +223,7 @@ namespace Dynamsoft.ITA.DataAccess
             strSelectFilter.AppendFormat(" JOIN {0} ", FieldConfigurationAccess.GetTableName());
             strSelectFilter.AppendFormat(" ON {0}.{1} = {2}.{3} ", FieldConfigurationAccess.GetTableName(), FieldConfigurationAccess.IssueTypeId, IssueTypeAccess.GetTableName(), IssueTypeAccess.IssueTypeId);
             strSelectFilter.AppendFormat(" WHERE {0}.{1} = 0 ", GetTableName(), ProjectOrTemplateAccess.IsTemplate);
-            strSelectFilter.AppendFormat(" AND {0}.{1} = {2} ", FieldConfigurationAccess.GetTableName(), FieldConfigurationAccess.FromType, (int)FieldConfigurationAccess.eFromType.DisplayNameOf);
+            strSelectFilter.AppendFormat(" AND {0}.{1} = {2} ", FieldConfigurationAccess.GetTableName(), FieldConfigurationAccess.FromType, (int)EnumFieldsConfigurationFromType.enumIssueType);
             strSelectFilter.AppendFormat(" AND {0}.{1} = {2} ", FieldConfigurationAccess.GetTableName(), FieldConfigurationAccess.FieldId, iFieldId);
 
             SqlStatement objSqlAccessor = new SqlStatement(strSelectFilter.ToString());

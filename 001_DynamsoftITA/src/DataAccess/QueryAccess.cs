@@ -144,10 +144,10 @@ namespace Dynamsoft.ITA.DataAccess
 			sqlAdd.AddDbParameter(new Dynamsoft.ITA.Framework.DbParameter(QueryAccess.ProjectId, iProjectId));
 			sqlAdd.AddDbParameter(new Dynamsoft.ITA.Framework.DbParameter(QueryAccess.IsPublic, isPublic));
 			sqlAdd.AddDbParameter(new Dynamsoft.ITA.Framework.DbParameter(QueryAccess.OwnerId, iOwnerId));
-            // Every value other than enumCommon is stored as enumSqlServer, so the column only
+            // Every value other than enumCommon is stored as enumMyWatch, so the column only
             // ever holds these two values.
             sqlAdd.AddDbParameter(new Dynamsoft.ITA.Framework.DbParameter(QueryAccess.QueryType,
-                ( ((enumQueryType) == Dynamsoft.ITA.Framework.EnumQueryType.enumCommon) ? ( (int)(Dynamsoft.ITA.Framework.EnumQueryType.enumCommon) ) : ( (int)(Dynamsoft.ITA.Framework.EnumQueryType.enumSqlServer) ) )
+                ( ((enumQueryType) == Dynamsoft.ITA.Framework.EnumQueryType.enumCommon) ? ( (int)(Dynamsoft.ITA.Framework.EnumQueryType.enumCommon) ) : ( (int)(Dynamsoft.ITA.Framework.EnumQueryType.enumMyWatch) ) )
                 ));
 			// QueryText is not set here. A new query gets its text later through UpdateQueryText.
 			sqlAdd.AddDbParameter(new Dynamsoft.ITA.Framework.DbParameter(QueryAccess.RecordsPerPage, iRecordsPerPage));

@@ -38,7 +38,7 @@ namespace Dynamsoft.ITA.DataAccess
 			fwlAddStmt.AddDbParameter(new Framework.DbParameter(QueryOrderAccess.QueryOrderId, iNewId));
 			fwlAddStmt.AddDbParameter(new Framework.DbParameter(QueryOrderAccess.QueryId, iQueryId));
 			fwlAddStmt.AddDbParameter(new Framework.DbParameter(QueryOrderAccess.FieldId, iFieldId));
-			fwlAddStmt.AddDbParameter(new Framework.DbParameter(QueryOrderAccess.OrderType, enumOrderType==Framework.EnumOrderType.ASC ? 0 : 1));
+			fwlAddStmt.AddDbParameter(new Framework.DbParameter(QueryOrderAccess.OrderType, enumOrderType==Framework.EnumOrderType.enumAscending ? 0 : 1));
 			m_objDbProvider.Add(fwlAddStmt);
 
 			return iNewId;
@@ -53,7 +53,7 @@ namespace Dynamsoft.ITA.DataAccess
 			fwlUpdateStmt.SetTableName(GetTableName());
 			fwlUpdateStmt.SetCondition(QueryId + " = " + iQueryId);
 			fwlUpdateStmt.AddDbParameter(new Framework.DbParameter(QueryOrderAccess.FieldId, iFieldId));
-			fwlUpdateStmt.AddDbParameter(new Framework.DbParameter(QueryOrderAccess.OrderType, enumOrderType==Framework.EnumOrderType.ASC ? 0 : 1));
+			fwlUpdateStmt.AddDbParameter(new Framework.DbParameter(QueryOrderAccess.OrderType, enumOrderType==Framework.EnumOrderType.enumAscending ? 0 : 1));
 
 			m_objDbProvider.Update(fwlUpdateStmt);
 		}

@@ -395,7 +395,7 @@ namespace Dynamsoft.ITA.Framework
 
                 if (isVisible[i])
                 {
-                    if (sortType[i] != (int)GridHeader.Sorttype.NoSort)
+                    if (sortType[i] != (int)EnumSortType.enumNone)
                     {
                         if ((rowNum > 1 || GetFooterInfo(this.source).GetTotalPages() > 1))
                         {
@@ -408,7 +408,7 @@ namespace Dynamsoft.ITA.Framework
                                 }
                             }
                             int nAsc;
-                            if(sortDataType[i] == (int)GridHeader.SortDataType.String)
+                            if(sortDataType[i] == (int)EnumDataType.enumString)
                                 nAsc = 0;
                             else
                                 nAsc = 1;
@@ -422,22 +422,22 @@ namespace Dynamsoft.ITA.Framework
                                 {
                                     if (this.Page.FindControl("txtSortExpression") != null)
                                     {
-                                        ((TextBox)this.Page.FindControl("txtSortExpression")).Text = columnIndex[i].ToString().Trim() + (sortType[i] == (int)GridHeader.Sorttype.OneAsc ? ",ASC" : ",DESC");
+                                        ((TextBox)this.Page.FindControl("txtSortExpression")).Text = columnIndex[i].ToString().Trim() + (sortType[i] == (int)EnumSortType.enumAsc ? ",ASC" : ",DESC");
                                     }
                                     else if (this.Parent.FindControl("txtSortExpression") != null)
                                     {
-                                        ((TextBox)this.Parent.FindControl("txtSortExpression")).Text = columnIndex[i].ToString().Trim() + (sortType[i] == (int)GridHeader.Sorttype.OneAsc ? ",ASC" : ",DESC");
+                                        ((TextBox)this.Parent.FindControl("txtSortExpression")).Text = columnIndex[i].ToString().Trim() + (sortType[i] == (int)EnumSortType.enumAsc ? ",ASC" : ",DESC");
                                     }
                                 }
                                 else
                                 {
                                     if (this.Page.FindControl("txtSortExpression") != null)
                                     {
-                                        ((TextBox)this.Page.FindControl("txtSortExpression")).Text = columnIndex[i].ToString().Trim() + (sortType[i] == (int)GridHeader.Sorttype.TwoAsc ? ",ASCBYNUM" : ",DESCBYNUM");
+                                        ((TextBox)this.Page.FindControl("txtSortExpression")).Text = columnIndex[i].ToString().Trim() + (sortType[i] == (int)EnumSortType.enumAscByNum ? ",ASCBYNUM" : ",DESCBYNUM");
                                     }
                                     else if (this.Parent.FindControl("txtSortExpression") != null)
                                     {
-                                        ((TextBox)this.Parent.FindControl("txtSortExpression")).Text = columnIndex[i].ToString().Trim() + (sortType[i] == (int)GridHeader.Sorttype.TwoAsc ? ",ASCBYNUM" : ",DESCBYNUM");
+                                        ((TextBox)this.Parent.FindControl("txtSortExpression")).Text = columnIndex[i].ToString().Trim() + (sortType[i] == (int)EnumSortType.enumAscByNum ? ",ASCBYNUM" : ",DESCBYNUM");
                                     }
                                 }
                             }
@@ -453,7 +453,7 @@ namespace Dynamsoft.ITA.Framework
                             
                             GridFooter footer = new GridFooter();
                             //添加sort的对应箭头图片
-                            if ((sortType[i] == (int)GridHeader.Sorttype.OneAsc) || (sortType[i] == (int)GridHeader.Sorttype.TwoAsc))
+                            if ((sortType[i] == (int)EnumSortType.enumAsc) || (sortType[i] == (int)EnumSortType.enumAscByNum))
                             {
                                 if (GetFooterInfo(this.source) != null)
                                 {
@@ -474,7 +474,7 @@ namespace Dynamsoft.ITA.Framework
                                     }
                                 }
                             }
-                            if ((sortType[i] == (int)GridHeader.Sorttype.OneDesc) || (sortType[i] == (int)GridHeader.Sorttype.TwoDesc))
+                            if ((sortType[i] == (int)EnumSortType.enumDesc) || (sortType[i] == (int)EnumSortType.enumDescByNum))
                             {
                                 if (GetFooterInfo(source) != null)
                                 {
@@ -501,7 +501,7 @@ namespace Dynamsoft.ITA.Framework
                         }
                     }
                     //没有排序要求，可以被拖动
-                    if ((sortType[i] == (int)GridHeader.Sorttype.NoSort) || (rowNum <= 1))
+                    if ((sortType[i] == (int)EnumSortType.enumNone) || (rowNum <= 1))
                     {
                         output.Write("<TD align=\"left\" " + cssWidth
                             +" onmousedown=\"MouseDownToResize(this)\" onmousemove=\"MouseMoveToResize(this)\" onmouseup=\"MouseUpToResize(this)\">");
@@ -536,7 +536,7 @@ namespace Dynamsoft.ITA.Framework
             {
                 for (int k = 0; k < colNum; k++)
                 {
-                    if (displayFormat[k] == (int)GridHeader.Displayformat.picker)
+                    if (displayFormat[k] == (int)EnumDisplayFormat.enumPicker)
                     {
                         isReallyReadOnly = "true"+"*"+k.ToString();
                         break;
@@ -607,7 +607,7 @@ namespace Dynamsoft.ITA.Framework
                     switch (displayFormat[j])
                     {
 
-                        case (int)GridHeader.Displayformat.multiLineString:
+                        case (int)EnumDisplayFormat.enumPlainText:
                             //default string type,multi-line
                             if (isVisible[j])
                             {
@@ -630,7 +630,7 @@ namespace Dynamsoft.ITA.Framework
                             }
 
                             break;
-                        case (int)GridHeader.Displayformat.link:
+                        case (int)EnumDisplayFormat.enumHyperLink:
                             //添加链接时能指定要打开窗口
                             string linkUrl = linkTarget[j];
                             if (linkUrl == null || linkUrl == "")
@@ -642,10 +642,10 @@ namespace Dynamsoft.ITA.Framework
                                 output.Write("<A id='" + friendlyName[j] + j.ToString() + "' href='" + GetLinkUrl(j, i) + newUrlString + "' target='" + linkUrl + "'>" + Common.DisplayMultiLineString(valueDataTable.Rows[i][columnIndex[j]].ToString()) + "</A>");
                             }
                             break;
-                        case (int)GridHeader.Displayformat.imageLink:
+                        case (int)EnumDisplayFormat.enumImage:
                             output.Write("<img id='" + friendlyName[j] + j.ToString() + "' src='" + GetLinkUrl(j, i) + "' disable>");
                             break;
-                        case (int)GridHeader.Displayformat.linkImage:
+                        case (int)EnumDisplayFormat.enumImageLink:
                             if (Convert.ToInt32(controlIndex[j])==-1 || Convert.ToInt32(valueDataTable.Rows[i][controlIndex[j]].ToString()) == 1)
                             {
                                 string tempUrl = GetLinkUrl(j, i);
@@ -656,7 +656,7 @@ namespace Dynamsoft.ITA.Framework
                                 output.Write(setColumnLinkStr);
                             }
                             break;
-                        case (int)GridHeader.Displayformat.multiData:
+                        case (int)EnumDisplayFormat.enumMultiLinePlainText:
                             string[] tempStrList = Common.SplitString(valueDataTable.Rows[i][columnIndex[j]].ToString(), this.bigSeparator);
                             if (tempStrList != null)
                             {
@@ -682,7 +682,7 @@ namespace Dynamsoft.ITA.Framework
                                 }
                             }
                             break;
-                        case (int)GridHeader.Displayformat.checkBox:
+                        case (int)EnumDisplayFormat.enumCheckBox:
                             //这里需要对checkbox进行处理 1.在初始载入表单的时候，写入InputHidden 2.postback 时，要增加step1 里面选中的记录 3.选中的记录值放入hidden里面
                             string chekboxValue = Common.FilterHtmlAndScript(valueDataTable.Rows[i][columnIndex[j]].ToString());
                             if (this.Page.IsPostBack)
@@ -786,11 +786,11 @@ namespace Dynamsoft.ITA.Framework
                                 SetCheckBoxValueArray(chekboxValue, valueDataTable.Rows[i][columnIndex[0]].ToString(), flagConstructCheckboxAraay);
                             }
                             break;
-                        case (int)GridHeader.Displayformat.picker:
+                        case (int)EnumDisplayFormat.enumPicker:
                             output.Write("<input type=\"hidden\" value=\"" + GetIdAndName(j, i) + "\">");
                             output.Write(" <input type='button' id='" + friendlyName[j] + j.ToString() + "' class='Button' onclick='AddItem(this)' value='Select'> ");
                             break;
-                        case (int)GridHeader.Displayformat.bigSeparatedMultiLineData:
+                        case (int)EnumDisplayFormat.enumMultiLineLinkText:
                             string allString =valueDataTable.Rows[i][columnIndex[j]].ToString().Trim();
                             string[] allStringList = Common.SplitString(allString,this.bigSeparator);
                             if (allString != "" && allStringList != null && allStringList.Length > 0)
@@ -829,7 +829,7 @@ namespace Dynamsoft.ITA.Framework
                                 }
                             }
                             break;
-                        case (int)GridHeader.Displayformat.radioBox:
+                        case (int)EnumDisplayFormat.enumRadio:
                             string radioValue = Common.FilterHtmlAndScript(valueDataTable.Rows[i][columnIndex[j]].ToString());
                             string radioValueResult = radioValue;
                             isHaveRadioBox = true;
@@ -983,7 +983,7 @@ namespace Dynamsoft.ITA.Framework
                                 }
                             }
                             break;
-                        case (int)GridHeader.Displayformat.DropDownList:
+                        case (int)EnumDisplayFormat.enumDropDownList:
                             string dropDownListValue = Common.FilterHtmlAndScript(valueDataTable.Rows[i][columnIndex[j]].ToString());
                             if (this.Page.IsPostBack)
                             {
@@ -1025,7 +1025,7 @@ namespace Dynamsoft.ITA.Framework
                             }
                             output.Write(SetDropDownListValue(dropDownListValue, valueDataTable.Rows[i][columnIndex[0]].ToString(), i));
                             break;
-                        case (int)GridHeader.Displayformat.RowNumChanged:
+                        case (int)EnumDisplayFormat.enumOrder:
                             if (rowcount > 1)
                             {
                                 if (i == 0 && rowcount > 1)
@@ -1043,10 +1043,10 @@ namespace Dynamsoft.ITA.Framework
                                 }
                             }
                             break;
-                        case (int)GridHeader.Displayformat.LinkInGrid:
+                        case (int)EnumDisplayFormat.enumHttp:
                             output.Write("<A id=\"" + friendlyName[j] + i.ToString() + "\" href='" + HttpUtility.HtmlAttributeEncode(Common.GetUrl(valueDataTable.Rows[i][columnIndex[j]].ToString())) + "' target='_blank' style='CURSOR: hand;'>" + HttpUtility.HtmlEncode(valueDataTable.Rows[i][columnIndex[j]].ToString()) + "</A>");
                             break;
-                        case (int)GridHeader.Displayformat.textBoxInGrid:
+                        case (int)EnumDisplayFormat.enumTextBox:
                             string thisKey = Common.FilterHtmlAndScript(valueDataTable.Rows[i][columnIndex[0]].ToString());
                             string textBoxValue = Common.FilterHtmlAndScript(valueDataTable.Rows[i][columnIndex[j]].ToString());
                             if (isHaveParentControl)
@@ -1080,7 +1080,7 @@ namespace Dynamsoft.ITA.Framework
                                 hiddenTextBox.Text += "," + j + "*" + thisKey + "~" + textBoxValue;
                             }
                             break;
-                        case (int)GridHeader.Displayformat.imageWithColor:
+                        case (int)EnumDisplayFormat.enumImageAndPlainText:
                             output.Write("<nobr>");
                             //1.先显示状态图片。
                             if (Convert.ToInt32(controlIndex[j]) == -1 || Convert.ToInt32(valueDataTable.Rows[i][controlIndex[j]].ToString()) == 1)
@@ -1097,7 +1097,7 @@ namespace Dynamsoft.ITA.Framework
                             output.Write(Common.DisplayMultiLineString(valueDataTable.Rows[i][columnIndex[j]].ToString()));
                             output.Write("</nobr>");
                             break;
-                        case (int)GridHeader.Displayformat.imageWithColorLink:
+                        case (int)EnumDisplayFormat.enumImageAndTextLink:
                             output.Write("<nobr>");
 
                             if (Convert.ToInt32(controlIndex[j]) == -1 || Convert.ToInt32(valueDataTable.Rows[i][controlIndex[j]].ToString()) == 1)

@@ -179,7 +179,7 @@ namespace Dynamsoft.ITA.UISupport
                 {
                     strVal[5] = "1";
                 }                
-                else if (objFieldInIssueType.GetField().GetFieldId() == (int)EnumCommonField.enumSummary)
+                else if (objFieldInIssueType.GetField().GetFieldId() == (int)EnumSystemAndCommonField.enumTitle)
                 {
                     strVal[5] = "1";
                 }                

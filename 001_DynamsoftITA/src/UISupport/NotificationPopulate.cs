@@ -216,7 +216,7 @@ namespace Dynamsoft.ITA.UISupport
                 NotificationReceiver notificationReceiver = (NotificationReceiver)objList[i];
                 switch (notificationReceiver.GetNotificationReceiverType())
                 {
-                    case EnumNotificationReceiverType.enumSpecificUser:
+                    case EnumNotificationReceiverType.enumUser:
                         // A user or group that cannot be loaded is left out of the list and raises
                         // no error.
                         try
@@ -229,7 +229,7 @@ namespace Dynamsoft.ITA.UISupport
                         {
                         }
                         break;
-                    case EnumNotificationReceiverType.enumSpecificGroup:
+                    case EnumNotificationReceiverType.enumGroup:
                         try
                         {
                             Group group = new Group(notificationReceiver.GetUserOrGroupId(), m_objDbProvider);
@@ -240,25 +240,25 @@ namespace Dynamsoft.ITA.UISupport
                         {
                         }
                         break;
-                    case EnumNotificationReceiverType.enumUserRoleAsCreator:
+                    case EnumNotificationReceiverType.enumCreatedBy:
                         {
                             string strCreator = "Creator(Role)";
                             userList.AppendFormat("{0}{1}", strCreator, strBigSeparator);
                         }
                         break;
-                    case EnumNotificationReceiverType.enumUserRoleAsAssignee:
+                    case EnumNotificationReceiverType.enumAssignedTo:
                         {
                             string strAssignee = "Assignee(Role)";
                             userList.AppendFormat("{0}{1}", strAssignee, strBigSeparator);
                         }
                         break;
-                    case EnumNotificationReceiverType.enumUserRoleAsWatcher:
+                    case EnumNotificationReceiverType.enumWatcher:
                         {
                             string strWatcher = "Watcher(Role)";
                             userList.AppendFormat("{0}{1}", strWatcher, strBigSeparator);
                         }
                         break;
-					case EnumNotificationReceiverType.enumEmailAccount:
+					case EnumNotificationReceiverType.enumEmailAddress:
 						{
 							// E-mail receivers are labelled "(User)", the same as specific users.
 							string strEmail = notificationReceiver.GetEmailAddress()+"(User)";

@@ -91,7 +91,7 @@ namespace Dynamsoft.ITA.UISupport
 
             foreach (Field objCurrentField in objFields.GetAllFields())
             {
-                if (objCurrentField.GetFieldId() != (int)EnumFieldDefine.ISSUE_ID)
+                if (objCurrentField.GetFieldId() != (int)EnumSystemAndCommonField.enumIssueId)
                 {
                     bool isInQueryDisplayColumn = false;
                     foreach (QueryDisplayColumn objCurrentQueryDisplayColumn in queryDisplayColumnArray)
@@ -134,8 +134,8 @@ namespace Dynamsoft.ITA.UISupport
             StringArray strRet = new StringArray();
             Field objField = new Field(iFieldId, m_objDbProvider);
             if (objField.GetFieldDataType() == EnumFieldDataType.enumUser ||
-                 iFieldId == (int)EnumFieldDefine.PROJECT_ID ||
-                 iFieldId == (int)EnumFieldDefine.ISSUETYPE_ID
+                 iFieldId == (int)EnumSystemAndCommonField.enumProject ||
+                 iFieldId == (int)EnumSystemAndCommonField.enumIssueType
                 )
             {
                 strRet.Add("=");
@@ -179,7 +179,7 @@ namespace Dynamsoft.ITA.UISupport
             Field objField = new Field(iFieldId, m_objDbProvider);
 
             // project field 
-            if (iFieldId == (int)EnumFieldDefine.PROJECT_ID)
+            if (iFieldId == (int)EnumSystemAndCommonField.enumProject)
             {
                 if (!isGlobal)
                 {
@@ -196,7 +196,7 @@ namespace Dynamsoft.ITA.UISupport
             }
 
             // issue type field
-            else if (iFieldId == (int)EnumFieldDefine.ISSUETYPE_ID)
+            else if (iFieldId == (int)EnumSystemAndCommonField.enumIssueType)
             {
                 DistinctIssueTypeNamePopulate objDistinctIssueTypeNamePopulate = new DistinctIssueTypeNamePopulate(m_objDbProvider);
                 // The issue type names are distinct ones, so a type name shared by several
@@ -207,7 +207,7 @@ namespace Dynamsoft.ITA.UISupport
                     allowedValues.Add(issueTypeNameArray[i].ToString());
                 }
             }
-            else if (iFieldId == (int)EnumFieldDefine.ASSIGNTOM || (objField.GetFieldCategory() == EnumFieldCategory.enumUserDefined && objField.GetFieldDataType() == EnumFieldDataType.enumUser))
+            else if (iFieldId == (int)EnumSystemAndCommonField.enumAssignedTo || (objField.GetFieldCategory() == EnumFieldCategory.enumUserDefined && objField.GetFieldDataType() == EnumFieldDataType.enumUser))
             {
                 allowedValues.Add("@me");
                 Users objUsers = new Users(m_objDbProvider);
@@ -278,7 +278,7 @@ namespace Dynamsoft.ITA.UISupport
             Field objField = new Field(iFieldId, m_objDbProvider);
 
             // project field 
-            if (iFieldId == (int)EnumFieldDefine.PROJECT_ID)
+            if (iFieldId == (int)EnumSystemAndCommonField.enumProject)
             {
                 
                 Projects objProjects = new Projects(m_objDbProvider);
@@ -292,7 +292,7 @@ namespace Dynamsoft.ITA.UISupport
             }
 
             // issue type field
-            else if (iFieldId == (int)EnumFieldDefine.ISSUETYPE_ID)
+            else if (iFieldId == (int)EnumSystemAndCommonField.enumIssueType)
             {
                 DistinctIssueTypeNamePopulate objDistinctIssueTypeNamePopulate = new DistinctIssueTypeNamePopulate(m_objDbProvider);
                 System.Collections.ArrayList issueTypeNameArray = objDistinctIssueTypeNamePopulate.GetDistinctIssueTypeName();
@@ -301,7 +301,7 @@ namespace Dynamsoft.ITA.UISupport
                     allowedValues.Add(issueTypeNameArray[i].ToString());
                 }
             }
-            else if (iFieldId == (int)EnumFieldDefine.ASSIGNTOM || (objField.GetFieldCategory() == EnumFieldCategory.enumUserDefined && objField.GetFieldDataType() == EnumFieldDataType.enumUser))
+            else if (iFieldId == (int)EnumSystemAndCommonField.enumAssignedTo || (objField.GetFieldCategory() == EnumFieldCategory.enumUserDefined && objField.GetFieldDataType() == EnumFieldDataType.enumUser))
             {
                 Users objUsers = new Users(m_objDbProvider);
 

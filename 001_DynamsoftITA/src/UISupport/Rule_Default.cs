@@ -25,9 +25,9 @@ namespace Dynamsoft.ITA.UISupport
         {
             string strTargetClientVarName = WebClientDefine.GetFieldClientVariableName(objFieldRuleNode.GetTargetFieldId());
             int iValueType = objFieldRuleNode.GetValueType();
-            if (iValueType == (int) EnumValueType.enumFixedValue ||
-                iValueType == (int) EnumValueType.enumFixedValueNoRefreshInView ||
-                iValueType == (int) EnumValueType.enumFixedValueNoUpdateDb)
+            if (iValueType == (int) EnumDefaultType.enumStringValue ||
+                iValueType == (int) EnumDefaultType.enumUserId ||
+                iValueType == (int) EnumDefaultType.enumGroupId)
             {
                 //We should encode the string, because the javascript decoding algorithm is a normal SAX parser which does not care about entity definitions.
                 //On difference is that encoding will be done in server side, while decoding will be done in client side.
@@ -36,13 +36,13 @@ namespace Dynamsoft.ITA.UISupport
                 // that this builder does not act on.
                 m_strScript = string.Format(@"{0}.SetDefaultValue(_ITA_Function_DecodeXmlString(""{1}""));", strTargetClientVarName, strEncodedConstantValue);
             }
-            else if (iValueType == (int)EnumValueType.enumNativeValueClock)
+            else if (iValueType == (int)EnumDefaultType.enumClock)
             {
                   // Clock and current-user defaults are resolved in the browser, so no value is
                   // embedded in the script.
                   m_strScript=string.Format(@"{0}.SetDefaultValueFromClock();",strTargetClientVarName);
             }
-            else if (iValueType == (int)EnumValueType.enumNativeValueCurrentUser)
+            else if (iValueType == (int)EnumDefaultType.enumCurrentUser)
             {
                 m_strScript=string.Format(@"{0}.SetDefaultValueFromCurrentUser();",strTargetClientVarName);
             }

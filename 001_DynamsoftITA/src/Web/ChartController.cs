@@ -79,10 +79,10 @@ namespace Dynamsoft.ITA.Web
 		{
 			//Clear
 			mPane.PaneList.Clear();
-			mPane.Title = m_objChartInfo.ChartTitle;
+			mPane.Title.Text = m_objChartInfo.ChartTitle;
 			mPane.InnerPaneGap = 10;			
 			Draw(m_arryChartDataSource, mPane, g);
-			mPane.AutoPaneLayout(g, PaneLayout.SingleRow);
+			mPane.SetLayout(g, PaneLayout.SingleRow);
 			mPane.AxisChange(g);
 		}
 
@@ -209,8 +209,8 @@ namespace Dynamsoft.ITA.Web
 				}
 			}
 			sourceCount = legends.Count;
-			analyticsGraphPane.XAxis.Title = m_objChartInfo.AxisLabelsX;
-			analyticsGraphPane.YAxis.Title = m_objChartInfo.AxisLabelsY;
+			analyticsGraphPane.XAxis.Title.Text = m_objChartInfo.AxisLabelsX;
+			analyticsGraphPane.YAxis.Title.Text = m_objChartInfo.AxisLabelsY;
 			Color[] colors = new Color[sourceCount];
 			colors = FillColor(colors, sourceCount);
 
@@ -351,7 +351,7 @@ namespace Dynamsoft.ITA.Web
 				// are drawn over earlier ones.
 				curve.Line.Fill = new Fill(colors[j], colors[j], 45.0F);
 			}
-			analyticsGraphPane.AxisFill = new Fill(Color.White, Color.FromArgb(255, 255, 166), 45.0f);
+			analyticsGraphPane.Chart.Fill = new Fill(Color.White, Color.FromArgb(255, 255, 166), 45.0f);
 			
 			string[] labels = new string[xDatas.Count];
             for(int i=0; i<xDatas.Count; i++)
@@ -359,16 +359,16 @@ namespace Dynamsoft.ITA.Web
 				labels[i] = xDatas[i].ToString();
 			}
 			analyticsGraphPane.XAxis.Type = AxisType.Text;
-			analyticsGraphPane.XAxis.TextLabels = labels;
-			analyticsGraphPane.XAxis.ScaleFontSpec.Angle = 90.0f;
-            analyticsGraphPane.XAxis.ScaleFontSpec.Size = 10.0f;
-			analyticsGraphPane.XAxis.ScaleFontSpec.IsBold = true;
-            analyticsGraphPane.XAxis.ScaleFontSpec.StringAlignment =  StringAlignment.Near;
+			analyticsGraphPane.XAxis.Scale.TextLabels = labels;
+			analyticsGraphPane.XAxis.Scale.FontSpec.Angle = 90.0f;
+            analyticsGraphPane.XAxis.Scale.FontSpec.Size = 10.0f;
+			analyticsGraphPane.XAxis.Scale.FontSpec.IsBold = true;
+            analyticsGraphPane.XAxis.Scale.FontSpec.StringAlignment =  StringAlignment.Near;
 
-			analyticsGraphPane.YAxis.ScaleFontSpec.Size = 10.0f;
-			analyticsGraphPane.YAxis.ScaleFontSpec.IsBold = true;
-            analyticsGraphPane.YAxis.IsShowGrid = true;
-			analyticsGraphPane.YAxis.IsShowMinorGrid = false;
+			analyticsGraphPane.YAxis.Scale.FontSpec.Size = 10.0f;
+			analyticsGraphPane.YAxis.Scale.FontSpec.IsBold = true;
+            analyticsGraphPane.YAxis.MajorGrid.IsVisible = true;
+			analyticsGraphPane.YAxis.MinorGrid.IsVisible = false;
 			#endregion
 
 			return analyticsGraphPane;
@@ -543,8 +543,8 @@ namespace Dynamsoft.ITA.Web
 				}
 			}
 			sourceCount = legends.Count;
-			analyticsGraphPane.XAxis.Title = m_objChartInfo.AxisLabelsX;
-			analyticsGraphPane.YAxis.Title = m_objChartInfo.AxisLabelsY;
+			analyticsGraphPane.XAxis.Title.Text = m_objChartInfo.AxisLabelsX;
+			analyticsGraphPane.YAxis.Title.Text = m_objChartInfo.AxisLabelsY;
 			Color[] colors = new Color[sourceCount];
 			colors = FillColor(colors, sourceCount);
 			
@@ -667,7 +667,7 @@ namespace Dynamsoft.ITA.Web
 				}
 				analyticsGraphPane.AddCurve(legends[j].ToString(),pointList, colors[j]);
 			}
-			analyticsGraphPane.AxisFill = new Fill(Color.White, Color.FromArgb(255, 255, 166), 45.0f);
+			analyticsGraphPane.Chart.Fill = new Fill(Color.White, Color.FromArgb(255, 255, 166), 45.0f);
 			
 			// Thins labels to about ten. Example: 45 dates give a step of 5, so labels appear at
 			// indexes 0, 5, 10 and so on, and the rest stay blank.
@@ -685,16 +685,16 @@ namespace Dynamsoft.ITA.Web
 				}
 			}
 			analyticsGraphPane.XAxis.Type = AxisType.Text;
-			analyticsGraphPane.XAxis.TextLabels = labels;
-			analyticsGraphPane.XAxis.ScaleFontSpec.Angle = 90.0f;
-            analyticsGraphPane.XAxis.ScaleFontSpec.Size = 10.0f;
-			analyticsGraphPane.XAxis.ScaleFontSpec.IsBold = true;
-            analyticsGraphPane.XAxis.ScaleFontSpec.StringAlignment =  StringAlignment.Near;
+			analyticsGraphPane.XAxis.Scale.TextLabels = labels;
+			analyticsGraphPane.XAxis.Scale.FontSpec.Angle = 90.0f;
+            analyticsGraphPane.XAxis.Scale.FontSpec.Size = 10.0f;
+			analyticsGraphPane.XAxis.Scale.FontSpec.IsBold = true;
+            analyticsGraphPane.XAxis.Scale.FontSpec.StringAlignment =  StringAlignment.Near;
 
-			analyticsGraphPane.YAxis.ScaleFontSpec.Size = 10.0f;
-			analyticsGraphPane.YAxis.ScaleFontSpec.IsBold = true;
-            analyticsGraphPane.YAxis.IsShowGrid = true;
-			analyticsGraphPane.YAxis.IsShowMinorGrid = false;
+			analyticsGraphPane.YAxis.Scale.FontSpec.Size = 10.0f;
+			analyticsGraphPane.YAxis.Scale.FontSpec.IsBold = true;
+            analyticsGraphPane.YAxis.MajorGrid.IsVisible = true;
+			analyticsGraphPane.YAxis.MinorGrid.IsVisible = false;
 			#endregion
 
 			return analyticsGraphPane;
@@ -750,8 +750,8 @@ namespace Dynamsoft.ITA.Web
 				}
 			}
 			sourceCount = legends.Count;
-			analyticsGraphPane.XAxis.Title = m_objChartInfo.AxisLabelsX;
-			analyticsGraphPane.YAxis.Title = m_objChartInfo.AxisLabelsY;
+			analyticsGraphPane.XAxis.Title.Text = m_objChartInfo.AxisLabelsX;
+			analyticsGraphPane.YAxis.Title.Text = m_objChartInfo.AxisLabelsY;
 			Color[] colors = new Color[sourceCount];
 			colors = FillColor(colors, sourceCount);
 			IList xSource = new ArrayList();
@@ -876,7 +876,7 @@ namespace Dynamsoft.ITA.Web
 				}
 				analyticsGraphPane.AddCurve(legends[j].ToString(),pointList, colors[j]);
 			}
-			analyticsGraphPane.AxisFill = new Fill(Color.White, Color.FromArgb(255, 255, 166), 45.0f);
+			analyticsGraphPane.Chart.Fill = new Fill(Color.White, Color.FromArgb(255, 255, 166), 45.0f);
 			
 			int labelCount = xSource.Count/10 +1;
 			string[] labels = new string[xSource.Count];
@@ -892,16 +892,16 @@ namespace Dynamsoft.ITA.Web
 				}
 			}
 			analyticsGraphPane.XAxis.Type = AxisType.Text;
-			analyticsGraphPane.XAxis.TextLabels = labels;
-			analyticsGraphPane.XAxis.ScaleFontSpec.Angle = 90.0f;
-            analyticsGraphPane.XAxis.ScaleFontSpec.Size = 10.0f;
-			analyticsGraphPane.XAxis.ScaleFontSpec.IsBold = true;
-			analyticsGraphPane.XAxis.ScaleFontSpec.StringAlignment =  StringAlignment.Near;
+			analyticsGraphPane.XAxis.Scale.TextLabels = labels;
+			analyticsGraphPane.XAxis.Scale.FontSpec.Angle = 90.0f;
+            analyticsGraphPane.XAxis.Scale.FontSpec.Size = 10.0f;
+			analyticsGraphPane.XAxis.Scale.FontSpec.IsBold = true;
+			analyticsGraphPane.XAxis.Scale.FontSpec.StringAlignment =  StringAlignment.Near;
 
-			analyticsGraphPane.YAxis.ScaleFontSpec.Size = 10.0f;
-			analyticsGraphPane.YAxis.ScaleFontSpec.IsBold = true;
-			analyticsGraphPane.YAxis.IsShowGrid = true;
-			analyticsGraphPane.YAxis.IsShowMinorGrid = false;
+			analyticsGraphPane.YAxis.Scale.FontSpec.Size = 10.0f;
+			analyticsGraphPane.YAxis.Scale.FontSpec.IsBold = true;
+			analyticsGraphPane.YAxis.MajorGrid.IsVisible = true;
+			analyticsGraphPane.YAxis.MinorGrid.IsVisible = false;
 			#endregion
 
 			return analyticsGraphPane;
@@ -953,8 +953,8 @@ namespace Dynamsoft.ITA.Web
 			}
 			legendList = SortIList(legendList, m_objChartInfo.Legends_fieldId1_SortType);
 			sourceCount = legendList.Count;
-			analyticsGraphPane.XAxis.Title = m_objChartInfo.AxisLabelsX;
-			analyticsGraphPane.YAxis.Title = m_objChartInfo.AxisLabelsY;
+			analyticsGraphPane.XAxis.Title.Text = m_objChartInfo.AxisLabelsX;
+			analyticsGraphPane.YAxis.Title.Text = m_objChartInfo.AxisLabelsY;
 			Color[] colors = new Color[sourceCount];
 			colors = FillColor(colors, sourceCount);
 
@@ -1036,7 +1036,7 @@ namespace Dynamsoft.ITA.Web
 				}
 			}
 			
-			analyticsGraphPane.AxisFill = new Fill(Color.White, Color.FromArgb(255, 255, 166), 45.0f);
+			analyticsGraphPane.Chart.Fill = new Fill(Color.White, Color.FromArgb(255, 255, 166), 45.0f);
 			analyticsGraphPane.XAxis.Type = AxisType.Text;
 			int labelIndex = 0;
 			for(int i=0; i<m_objChartInfo.ColumnIndexToProperty.Length; i++)
@@ -1068,13 +1068,13 @@ namespace Dynamsoft.ITA.Web
 			{
 				labels[i] = labelList[i].ToString();
 			}
-			analyticsGraphPane.XAxis.TextLabels =  labels;
-			analyticsGraphPane.XAxis.ScaleFontSpec.Angle = 90.0f;
-			analyticsGraphPane.XAxis.ScaleFontSpec.Size = 10.0f;
-			analyticsGraphPane.XAxis.ScaleFontSpec.IsBold = true;
-			analyticsGraphPane.XAxis.ScaleFontSpec.StringAlignment =  StringAlignment.Near;
-			analyticsGraphPane.YAxis.ScaleFontSpec.Size = 10.0f;
-			analyticsGraphPane.YAxis.ScaleFontSpec.IsBold = true;
+			analyticsGraphPane.XAxis.Scale.TextLabels =  labels;
+			analyticsGraphPane.XAxis.Scale.FontSpec.Angle = 90.0f;
+			analyticsGraphPane.XAxis.Scale.FontSpec.Size = 10.0f;
+			analyticsGraphPane.XAxis.Scale.FontSpec.IsBold = true;
+			analyticsGraphPane.XAxis.Scale.FontSpec.StringAlignment =  StringAlignment.Near;
+			analyticsGraphPane.YAxis.Scale.FontSpec.Size = 10.0f;
+			analyticsGraphPane.YAxis.Scale.FontSpec.IsBold = true;
 			CreateBarLabels(analyticsGraphPane,false,"N0");
 			return analyticsGraphPane;
 		}
@@ -1190,8 +1190,8 @@ namespace Dynamsoft.ITA.Web
 				}
 			}
 			sourceCount = legendList1.Count;
-			analyticsGraphPane.XAxis.Title = m_objChartInfo.AxisLabelsX;
-			analyticsGraphPane.YAxis.Title = m_objChartInfo.AxisLabelsY;
+			analyticsGraphPane.XAxis.Title.Text = m_objChartInfo.AxisLabelsX;
+			analyticsGraphPane.YAxis.Title.Text = m_objChartInfo.AxisLabelsY;
 			Color[] colors = new Color[sourceCount];
 			colors = FillColor(colors, sourceCount);
 			
@@ -1256,16 +1256,16 @@ namespace Dynamsoft.ITA.Web
 				yDataList.Add(yDatas);
                 analyticsGraphPane.AddBar(legendList1[j].ToString(), null, yDatas, colors[j]);
 			}
-			analyticsGraphPane.AxisFill = new Fill(Color.White, Color.FromArgb(255, 255, 166), 45.0f);
+			analyticsGraphPane.Chart.Fill = new Fill(Color.White, Color.FromArgb(255, 255, 166), 45.0f);
 			analyticsGraphPane.XAxis.Type = AxisType.Text;
-			analyticsGraphPane.XAxis.TextLabels = xData;
-			analyticsGraphPane.XAxis.ScaleFontSpec.Angle = 90.0f;
-			analyticsGraphPane.XAxis.ScaleFontSpec.Size = 10.0f;
-			analyticsGraphPane.XAxis.ScaleFontSpec.IsBold = true;
-			analyticsGraphPane.XAxis.ScaleFontSpec.StringAlignment =StringAlignment.Near;
-			analyticsGraphPane.YAxis.ScaleFontSpec.Size = 10.0f;
-			analyticsGraphPane.YAxis.ScaleFontSpec.IsBold = true;
-			analyticsGraphPane.BarType = BarType.Overlay;
+			analyticsGraphPane.XAxis.Scale.TextLabels = xData;
+			analyticsGraphPane.XAxis.Scale.FontSpec.Angle = 90.0f;
+			analyticsGraphPane.XAxis.Scale.FontSpec.Size = 10.0f;
+			analyticsGraphPane.XAxis.Scale.FontSpec.IsBold = true;
+			analyticsGraphPane.XAxis.Scale.FontSpec.StringAlignment =StringAlignment.Near;
+			analyticsGraphPane.YAxis.Scale.FontSpec.Size = 10.0f;
+			analyticsGraphPane.YAxis.Scale.FontSpec.IsBold = true;
+			analyticsGraphPane.BarSettings.Type = BarType.Overlay;
 			for(int i=0; i<legendList.Count; i++)
 			{
 				// The last cumulative series holds the full stack height, so this label shows the
@@ -1275,14 +1275,14 @@ namespace Dynamsoft.ITA.Web
 				// X is i+1 because a text axis places category i at scale position i+1. Y is one
 				// unit above the stack top and clamped at 0 for negative totals. Example: a total
 				// of 14 puts the label at y=15.
-				TextItem text = new TextItem(yValue1, i+1 ,(int)((yValue[i]<0)? 0 :yValue[i])+1);
+				TextObj text = new TextObj(yValue1, i+1 ,(int)((yValue[i]<0)? 0 :yValue[i])+1);
 				text.Location.CoordinateFrame = CoordType.AxisXYScale;
 				text.Location.AlignH = AlignH.Left;
 				text.Location.AlignV = AlignV.Center;
                 text.FontSpec.Border.IsVisible = false;
 				text.FontSpec.Fill.IsVisible = false;
 				text.FontSpec.Angle= 90.0F;
-				analyticsGraphPane.GraphItemList.Add(text);
+				analyticsGraphPane.GraphObjList.Add(text);
 			}
 			return analyticsGraphPane;
 		}
@@ -1291,8 +1291,8 @@ namespace Dynamsoft.ITA.Web
 		{
 			GraphPane analyticsGraphPane = new GraphPane();
 
-			analyticsGraphPane.Title = "Overlay Bar Graph Demo";
-			analyticsGraphPane.YAxis.Title = "Value";
+			analyticsGraphPane.Title.Text = "Overlay Bar Graph Demo";
+			analyticsGraphPane.YAxis.Title.Text = "Value";
  
 			double[] data1 = { 100.0, 115.0,  75.0,  22.0,  98.0,  40.0,  10.0 };
 			double[] data2 = {  90.0, 100.0,  95.0,  35.0,  80.0,  35.0,  35.0 };
@@ -1307,25 +1307,25 @@ namespace Dynamsoft.ITA.Web
 			analyticsGraphPane.AddBar( "Curve 1", null, data1, Color.Red );
 			analyticsGraphPane.AddBar( "Curve 2", null, data2, Color.Blue );
 			analyticsGraphPane.AddBar( "Curve 3", null, data3, Color.Green );
-			analyticsGraphPane.XAxis.IsTicsBetweenLabels = true;
+			analyticsGraphPane.XAxis.MajorTic.IsBetweenLabels = true;
 			analyticsGraphPane.XAxis.Type = AxisType.Ordinal;
 
 			for ( int i = 0; i < data1.Length; ++i )
 			{
 				string yStr = data3[i].ToString( "F1" );
-				TextItem text = new TextItem( yStr, i+1 ,(((float)data3[i]<0)? 0 :(float)data3[i])+5);
+				TextObj text = new TextObj( yStr, i+1 ,(((float)data3[i]<0)? 0 :(float)data3[i])+5);
 				text.Location.CoordinateFrame = CoordType.AxisXYScale;
 				text.Location.AlignH = AlignH.Left;
 				text.Location.AlignV = AlignV.Center;
 				text.FontSpec.Border.IsVisible = false;
 				text.FontSpec.Fill.IsVisible = false;
 				text.FontSpec.Angle= 90.0F;
-				analyticsGraphPane.GraphItemList.Add( text );
+				analyticsGraphPane.GraphObjList.Add( text );
 			}
 
-			analyticsGraphPane.BarType = BarType.Overlay;
+			analyticsGraphPane.BarSettings.Type = BarType.Overlay;
 
-			analyticsGraphPane.AxisFill = new Fill( Color.White, Color.LightGoldenrodYellow, 45.0f );
+			analyticsGraphPane.Chart.Fill = new Fill( Color.White, Color.LightGoldenrodYellow, 45.0f );
 			
 			
 			return analyticsGraphPane;
@@ -1339,13 +1339,13 @@ namespace Dynamsoft.ITA.Web
 		/// </summary>
 		private void CreateBarLabels( GraphPane pane, bool isBarCenter, string valueFormat )
 		{
-			bool isColumn = pane.BarBase == BarBase.X;
+			bool isColumn = pane.BarSettings.Base == BarBase.X;
 
 			float yOffset = 0;
 			if ( isColumn )
-				yOffset = (float)(pane.YAxis.Max - pane.YAxis.Min) * 0.02f;
+				yOffset = (float)(pane.YAxis.Scale.Max - pane.YAxis.Scale.Min) * 0.02f;
 			else
-				yOffset = (float)(pane.XAxis.Max - pane.XAxis.Min) * 0.02f;
+				yOffset = (float)(pane.XAxis.Scale.Max - pane.XAxis.Scale.Min) * 0.02f;
 
 			int iBar = 0;
 			ValueHandler valueHandler = new ValueHandler( pane, true );
@@ -1370,11 +1370,11 @@ namespace Dynamsoft.ITA.Web
 						else
 							yPixel = (float) bottomVal + yOffset;
 
-						TextItem text;
+						TextObj text;
 						if ( isColumn )
-							text = new TextItem( lValue, xPixel, yPixel );
+							text = new TextObj( lValue, xPixel, yPixel );
 						else
-							text = new TextItem( lValue, yPixel, xPixel );
+							text = new TextObj( lValue, yPixel, xPixel );
 
 						text.Location.CoordinateFrame = CoordType.AxisXYScale;
 
@@ -1387,7 +1387,7 @@ namespace Dynamsoft.ITA.Web
 						text.FontSpec.Border.IsVisible = false;
 						text.FontSpec.Fill.IsVisible = false;
 
-						pane.GraphItemList.Add( text );
+						pane.GraphObjList.Add( text );
 					}
 				}
 
@@ -1401,9 +1401,9 @@ namespace Dynamsoft.ITA.Web
 		{
 			GraphPane analyticsGraphPane = new GraphPane();
 
-			analyticsGraphPane.Title = "Line Graph with Band Demo";
-			analyticsGraphPane.XAxis.Title = "Sequence";
-			analyticsGraphPane.YAxis.Title = "Temperature, C";
+			analyticsGraphPane.Title.Text = "Line Graph with Band Demo";
+			analyticsGraphPane.XAxis.Title.Text = "Sequence";
+			analyticsGraphPane.YAxis.Title.Text = "Temperature, C";
  
 			// 3 sets of points.  The 'x' axis is common for all three sets
 			double[] data1 = { 100.0, 115.0,  75.0,  22.0,  98.0,  40.0,  10.0 };
@@ -1411,7 +1411,7 @@ namespace Dynamsoft.ITA.Web
 			double[] data3 = {  80.0, 110.0,  65.0,  15.0,  54.0,67.0,18.0 };
 			double[] x = {   100,   200,   300,   400,   500,   600,   700  };
 
-			analyticsGraphPane.AxisFill = new Fill(Color.FromArgb(255, 255, 245), Color.FromArgb(255, 255, 190), 90.0F );
+			analyticsGraphPane.Chart.Fill = new Fill(Color.FromArgb(255, 255, 245), Color.FromArgb(255, 255, 190), 90.0F );
 
 			LineItem curve;
 
@@ -1422,24 +1422,24 @@ namespace Dynamsoft.ITA.Web
 			curve = analyticsGraphPane.AddCurve( "Curve 3", x, data3, Color.Green );
 			curve.Symbol.Fill = new Fill( Color.White );
 
-			analyticsGraphPane.XAxis.Min = 0;
-			analyticsGraphPane.XAxis.Max = 800;
-			analyticsGraphPane.YAxis.IsShowGrid = true;
-			analyticsGraphPane.YAxis.IsShowMinorGrid = true;
+			analyticsGraphPane.XAxis.Scale.Min = 0;
+			analyticsGraphPane.XAxis.Scale.Max = 800;
+			analyticsGraphPane.YAxis.MajorGrid.IsVisible = true;
+			analyticsGraphPane.YAxis.MinorGrid.IsVisible = true;
 
-			BoxItem box = new BoxItem( new RectangleF( 0, 100, 800, 30 ), Color.Empty, Color.FromArgb( 150, Color.LightGreen ) );
+			BoxObj box = new BoxObj( 0, 100, 800, 30, Color.Empty, Color.FromArgb( 150, Color.LightGreen ) );
 			box.Fill = new Fill( Color.White, Color.FromArgb( 200, Color.LightGreen ), 45.0F );
 			box.ZOrder = ZOrder.F_BehindGrid;
-			analyticsGraphPane.GraphItemList.Add( box );
+			analyticsGraphPane.GraphObjList.Add( box );
 
 			// Add text to indicate the highlighted area
-			TextItem text = new TextItem( "Optimal\nRange", 750, 85,
+			TextObj text = new TextObj( "Optimal\nRange", 750, 85,
 				CoordType.AxisXYScale, AlignH.Right, AlignV.Center );
 			text.FontSpec.Fill.IsVisible = false;
 			text.FontSpec.Border.IsVisible = false;
 			text.FontSpec.IsBold = true;
 			text.FontSpec.IsItalic = true;
-			analyticsGraphPane.GraphItemList.Add( text );
+			analyticsGraphPane.GraphObjList.Add( text );
 
 			return analyticsGraphPane;
 		}
@@ -1447,6 +1447,66 @@ namespace Dynamsoft.ITA.Web
 		private GraphPane CreateAreaPane(IList sourceList)
 		{
 			return null;
+		}
+
+		/// <summary>
+		/// Pie: one slice per row of sourceList, sized by the column mapped to 1. In flat mode the
+		/// slices are named by the column mapped to 3. A row group (rows sharing the column mapped
+		/// to 3) gets that value as its title, and its slices are named by the column mapped to 5,
+		/// joined with the column mapped to 7 by ";" when a second legend field is set.
+		/// </summary>
+		private GraphPane CreatePiePane(IList sourceList)
+		{
+			GraphPane analyticsGraphPane = new GraphPane();
+
+			int valueIndex = 0;
+			int titleIndex = 0;
+			int legendIndex = 0;
+			int legendIndex1 = -1;
+			for(int i=0; i<m_objChartInfo.ColumnIndexToProperty.Length; i++)
+			{
+				if(m_objChartInfo.ColumnIndexToProperty[i] == 1)
+				{
+					valueIndex = i;
+				}
+				else if(m_objChartInfo.ColumnIndexToProperty[i] == 3)
+				{
+					titleIndex = i;
+				}
+				else if(m_objChartInfo.ColumnIndexToProperty[i] == 5)
+				{
+					legendIndex = i;
+				}
+				else if(m_objChartInfo.ColumnIndexToProperty[i] == 7)
+				{
+					legendIndex1 = i;
+				}
+			}
+
+			if(m_objChartInfo.ColumnIndexToProperty.Length <= 2)
+			{
+				legendIndex = titleIndex;
+			}
+			else if(sourceList.Count > 0)
+			{
+				string[] firstRow = (string[])sourceList[0];
+				analyticsGraphPane.Title.Text = firstRow[titleIndex] == "" ? "No Value" : firstRow[titleIndex];
+			}
+
+			Color[] colors = new Color[sourceList.Count];
+			colors = FillColor(colors, sourceList.Count);
+			for(int i=0; i<sourceList.Count; i++)
+			{
+				string[] rowSource = (string[])sourceList[i];
+				string legendName = rowSource[legendIndex] == "" ? "No Value" : rowSource[legendIndex];
+				if(legendIndex1 >= 0)
+				{
+					string legendValue1 = rowSource[legendIndex1] == "" ? "No Value" : rowSource[legendIndex1];
+					legendName = legendName + ";" + legendValue1;
+				}
+				analyticsGraphPane.AddPieSlice(Convert.ToDouble(rowSource[valueIndex]), colors[i], 0, legendName);
+			}
+			return analyticsGraphPane;
 		}
 		#endregion
 		#endregion

@@ -320,7 +320,7 @@ namespace Dynamsoft.ITA.Web
 
 				//get collection from pm
 				Project objProject=new Project(GetProjectId(),objDbProvider);
-				IssueTypeManager objIssueTypeManager=objProject.GetIssueTypes();
+				IssueTypes objIssueTypeManager=objProject.GetIssueTypes();
 
 				arrObject=  objIssueTypeManager.GetAllIssueTypes();
 

@@ -1,0 +1,25 @@
+<%@ Page language="c#" Inherits="Dynamsoft.ITA.Web.Admin" AutoEventWireup="false" %>
+<%@ Register TagPrefix="ita" TagName="HtmlHead" Src="~/HtmlHead.ascx" %>
+<%@ Register TagPrefix="ita" TagName="PageHeader" Src="~/PageHeader.ascx" %>
+<%@ Register TagPrefix="ita" TagName="AdminMenu" Src="~/AdminMenu.ascx" %>
+<%@ Register TagPrefix="ita" TagName="PageFooter" Src="~/PageFooter.ascx" %>
+<html>
+<head><ita:HtmlHead id="ucHtmlHead" runat="server" /></head>
+<body>
+<form id="Form1" method="post" runat="server">
+<ita:PageHeader id="ucPageHeader" runat="server" />
+<ita:AdminMenu id="ucAdminMenu" runat="server" />
+<h3><asp:Label id="lblPageTitle" runat="server" /></h3>
+<asp:Label id="lblErrMessage" runat="server" ForeColor="Red" />
+<%=strNavText%>
+<asp:LinkButton id="btnProjects" runat="server" Visible="false" />
+<asp:LinkButton id="btnProjectTemplates" runat="server" Visible="false" />
+<asp:LinkButton id="btnFields" runat="server" Visible="false" />
+<asp:LinkButton id="btnUsers" runat="server" Visible="false" />
+<asp:LinkButton id="btnGroups" runat="server" Visible="false" />
+<asp:LinkButton id="btnGlobalPermission" runat="server" Visible="false" />
+<asp:LinkButton id="btnSystemSetting" runat="server" Visible="false" />
+<ita:PageFooter id="ucPageFooter" runat="server" />
+</form>
+</body>
+</html>

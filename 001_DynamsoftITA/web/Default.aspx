@@ -1,0 +1,1 @@
+<%@ Page language="c#" Inherits="Dynamsoft.ITA.Web._Default" AutoEventWireup="false" %>

@@ -1,0 +1,12 @@
+<%@ Page language="c#" Inherits="Dynamsoft.ITA.Web.HomeManage" AutoEventWireup="false" %>
+<%@ Register TagPrefix="ita" TagName="HtmlHead" Src="~/HtmlHead.ascx" %>
+<html>
+<head><ita:HtmlHead id="ucHtmlHead" runat="server" /></head>
+<body>
+<h3><asp:Label id="lblPageTitle" runat="server" /></h3>
+<asp:Label id="lblErrMessage" runat="server" ForeColor="Red" />
+<div id="NoteMessageTitle" runat="server"><b>Note</b></div>
+<div id="NoteMessageContent" runat="server"></div>
+<%=strNavText%>
+</body>
+</html>

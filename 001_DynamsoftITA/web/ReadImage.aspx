@@ -1,0 +1,1 @@
+<%@ Page language="c#" Inherits="Dynamsoft.ITA.Web.ReadImage" AutoEventWireup="false" %>

@@ -1,0 +1,37 @@
+<%@ Control Language="c#" Inherits="Dynamsoft.ITA.WebControls.LinkControl" AutoEventWireup="false" %>
+<asp:Label id="ErrorMessageText" runat="server"></asp:Label>
+<table id="tb_AddLink" runat="server" style="display:none">
+	<tr>
+		<td><asp:Label id="lblDescription" runat="server"></asp:Label>
+			<input type="hidden" id="strAddedIssueId" runat="server" />
+			<input type="hidden" id="strAddedDescription" runat="server" />
+		</td>
+	</tr>
+</table>
+<input type="hidden" id="strDeleted" runat="server" />
+<table border="1" cellpadding="2" cellspacing="0" width="100%">
+	<tr id="controlRow" runat="server"><td colspan="2">Linked issues:</td></tr>
+	<asp:Repeater id="Repeater_Link" runat="server">
+		<ItemTemplate>
+			<tr>
+				<td><a href="LinkedIssueInfo.aspx?IssueId=<%# DataBinder.Eval(Container.DataItem, "IssueId") %>" target="_blank"><%# DataBinder.Eval(Container.DataItem, "IssueId") %>: <%# DataBinder.Eval(Container.DataItem, "Title") %></a></td>
+				<td><%# DataBinder.Eval(Container.DataItem, "Description") %></td>
+			</tr>
+		</ItemTemplate>
+	</asp:Repeater>
+</table>
+<script type="text/javascript">
+// The link added on this form: [issue id, description] ("" when none).
+function GetAddedLinkInfo()
+{
+	var objId = document.getElementById("<%=strAddedIssueId.ClientID%>");
+	var objDescription = document.getElementById("<%=strAddedDescription.ClientID%>");
+	return [objId ? objId.value : "", objDescription ? objDescription.value : ""];
+}
+// The ids of the links deleted on this form, comma separated ("" when none).
+function GetDeletedLinkIDs()
+{
+	var objDeleted = document.getElementById("<%=strDeleted.ClientID%>");
+	return objDeleted ? objDeleted.value : "";
+}
+</script>
