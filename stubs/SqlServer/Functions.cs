@@ -17,14 +17,16 @@ static class Functions
     public static void Register(Session s)
     {
         var c = s.Conn;
-        // SQL Server's default collation: case-insensitive beyond ASCII, trailing spaces ignored
-        c.CreateCollation("NOCASE", (x, y) => string.Compare(x.TrimEnd(' '), y.TrimEnd(' '), StringComparison.OrdinalIgnoreCase));
+        // the database's collation (see Catalog), given to text columns as NOCASE: case-insensitive
+        // beyond ASCII unless the collation is case-sensitive; trailing spaces ignored
+        var cmp = s.CaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
+        c.CreateCollation("NOCASE", (x, y) => string.Compare(x.TrimEnd(' '), y.TrimEnd(' '), cmp));
         c.CreateFunction("getdate", () => DateTime.Now.ToString(Types.DateFormat, Inv));
         c.CreateFunction("sysdatetime", () => DateTime.Now.ToString(Types.DateFormat, Inv));
         c.CreateFunction("getutcdate", () => DateTime.UtcNow.ToString(Types.DateFormat, Inv));
         c.CreateFunction("newid", () => Guid.NewGuid().ToString().ToUpperInvariant());
         c.CreateFunction("tsql_add", (object a, object b) => Add(N(a), N(b)));
-        c.CreateFunction<object>("tsql_like", (object[] a) => Like(a));
+        c.CreateFunction<object>("tsql_like", (object[] a) => Like(a, s.CaseSensitive));
         c.CreateFunction("datediff", (object u, object a, object b) => DateDiff(Unit(u), N(a), N(b)));
         c.CreateFunction("dateadd", (object u, object n, object d) => DateAdd(Unit(u), N(n), N(d)));
         c.CreateFunction("datepart", (object u, object d) => DatePart(Unit(u), N(d)));
@@ -49,6 +51,7 @@ static class Functions
         c.CreateFunction("db_name", () => s.Db);
         c.CreateFunction("suser_sname", () => s.Login);
         c.CreateFunction("user_name", () => "dbo");
+        c.CreateFunction("databasepropertyex", (object db, object p) => "collation".Equals(Types.Str(N(p)), StringComparison.OrdinalIgnoreCase) && N(db) is { } d ? Catalog.CollationOf(Types.Str(d)) : null);
     }
 
     static object Add(object a, object b)
@@ -58,7 +61,7 @@ static class Functions
         if (a is byte[] p && b is byte[] q) return p.Concat(q).ToArray();
         a = Num(a);
         b = Num(b);
-        return a is long l && b is long m ? l + m : Types.ToDouble(a) + Types.ToDouble(b);
+        return a is long l && b is long m ? (object)(l + m) : Types.ToDouble(a) + Types.ToDouble(b);
     }
 
     // a string met in arithmetic converts to a number, as SQL Server converts it to the other operand's type
@@ -72,17 +75,19 @@ static class Functions
         throw new SqlError(245, $"Conversion failed when converting the nvarchar value '{s}' to data type int.");
     }
 
-    /// <summary>LIKE with SQL Server's patterns: % _ [abc] [a-z] [^a] and an optional escape character; case-insensitive.</summary>
-    static object Like(object[] a)
+    public static bool Like(string v, string p) => Like(new object[] { v, p }, false) is 1L;
+
+    /// <summary>LIKE with SQL Server's patterns: % _ [abc] [a-z] [^a] and an optional escape character.</summary>
+    static object Like(object[] a, bool caseSensitive)
     {
         object v = N(a[0]), p = N(a[1]);
         string esc = a.Length > 2 ? Types.Str(N(a[2])) : null;
         if (v == null || p == null) return null;
-        var rx = Patterns.GetOrAdd(Types.Str(p) + "\0" + esc, _ => Pattern(Types.Str(p), esc));
+        var rx = Patterns.GetOrAdd(Types.Str(p) + "\0" + esc + "\0" + caseSensitive, _ => Pattern(Types.Str(p), esc, caseSensitive));
         return rx.IsMatch(Types.Str(v)) ? 1L : 0L;
     }
 
-    static Regex Pattern(string p, string esc)
+    static Regex Pattern(string p, string esc, bool caseSensitive)
     {
         var sb = new StringBuilder("^");
         for (int i = 0; i < p.Length; i++)
@@ -103,7 +108,7 @@ static class Functions
             }
             else sb.Append(Regex.Escape(ch.ToString()));
         }
-        return new Regex(sb.Append('$').ToString(), RegexOptions.IgnoreCase | RegexOptions.CultureInvariant | RegexOptions.Singleline);
+        return new Regex(sb.Append('$').ToString(), (caseSensitive ? 0 : RegexOptions.IgnoreCase) | RegexOptions.CultureInvariant | RegexOptions.Singleline);
     }
 
     static object CharIndex(object[] a)

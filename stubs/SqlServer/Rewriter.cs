@@ -11,10 +11,12 @@ sealed class Rewriter : TSqlFragmentVisitor
 {
     readonly IList<TSqlParserToken> toks;
     readonly string[] text, pre, post;
+    readonly Session ses;
 
-    public Rewriter(IList<TSqlParserToken> tokens)
+    public Rewriter(IList<TSqlParserToken> tokens, Session session)
     {
         toks = tokens;
+        ses = session;
         text = new string[tokens.Count];
         pre = new string[tokens.Count];
         post = new string[tokens.Count];
@@ -126,6 +128,16 @@ sealed class Rewriter : TSqlFragmentVisitor
         if (p.EscapeExpression != null) text[Find(p.SecondExpression.LastTokenIndex + 1, p.EscapeExpression.FirstTokenIndex, "ESCAPE")] = ",";
     }
 
+    // ScriptDom leaves the EXISTS keyword outside the predicate's tokens; move it in
+    public override void Visit(ExistsPredicate e)
+    {
+        int i = e.FirstTokenIndex - 1;
+        while (i >= 0 && toks[i].TokenType is TSqlTokenType.WhiteSpace or TSqlTokenType.SingleLineComment or TSqlTokenType.MultilineComment) i--;
+        if (i < 0 || toks[i].TokenType != TSqlTokenType.Exists) return;
+        text[i] = "";
+        pre[e.FirstTokenIndex] += "EXISTS ";
+    }
+
     // '+' is numeric or string concatenation depending on the operand types, decided at run time
     public override void Visit(BinaryExpression b)
     {
@@ -196,8 +208,27 @@ sealed class Rewriter : TSqlFragmentVisitor
         if (ids is { Count: > 2 }) Blank(ids[0].FirstTokenIndex, ids[^2].FirstTokenIndex - 1);
     }
 
-    // table hints: WITH (NOLOCK) and the like
+    // a table of another database is read from it attached; system tables become subqueries
     public override void Visit(NamedTableReference t)
+    {
+        var n = t.SchemaObject;
+        int b = n.BaseIdentifier.FirstTokenIndex;
+        string schema = n.DatabaseIdentifier == null ? "" : ses.Attach(n.DatabaseIdentifier.Value);
+        if (n.SchemaIdentifier?.Value is null or "dbo" && Catalog.SystemTable(n.BaseIdentifier.Value, schema) is { } sys)
+            text[b] = sys + (t.Alias == null ? " AS " + Q(n.BaseIdentifier.Value) : "");
+        else text[b] = schema + text[b];
+        Hints(t);
+    }
+
+    public override void Visit(BuiltInFunctionTableReference f)
+    {
+        Blank(f.FirstTokenIndex, f.Alias == null ? f.LastTokenIndex : f.Alias.FirstTokenIndex - 1);
+        text[f.FirstTokenIndex] = (Catalog.SystemTable(f.Name.Value, "") ?? throw new SqlError(208, $"Invalid object name '{f.Name.Value}'."))
+                                  + (f.Alias == null ? " AS " + Q(f.Name.Value) : " ");
+    }
+
+    // table hints: WITH (NOLOCK) and the like
+    void Hints(NamedTableReference t)
     {
         if (t.TableHints.Count == 0) return;
         int a = t.TableHints[0].FirstTokenIndex, b = t.TableHints[^1].LastTokenIndex;

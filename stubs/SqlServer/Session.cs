@@ -41,9 +41,10 @@ sealed class Session : IDisposable
     public SqliteConnection Conn;
     public string Db;
     public int TranCount;
-    public bool NoCount;
+    public bool NoCount, CaseSensitive;
     public Dictionary<string, Var> Vars = new(StringComparer.OrdinalIgnoreCase);
     readonly Dictionary<string, string> identity = new(StringComparer.OrdinalIgnoreCase);
+    readonly HashSet<string> attached = new(StringComparer.OrdinalIgnoreCase);
     ulong tranId;
     Rewriter rw;
 
@@ -61,8 +62,11 @@ sealed class Session : IDisposable
     public void Open(string db)
     {
         string path = Catalog.PathOf(db) ?? throw new SqlError(4060, $"Cannot open database \"{db}\" requested by the login. The login failed.", 11);
+        Catalog.CheckAccess(Login, db);
         Conn?.Dispose();
         identity.Clear();
+        attached.Clear();
+        CaseSensitive = Catalog.CaseSensitive(Catalog.CollationOf(db));
         TranCount = 0;
         Conn = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = path, Pooling = false }.ToString());
         Conn.Open();
@@ -70,6 +74,20 @@ sealed class Session : IDisposable
         Db = Path.GetFileNameWithoutExtension(path);
         Run("PRAGMA busy_timeout=30000; PRAGMA journal_mode=WAL; PRAGMA synchronous=NORMAL; " +
             "CREATE TABLE IF NOT EXISTS __identity(tbl TEXT PRIMARY KEY COLLATE NOCASE, type TEXT)");
+    }
+
+    /// <summary>The schema prefix for a table of another database, which is attached under its name.</summary>
+    public string Attach(string db)
+    {
+        if (db.Equals(Db, StringComparison.OrdinalIgnoreCase)) return "";
+        if (!attached.Contains(db))
+        {
+            string path = Catalog.PathOf(db) ?? throw new SqlError(911, $"Database '{db}' does not exist. Make sure that the name is entered correctly.");
+            Catalog.CheckAccess(Login, db);
+            Run($"ATTACH DATABASE @path AS {Rewriter.Q(db)}", new Dictionary<string, Var> { ["@path"] = new("nvarchar", path) });
+            attached.Add(db);
+        }
+        return Rewriter.Q(db) + ".";
     }
 
     /// <summary>sp_reset_connection: a pooled connection starts again clean, in its login database.</summary>
@@ -122,7 +140,7 @@ sealed class Session : IDisposable
         {
             var script = (TSqlScript)new TSql160Parser(true).Parse(new StringReader(sql), out var errors);
             if (errors.Count > 0) throw new SqlError(102, errors[0].Message) { Line = errors[0].Line };
-            rw = new Rewriter(script.ScriptTokenStream);
+            rw = new Rewriter(script.ScriptTokenStream, this);
             script.Accept(rw);
             foreach (var b in script.Batches)
                 foreach (var st in b.Statements) Exec(st);
@@ -177,7 +195,7 @@ sealed class Session : IDisposable
             case ThrowStatement t:
                 throw new SqlError(t.ErrorNumber == null ? 50000 : (int)Types.ToLong(Scalar(t.ErrorNumber)), t.Message == null ? "" : Types.Str(Scalar(t.Message)));
             case UseStatement u: Catalog.Use(this, u.DatabaseName.Value); break;
-            case CreateDatabaseStatement c: Catalog.Create(c.DatabaseName.Value); break;
+            case CreateDatabaseStatement c: Catalog.Create(c.DatabaseName.Value, c.Collation?.Value); break;
             case DropDatabaseStatement dd:
                 foreach (var n in dd.Databases) Catalog.Drop(this, n.Value);
                 break;
@@ -262,7 +280,7 @@ sealed class Session : IDisposable
             case ExecutableProcedureReference p:
                 string name = p.ProcedureReference?.ProcedureReference?.Name?.BaseIdentifier?.Value
                               ?? throw new SqlError(50000, "EXEC of a procedure variable is not supported by the SQL Server stand-in.");
-                var args = p.Parameters.Select(a => (name: a.Variable?.Name, value: Scalar(a.ParameterValue))).ToList();
+                var args = p.Parameters.Select(a => (name: a.Variable?.Name, value: a.ParameterValue is IdentifierLiteral il ? il.Value : Scalar(a.ParameterValue))).ToList();
                 if (!name.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase))
                 {
                     Catalog.Procedure(this, name, args);

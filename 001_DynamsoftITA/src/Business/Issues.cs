@@ -93,8 +93,8 @@ namespace Dynamsoft.ITA.Business
                     //0 means unlimited
                     if (lMaxIssueNum > 0)
                     {
-                        IssueAccess objIssueAccess = new IssueAccess(m_objDbProvider);
-                        long lMaxIssueId = objIssueAccess.GetMaxIssueId();
+                        IssueAccess objMaxIssueAccess = new IssueAccess(m_objDbProvider);
+                        long lMaxIssueId = objMaxIssueAccess.GetMaxIssueId();
                         // The highest issue id stands in for the issue count here, so deleted
                         // issues still count toward the free plan limit. With a limit of 100 and a
                         // highest id of 100, creation is refused even if only 60 issues remain.

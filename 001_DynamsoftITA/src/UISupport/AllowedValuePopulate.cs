@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Data;
 using Dynamsoft.ITA.Business;
+using Rule = Dynamsoft.ITA.Business.Rule;
 using Dynamsoft.ITA.Framework;
 
 namespace Dynamsoft.ITA.UISupport

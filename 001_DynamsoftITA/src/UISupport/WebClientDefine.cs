@@ -43,6 +43,11 @@ namespace Dynamsoft.ITA.UISupport
         private static string strITA_FieldErrorMessageDiv = "_ITA_DIV_FieldErrorMessage";
 
         /// <summary>
+        /// field id of the workflow state field, whose client variable carries the workflow rules
+        /// </summary>
+        public const int INT_FIELD_ID_FOR_WORKFLOW_STATE = (int)Dynamsoft.ITA.Framework.EnumSystemAndCommonField.enumState;
+
+        /// <summary>
         /// get client script variable name for the control bound to the field
         /// </summary>
         /// <param name="iFieldId"></param>

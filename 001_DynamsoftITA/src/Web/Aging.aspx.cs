@@ -95,9 +95,9 @@ namespace Dynamsoft.ITA.Web {
 			tdDisplay.Visible=false;
 
 			// init order
-			ddlFieldOrder.Items.Add(new ListItem(" ",((int)EnumSortType.enumNoSort).ToString()));
-			ddlFieldOrder.Items.Add(new ListItem("Ascending",((int)EnumSortType.enumAscending).ToString()));
-			ddlFieldOrder.Items.Add(new ListItem("Descending",((int)EnumSortType.enumDescending).ToString()));
+			ddlFieldOrder.Items.Add(new ListItem(" ",((int)EnumSortType.enumNone).ToString()));
+			ddlFieldOrder.Items.Add(new ListItem("Ascending",((int)EnumSortType.enumAsc).ToString()));
+			ddlFieldOrder.Items.Add(new ListItem("Descending",((int)EnumSortType.enumDesc).ToString()));
 
 			// init start and end date
 			ddlStartDate.Items.Add(new ListItem("","0"));

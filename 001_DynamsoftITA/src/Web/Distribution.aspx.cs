@@ -87,17 +87,17 @@ namespace Dynamsoft.ITA.Web
 			
 			//ddl order
 			ddlField1Order.Items.Add(new ListItem(" ",((int)(EnumSortType.enumNone)).ToString()));
-			ddlField1Order.Items.Add(new ListItem("Ascending",((int)(EnumSortType.enumASC)).ToString()));
-			ddlField1Order.Items.Add(new ListItem("Descending",((int)(EnumSortType.enumDESC)).ToString()));
+			ddlField1Order.Items.Add(new ListItem("Ascending",((int)(EnumSortType.enumAsc)).ToString()));
+			ddlField1Order.Items.Add(new ListItem("Descending",((int)(EnumSortType.enumDesc)).ToString()));
 
 			ddlField2Order.Items.Add(new ListItem(" ",((int)(EnumSortType.enumNone)).ToString()));
-			ddlField2Order.Items.Add(new ListItem("Ascending",((int)(EnumSortType.enumASC)).ToString()));
-			ddlField2Order.Items.Add(new ListItem("Descending",((int)(EnumSortType.enumDESC)).ToString()));
+			ddlField2Order.Items.Add(new ListItem("Ascending",((int)(EnumSortType.enumAsc)).ToString()));
+			ddlField2Order.Items.Add(new ListItem("Descending",((int)(EnumSortType.enumDesc)).ToString()));
 	
 			//chart type
-			ddlDisplayType.Items.Add(new ListItem("Pie",((int)(EnumDisplayType.PieChart)).ToString()));
-			ddlDisplayType.Items.Add(new ListItem("Bar",((int)(EnumDisplayType.LineChart)).ToString()));
-			ddlDisplayType.Items.Add(new ListItem("Stacked Bar",((int)(EnumDisplayType.BarChart)).ToString()));
+			ddlDisplayType.Items.Add(new ListItem("Pie",((int)(EnumDisplayType.enumPie)).ToString()));
+			ddlDisplayType.Items.Add(new ListItem("Bar",((int)(EnumDisplayType.enumBar)).ToString()));
+			ddlDisplayType.Items.Add(new ListItem("Stacked Bar",((int)(EnumDisplayType.enumStackedBar)).ToString()));
 
 		}
 		
@@ -122,7 +122,7 @@ namespace Dynamsoft.ITA.Web
 				{
                     newItem = new ListItem(iterField.GetFieldName(), iterField.GetFieldId().ToString());
                     ddlField1.Items.Add(newItem);
-                    if (iterField.GetFieldId() == (int)EnumReservedField.enumTitle)
+                    if (iterField.GetFieldId() == (int)EnumSystemAndCommonField.enumTitle)
                     {
                         newItem.Selected = true;
                     }
@@ -219,10 +219,10 @@ namespace Dynamsoft.ITA.Web
 				//grid data column
 				int [] intColumnIndexToProperty;	
 				intColumnIndexToProperty=new int[4];
-				intColumnIndexToProperty[0]=(int)EnumDisplayColumns.enumTitle;	
-				intColumnIndexToProperty[1]=(int)EnumDisplayColumns.enumSeverity;
-				intColumnIndexToProperty[2]=(int)EnumDisplayColumns.enumPriority;
-				intColumnIndexToProperty[3]=(int)EnumDisplayColumns.enumCount;	
+				intColumnIndexToProperty[0]=(int)EnumDataSourcePosition.Picture;	
+				intColumnIndexToProperty[1]=(int)EnumDataSourcePosition.Legends_fieldId1;
+				intColumnIndexToProperty[2]=(int)EnumDataSourcePosition.Legends_fieldId2;
+				intColumnIndexToProperty[3]=(int)EnumDataSourcePosition.Series;	
 
 				objChartInfo.ColumnIndexToProperty=intColumnIndexToProperty;
 			

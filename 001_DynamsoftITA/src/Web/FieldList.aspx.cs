@@ -31,9 +31,9 @@ namespace Dynamsoft.ITA.Web
                 if(!Page.IsPostBack)
                 {
                     grdField.Source = fieldPopulate.GetFields(this.txtSortExpression.Text);
-                    ddlFieldCategory.Items.Add(new System.Web.UI.WebControls.ListItem("Custom Fields",((int)EnumFieldCategory.Custom).ToString()));
-                    ddlFieldCategory.Items.Add(new System.Web.UI.WebControls.ListItem("System Fields",((int)EnumFieldCategory.System).ToString()));
-                    ddlFieldCategory.Items.Add(new System.Web.UI.WebControls.ListItem("Common Fields",((int)EnumFieldCategory.Common).ToString()));
+                    ddlFieldCategory.Items.Add(new System.Web.UI.WebControls.ListItem("Custom Fields",((int)EnumFieldCategory.enumUserDefined).ToString()));
+                    ddlFieldCategory.Items.Add(new System.Web.UI.WebControls.ListItem("System Fields",((int)EnumFieldCategory.enumSystem).ToString()));
+                    ddlFieldCategory.Items.Add(new System.Web.UI.WebControls.ListItem("Common Fields",((int)EnumFieldCategory.enumCommon).ToString()));
                     System.Web.UI.WebControls.ListItem liSelectedItem= new System.Web.UI.WebControls.ListItem("All Fields", "All Fields");
                     liSelectedItem.Selected = true;
                     ddlFieldCategory.Items.Add(liSelectedItem);

@@ -295,21 +295,21 @@ namespace Dynamsoft.ITA.Web
 				DbProvider = new DbProvider();
 
 				this.ddlSearchScope.Items.Clear();
-				int SearchFieldId = (int)EnumField.Title;
+				int SearchFieldId = (int)EnumSystemAndCommonField.enumTitle;
 				Field Field = new Field(SearchFieldId, DbProvider);
 				this.ddlSearchScope.Items.Add(new ListItem(Field.GetFieldName(), SearchFieldId.ToString()));
 
-				SearchFieldId = (int)EnumField.Priority;
+				SearchFieldId = (int)EnumSystemAndCommonField.enumPriority;
 				Field = new Field(SearchFieldId, DbProvider);
 				this.ddlSearchScope.Items.Add(new ListItem(Field.GetFieldName(),SearchFieldId.ToString()));
 
-				SearchFieldId = (int)EnumField.Description;
+				SearchFieldId = (int)EnumSystemAndCommonField.enumDescription;
 				Field = new Field(SearchFieldId, DbProvider);
 				this.ddlSearchScope.Items.Add(new ListItem(Field.GetFieldName(),SearchFieldId.ToString()));
 
-				if (this.ddlSearchScope.Items.FindByValue(((int)EnumField.Description).ToString()) != null)
+				if (this.ddlSearchScope.Items.FindByValue(((int)EnumSystemAndCommonField.enumDescription).ToString()) != null)
 				{
-					this.ddlSearchScope.Items.FindByValue(((int)EnumField.Description).ToString()).Selected = true;
+					this.ddlSearchScope.Items.FindByValue(((int)EnumSystemAndCommonField.enumDescription).ToString()).Selected = true;
 				}
 			}
 			catch (ITAException ex)

@@ -221,7 +221,7 @@ namespace Dynamsoft.ITA.Web
 				ddlAscOrDesc.Items.Add(new ListItem("Ascending","0"));
 				ddlAscOrDesc.Items.Add(new ListItem("Descending","1"));
 
-				if ((int)qo.GetOrderType() == (int)EnumOrderType.enumAsc)
+				if ((int)qo.GetOrderType() == (int)EnumOrderType.enumAscending)
 				{
 					ddlAscOrDesc.Items[0].Selected = true;
 
@@ -538,7 +538,7 @@ namespace Dynamsoft.ITA.Web
                 queryName = query.GetName();
 
                 query.GetQueryOrder().SetQueryOrderInfo(int.Parse(ddlFieldsForSort.SelectedValue),
-                    (ddlAscOrDesc.SelectedValue == "0" ? EnumOrderType.enumAsc : EnumOrderType.enumDesc));
+                    (ddlAscOrDesc.SelectedValue == "0" ? EnumOrderType.enumAscending : EnumOrderType.enumDescending));
 
 				enumReturnFlag = EnumFlag.Success;
 			}

@@ -217,9 +217,9 @@ public class QueryResult : HomeBasePage
 				}
 			}
 
-			if(ddlSearchScope.Items.FindByValue(((int)EnumField.Title).ToString()) != null)
+			if(ddlSearchScope.Items.FindByValue(((int)EnumSystemAndCommonField.enumTitle).ToString()) != null)
 			{
-				ddlSearchScope.Items.FindByValue(((int)EnumField.Title).ToString()).Selected = true;
+				ddlSearchScope.Items.FindByValue(((int)EnumSystemAndCommonField.enumTitle).ToString()).Selected = true;
 			}
 		}
 		catch(ITAException ex)

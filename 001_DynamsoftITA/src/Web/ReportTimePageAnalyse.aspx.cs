@@ -85,9 +85,9 @@ namespace Dynamsoft.ITA.Web
 			InitDdlField();
 
 			//Field Order
-			ddlFieldOrder.Items.Add(new ListItem(" ",((int)EnumSortType.enumDefault).ToString()));
-			ddlFieldOrder.Items.Add(new ListItem("Ascending", ((int)EnumSortType.enumAscending).ToString() ));
-			ddlFieldOrder.Items.Add(new ListItem("Descending", ((int)EnumSortType.enumDescending).ToString()));
+			ddlFieldOrder.Items.Add(new ListItem(" ",((int)EnumSortType.enumNone).ToString()));
+			ddlFieldOrder.Items.Add(new ListItem("Ascending", ((int)EnumSortType.enumAsc).ToString() ));
+			ddlFieldOrder.Items.Add(new ListItem("Descending", ((int)EnumSortType.enumDesc).ToString()));
 
 			//Start date
 			ddlStartDate.Items.Add(new ListItem("@today", ((int)EnumDateTime.enumToday).ToString()));

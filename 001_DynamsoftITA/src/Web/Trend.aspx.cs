@@ -94,8 +94,8 @@ namespace Dynamsoft.ITA.Web {
 
             //ddlFieldOrder
             ddlFieldOrder.Items.Add(new ListItem(" ", ((int)EnumSortType.enumNone).ToString()));
-            ddlFieldOrder.Items.Add(new ListItem("Ascending", ((int)EnumSortType.enumAscend).ToString()));
-            ddlFieldOrder.Items.Add(new ListItem("Descending", ((int)EnumSortType.enumDescend).ToString()));
+            ddlFieldOrder.Items.Add(new ListItem("Ascending", ((int)EnumSortType.enumAsc).ToString()));
+            ddlFieldOrder.Items.Add(new ListItem("Descending", ((int)EnumSortType.enumDesc).ToString()));
 
             //ddlDisplayType
             ddlDisplayType.Items.Add(new ListItem("Line", ((int)EnumDisplayType.enumLine).ToString()));
@@ -216,14 +216,14 @@ namespace Dynamsoft.ITA.Web {
                 chartInfo.ChartDisplayType = (EnumDisplayType)Convert.ToInt32(ddlDisplayType.SelectedValue);
                 chartInfo.Interval = (EnumInterval)Convert.ToInt32(ddlInterval.SelectedValue);
 
-                chartInfo.VerticalAxisY_FieldId = (int)EnumDefaultField.enumIssueId;
+                chartInfo.VerticalAxisY_FieldId = (int)EnumSystemAndCommonField.enumIssueId;
                 chartInfo.VerticalAxisY_Function = EnumChartFunction.enumCount;
 
                 chartInfo.HowToCount = (EnumTrendChartFunction)Convert.ToInt32(ddlHowToCount.SelectedValue);
 
                 chartInfo.AxisLabelsY = "Count";
                 chartInfo.AxisLabelsX = "Date";
-                chartInfo.HorizontalAxisX_FieldId = (int)EnumDefaultField.enumDate;
+                chartInfo.HorizontalAxisX_FieldId = (int)EnumSystemAndCommonField.enumState;
 
                 // The blank item has value 0, not -1, so this check is always true for the items
                 // added here, and 0 is passed on as the legend field.
@@ -233,10 +233,10 @@ namespace Dynamsoft.ITA.Web {
                 }
 
                 chartInfo.ColumnIndexToProperty = new int[] {
-                    (int)EnumTrendChartDataGridColumnIndex.enumDate,
-                    (int)EnumTrendChartDataGridColumnIndex.enumCount,
-                    (int)EnumTrendChartDataGridColumnIndex.enumDiffCount,
-                    (int)EnumTrendChartDataGridColumnIndex.enumState
+                    (int)EnumDataSourcePosition.Picture,
+                    (int)EnumDataSourcePosition.Series,
+                    (int)EnumDataSourcePosition.Legends_fieldId1,
+                    (int)EnumDataSourcePosition.Legends_fieldId2
                 };
 
                 chartInfo.StartDate = GetStartDate();

@@ -1,7 +1,8 @@
 <%@ Page language="c#" Inherits="Dynamsoft.ITA.Web.CreateIssueBar" AutoEventWireup="false" %>
+<%@ Register TagPrefix="ita" TagName="HtmlHead" Src="~/HtmlHead.ascx" %>
 <html>
 <head>
-<title>Create Issue</title>
+<ita:HtmlHead id="ucHtmlHead" runat="server" />
 </head>
 <body>
 <form id="frmCreateIssueBar" runat="server">

@@ -1,7 +1,8 @@
 <%@ Page language="c#" Inherits="Dynamsoft.ITA.Web.IssueCreate" AutoEventWireup="false" %>
+<%@ Register TagPrefix="ita" TagName="HtmlHead" Src="~/HtmlHead.ascx" %>
 <html>
 <head>
-<title>Create Issue</title>
+<ita:HtmlHead id="ucHtmlHead" runat="server" />
 <script type="text/javascript" src="../js/IssueForm.js"></script>
 </head>
 <body onload="_ITA_Function_OnInit();">

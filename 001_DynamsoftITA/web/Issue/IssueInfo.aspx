@@ -1,7 +1,8 @@
 <%@ Page language="c#" Inherits="Dynamsoft.ITA.Web.IssueInfo" AutoEventWireup="false" %>
+<%@ Register TagPrefix="ita" TagName="HtmlHead" Src="~/HtmlHead.ascx" %>
 <html>
 <head>
-<title>Issue</title>
+<ita:HtmlHead id="ucHtmlHead" runat="server" />
 </head>
 <body>
 <form id="frmIssueInfo" runat="server">

@@ -1,7 +1,8 @@
 <%@ Page language="c#" Inherits="Dynamsoft.ITA.Web.LinkIssueInfo" AutoEventWireup="false" %>
+<%@ Register TagPrefix="ita" TagName="HtmlHead" Src="~/HtmlHead.ascx" %>
 <html>
 <head>
-<title>Linked Issue</title>
+<ita:HtmlHead id="ucHtmlHead" runat="server" />
 </head>
 <body>
 <form id="frmLinkedIssueInfo" runat="server">

@@ -208,10 +208,11 @@ _ITA_Field.prototype.ReadControl = function()
 };
 
 // Shows the rules now in force: empties the field, fetches the values its allowed-value rule
-// allows, and locks the control.
+// allows, and locks the control. Text typed but not yet committed by a change event is kept.
 _ITA_Field.prototype.CompleteRules = function()
 {
 	if (this.m_objControl == null) return;
+	this.ReadControl();
 	if (this.m_objFlags.isEmpty) this.m_objCurrentValue = "";
 	if (this.m_objControl.tagName == "SELECT" && !this.m_isStateField)
 	{

@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+
+namespace ITA.Tests
+{
+    /// <summary>A browser-like client for the running site (scripts/test starts it): keeps cookies,
+    /// follows redirects, and posts a page's form back with its hidden fields and control values.</summary>
+    public class WebSession
+    {
+        public static readonly string SiteUrl = Environment.GetEnvironmentVariable("ITA_SITE_URL") ?? "http://127.0.0.1:18080/ITA";
+        readonly HttpClient client;
+
+        public WebSession()
+        {
+            client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = true });
+            client.Timeout = TimeSpan.FromMinutes(3);
+        }
+
+        public WebPage Get(string path)
+        {
+            return Read(client.GetAsync(Absolute(path)).Result);
+        }
+
+        /// <summary>Posts name/value pairs to a URL, as client script does.</summary>
+        public WebPage PostFields(string path, IDictionary<string, string> fields)
+        {
+            return Read(client.PostAsync(Absolute(path), new FormUrlEncodedContent(fields)).Result);
+        }
+
+        /// <summary>Posts the page's form back: its inputs as the page holds them, changed by
+        /// <paramref name="values"/>; <paramref name="button"/> names the clicked submit button,
+        /// <paramref name="eventTarget"/> a control that posts back by script.</summary>
+        public WebPage Submit(WebPage page, IDictionary<string, string> values = null, string button = null, string eventTarget = null)
+        {
+            var fields = page.FormFields();
+            if (values != null)
+                foreach (var pair in values) fields[pair.Key] = pair.Value;
+            if (button != null) fields[button] = page.ValueOf(button) ?? button;
+            if (eventTarget != null) { fields["__EVENTTARGET"] = eventTarget; fields["__EVENTARGUMENT"] = ""; }
+            var action = page.FormAction();
+            return PostFields(action == null ? page.Url.ToString() : new Uri(page.Url, WebUtility.HtmlDecode(action)).ToString(), fields);
+        }
+
+        public WebPage Login(string user, string password)
+        {
+            var page = Get("Login.aspx");
+            return Submit(page, new Dictionary<string, string> { { page.NameOf("txtUserName"), user }, { page.NameOf("txtPassword"), password } }, page.NameOf("btnLogin"));
+        }
+
+        static string Absolute(string path)
+        {
+            return path.StartsWith("http") ? path : SiteUrl + "/" + path.TrimStart('/');
+        }
+
+        static WebPage Read(HttpResponseMessage response)
+        {
+            return new WebPage(response.RequestMessage.RequestUri, (int)response.StatusCode, response.Content.ReadAsStringAsync().Result);
+        }
+    }
+
+    public class WebPage
+    {
+        public readonly Uri Url;
+        public readonly int Status;
+        public readonly string Html;
+
+        public WebPage(Uri url, int status, string html) { Url = url; Status = status; Html = html; }
+
+        /// <summary>The form field name of the control whose id ends with <paramref name="id"/>.</summary>
+        public string NameOf(string id)
+        {
+            var m = Regex.Match(Html, "<(input|select|textarea)[^>]*\\bname=\"([^\"]*\\b" + Regex.Escape(id) + ")\"", RegexOptions.IgnoreCase);
+            return m.Success ? m.Groups[2].Value : id;
+        }
+
+        public string ValueOf(string name)
+        {
+            var m = Regex.Match(Html, "<input[^>]*\\bname=\"" + Regex.Escape(name) + "\"[^>]*>", RegexOptions.IgnoreCase);
+            return m.Success ? Attribute(m.Value, "value") : null;
+        }
+
+        public string FormAction()
+        {
+            var m = Regex.Match(Html, "<form[^>]*>", RegexOptions.IgnoreCase);
+            return m.Success ? Attribute(m.Value, "action") : null;
+        }
+
+        public Dictionary<string, string> FormFields()
+        {
+            var fields = new Dictionary<string, string>();
+            foreach (Match m in Regex.Matches(Html, "<input[^>]*>", RegexOptions.IgnoreCase))
+            {
+                string name = Attribute(m.Value, "name"), type = (Attribute(m.Value, "type") ?? "text").ToLower();
+                if (name == null || type == "submit" || type == "button" || type == "image" || type == "file") continue;
+                if ((type == "checkbox" || type == "radio") && !Regex.IsMatch(m.Value, "\\bchecked", RegexOptions.IgnoreCase)) continue;
+                fields[name] = Attribute(m.Value, "value") ?? (type == "checkbox" ? "on" : "");
+            }
+            foreach (Match m in Regex.Matches(Html, "<select[^>]*>(.*?)</select>", RegexOptions.IgnoreCase | RegexOptions.Singleline))
+            {
+                var name = Attribute(m.Value.Substring(0, m.Value.IndexOf('>') + 1), "name");
+                if (name == null) continue;
+                var options = Regex.Matches(m.Groups[1].Value, "<option[^>]*>", RegexOptions.IgnoreCase);
+                string value = options.Count > 0 ? Attribute(options[0].Value, "value") : null;
+                foreach (Match o in options)
+                    if (Regex.IsMatch(o.Value, "\\bselected", RegexOptions.IgnoreCase)) value = Attribute(o.Value, "value");
+                if (value != null) fields[name] = value;
+            }
+            foreach (Match m in Regex.Matches(Html, "<textarea[^>]*>(.*?)</textarea>", RegexOptions.IgnoreCase | RegexOptions.Singleline))
+            {
+                var name = Attribute(m.Value.Substring(0, m.Value.IndexOf('>') + 1), "name");
+                if (name != null) fields[name] = WebUtility.HtmlDecode(m.Groups[1].Value);
+            }
+            return fields;
+        }
+
+        static string Attribute(string tag, string name)
+        {
+            var m = Regex.Match(tag, "\\b" + name + "\\s*=\\s*(\"([^\"]*)\"|'([^']*)')", RegexOptions.IgnoreCase);
+            return m.Success ? WebUtility.HtmlDecode(m.Groups[2].Success ? m.Groups[2].Value : m.Groups[3].Value) : null;
+        }
+    }
+}
