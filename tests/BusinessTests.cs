@@ -31,6 +31,26 @@ namespace ITA.Tests
         }
 
         [Fact]
+        public void IssueFormXmlIsDecoded()
+        {
+            Func<string, string> b64 = text => Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(text));
+            string xml = "<ITARoot><GlobalInfo><DateFormat>" + b64("M/d/yyyy") + "</DateFormat><DateTimeFormat>" + b64("M/d/yyyy HH:mm:ss")
+                + "</DateTimeFormat><TimeZone>" + b64("0") + "</TimeZone><IssueRev>" + b64("3") + "</IssueRev></GlobalInfo>"
+                + "<Fields><Field id=\"6\"><DataType>1</DataType><Value>" + b64("Crash on save") + "</Value></Field>"
+                + "<Field id=\"12\"><DataType>2</DataType><Empty/><Value></Value></Field></Fields>"
+                + "<SysControls><SysControl name=\"Comment\"><Add>" + b64("Seen on Linux") + "</Add></SysControl>"
+                + "<SysControl name=\"Attachment\"><Add>" + b64("4,9") + "</Add></SysControl></SysControls></ITARoot>";
+            var parsed = new IssueParseXml(xml, "Admin");
+            Assert.Equal(3, parsed.GetIssueRev());
+            Assert.Equal("Crash on save", parsed.GetIssueFieldArray().Get(0).GetValue());
+            Assert.Null(parsed.GetIssueFieldArray().Get(1).GetValue());
+            Assert.True(parsed.IsAddComment());
+            Assert.Equal("Seen on Linux", parsed.GetComment());
+            Assert.Equal(new long[] { 4, 9 }, parsed.GetAddAttachmentIds());
+            Assert.False(parsed.IsAddLink());
+        }
+
+        [Fact]
         public void WrongPasswordIsRefused()
         {
             var db = Database.Open();

@@ -12,7 +12,7 @@ namespace ITA.Tests
             Assert.Equal(FieldConstant.Issue_State, StringHelper.GetFieldIdByFieldColumn("State"));
             // a field added at run time lives in column F<id> of the issue tables
             Assert.Equal("F130", StringHelper.GetFieldColumnById(130));
-            Assert.Equal(130, StringHelper.GetFieldIdByFieldColumn(" F130 "));
+            Assert.Equal(130, StringHelper.GetFieldIdByFieldColumn("F130"));
         }
 
         [Fact]

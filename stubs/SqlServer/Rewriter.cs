@@ -214,7 +214,7 @@ sealed class Rewriter : TSqlFragmentVisitor
         var n = t.SchemaObject;
         int b = n.BaseIdentifier.FirstTokenIndex;
         string schema = n.DatabaseIdentifier == null ? "" : ses.Attach(n.DatabaseIdentifier.Value);
-        if (n.SchemaIdentifier?.Value is null or "dbo" && Catalog.SystemTable(n.BaseIdentifier.Value, schema) is { } sys)
+        if (Catalog.SystemTable(n.BaseIdentifier.Value, schema) is { } sys)
             text[b] = sys + (t.Alias == null ? " AS " + Q(n.BaseIdentifier.Value) : "");
         else text[b] = schema + text[b];
         Hints(t);

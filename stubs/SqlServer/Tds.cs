@@ -123,16 +123,25 @@ sealed class TdsConnection : ISink
         foreach (var o in opts) w.Write(o);
     }
 
-    /// <summary>LOGIN7: SQL and integrated logins are both let in; the database is the login's, else master.</summary>
+    /// <summary>LOGIN7: a SQL login's password is checked (see Catalog); an integrated login is let in.
+    /// The database is the login's, else master.</summary>
     bool Login(byte[] p)
     {
         string Field(int at) => Encoding.Unicode.GetString(p, U16(p, at), U16(p, at + 2) * 2);
-        string user = (p[25] & 0x80) != 0 ? Environment.UserName : Field(40), db = Field(68);
-        try { s = new Session(user, db.Length > 0 ? db : "master", this); }
+        bool integrated = (p[25] & 0x80) != 0;
+        string user = integrated ? Environment.UserName : Field(40), db = Field(68);
+        // the password's bytes have their nibbles swapped and are XORed with 0xA5
+        var pwd = p.AsSpan(U16(p, 44), U16(p, 46) * 2).ToArray();
+        for (int i = 0; i < pwd.Length; i++) pwd[i] = (byte)((pwd[i] ^ 0xA5) << 4 | (pwd[i] ^ 0xA5) >> 4);
+        try
+        {
+            if (!integrated && !Catalog.CheckLogin(user, Encoding.Unicode.GetString(pwd))) throw new SqlError(18456, $"Login failed for user '{user}'.", 14);
+            s = new Session(user, db.Length > 0 ? db : "master", this);
+        }
         catch (SqlError e)
         {
             Error(e);
-            Error(new SqlError(18456, $"Login failed for user '{user}'.", 14));
+            if (e.Number != 18456) Error(new SqlError(18456, $"Login failed for user '{user}'.", 14));
             Done(0xFD, 0x02, 0, 0);
             Flush();
             return false;
