@@ -16,7 +16,7 @@ namespace ITA.Tests
             {
                 var admin = new User("Admin", "admin", db);
                 Assert.True(admin.GetIsAdmin());
-                Assert.True(new GeneralConfiguration(db).GetIsFirstLogin());
+                Assert.Equal("3.3.0", new GeneralConfiguration(db).GetDBVersion());
 
                 int projectId = new Projects(db).CopyFromProjectTemplate(1, "Copied " + Guid.NewGuid().ToString("N"), "", admin.GetUserId());
                 IssueType issueType = new Project(projectId, db).GetIssueTypes().GetAllIssueTypes().Get(0);
