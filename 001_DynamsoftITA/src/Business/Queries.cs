@@ -157,7 +157,7 @@ namespace Dynamsoft.ITA.Business
 						objRow.GetInt32(QueryAccess.ProjectId),
 						objRow.GetBoolean(QueryAccess.IsPublic),
 						objRow.GetInt32(QueryAccess.OwnerId),
-                        objRow.GetInt32(QueryAccess.QueryType) == 1 ? EnumQueryType.enumMyWatch : EnumQueryType.enumCommon,
+                        objRow.GetInt32(QueryAccess.QueryType) == (int)EnumQueryType.enumMyWatch ? EnumQueryType.enumMyWatch : EnumQueryType.enumCommon,
 						objRow.GetString(QueryAccess.QueryText),
 						objRow.GetInt32(QueryAccess.RecordsPerPage),
 						m_objDbProvider);
@@ -233,7 +233,7 @@ namespace Dynamsoft.ITA.Business
 						objRow.GetInt32(QueryAccess.ProjectId),
 						objRow.GetBoolean(QueryAccess.IsPublic),
 						objRow.GetInt32(QueryAccess.OwnerId),
-                        objRow.GetInt32(QueryAccess.QueryType) == 1 ? EnumQueryType.enumMyWatch : EnumQueryType.enumCommon,
+                        objRow.GetInt32(QueryAccess.QueryType) == (int)EnumQueryType.enumMyWatch ? EnumQueryType.enumMyWatch : EnumQueryType.enumCommon,
 						objRow.GetString(QueryAccess.QueryText),
 						objRow.GetInt32(QueryAccess.RecordsPerPage),
 						m_objDbProvider);
@@ -482,7 +482,7 @@ namespace Dynamsoft.ITA.Business
 						objRow.GetInt32(QueryAccess.ProjectId),
 						objRow.GetBoolean(QueryAccess.IsPublic),
 						objRow.GetInt32(QueryAccess.OwnerId),
-                        objRow.GetInt32(QueryAccess.QueryType) == 1 ? EnumQueryType.enumMyWatch : EnumQueryType.enumCommon,
+                        objRow.GetInt32(QueryAccess.QueryType) == (int)EnumQueryType.enumMyWatch ? EnumQueryType.enumMyWatch : EnumQueryType.enumCommon,
 						objRow.GetString(QueryAccess.QueryText),
 						objRow.GetInt32(QueryAccess.RecordsPerPage),
 						m_objDbProvider);
@@ -526,7 +526,7 @@ namespace Dynamsoft.ITA.Business
 						objRow.GetInt32(QueryAccess.ProjectId),
 						objRow.GetBoolean(QueryAccess.IsPublic),
 						objRow.GetInt32(QueryAccess.OwnerId),
-                        objRow.GetInt32(QueryAccess.QueryType) == 1 ? EnumQueryType.enumMyWatch : EnumQueryType.enumCommon,
+                        objRow.GetInt32(QueryAccess.QueryType) == (int)EnumQueryType.enumMyWatch ? EnumQueryType.enumMyWatch : EnumQueryType.enumCommon,
 						objRow.GetString(QueryAccess.QueryText),
 						objRow.GetInt32(QueryAccess.RecordsPerPage),
 						m_objDbProvider);

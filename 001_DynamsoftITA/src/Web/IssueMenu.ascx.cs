@@ -313,7 +313,7 @@ public class IssueMenu : System.Web.UI.UserControl
 		string str2v="";
 		str2v=string.Format("case '{0}':" ,strShowSubId );
 		str2v+=string.Format("url = \"{0}Issue/IssueCreate.aspx?IssueTypeId={1}&ProjectId={2}\";" ,GetPath() , iIssueTypeId ,iProjectId   );		
-		str2v+=string.Format("body = \"ITA_AjaxMethod=SetLastIssueType&ProjectId={0}&IssueTypeId={1}\";" ,iProjectId,iIssueTypeId);	
+		str2v+=string.Format("body = \"ITA_AjaxMethod=SetLastIssueTypeAndCurrentProject&ProjectId={0}&IssueTypeId={1}\";" ,iProjectId,iIssueTypeId);	
 		str2v+="break;";
 		return str2v;
 	}

@@ -92,16 +92,16 @@ namespace Dynamsoft.ITA.WebControls
 					provider = new DbProvider();
 					m_objHistoryPopulate = new IssueHistoryPopulate(m_lIssueId, provider);
 
+					// Newest revision first, the creation last. The details of each revision
+					// are bound in ItemDataBound, while the provider is still open.
+					Repeater_History.DataSource = m_objHistoryPopulate.GetEditHistoryInfo();
+					Repeater_History.DataBind();
+
 					lblCreatedBy.Text = m_objHistoryPopulate.GetCreatedBy();
 					lblCreatedDate.Text = m_objHistoryPopulate.GetCreatedDate();
 
 					Repeater_CreateDetail.DataSource = m_objHistoryPopulate.GetCreateDetail(true);
 					Repeater_CreateDetail.DataBind();
-
-					// The details of each revision are bound in ItemDataBound, while the
-					// provider is still open.
-					Repeater_History.DataSource = m_objHistoryPopulate.GetEditHistoryInfo();
-					Repeater_History.DataBind();
 				}
 			}
 			catch (ITAException ex)

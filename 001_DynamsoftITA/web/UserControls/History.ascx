@@ -2,21 +2,6 @@
 <asp:Label id="ErrorMessageText" runat="server"></asp:Label>
 <div id="divHistory" runat="server">
 <table border="1" cellpadding="2" cellspacing="0" width="100%">
-	<tr>
-		<td>Created by <asp:Label id="lblCreatedBy" runat="server"></asp:Label> at <asp:Label id="lblCreatedDate" runat="server"></asp:Label></td>
-	</tr>
-	<tr>
-		<td>
-			<table border="1" cellpadding="2" cellspacing="0" width="100%">
-				<tr><th width="30%">Field</th><th>Value</th></tr>
-				<asp:Repeater id="Repeater_CreateDetail" runat="server">
-					<ItemTemplate>
-						<tr><td><%# DataBinder.Eval(Container.DataItem, "CreatedField") %></td><td><%# DataBinder.Eval(Container.DataItem, "CreateNewValue") %></td></tr>
-					</ItemTemplate>
-				</asp:Repeater>
-			</table>
-		</td>
-	</tr>
 	<asp:Repeater id="Repeater_History" runat="server">
 		<ItemTemplate>
 			<tr>
@@ -36,5 +21,20 @@
 			</tr>
 		</ItemTemplate>
 	</asp:Repeater>
+	<tr>
+		<td>Created by <asp:Label id="lblCreatedBy" runat="server"></asp:Label> at <asp:Label id="lblCreatedDate" runat="server"></asp:Label></td>
+	</tr>
+	<tr>
+		<td>
+			<table border="1" cellpadding="2" cellspacing="0" width="100%">
+				<tr><th width="30%">Field</th><th>Value</th></tr>
+				<asp:Repeater id="Repeater_CreateDetail" runat="server">
+					<ItemTemplate>
+						<tr><td><%# DataBinder.Eval(Container.DataItem, "CreatedField") %></td><td><%# DataBinder.Eval(Container.DataItem, "CreateNewValue") %></td></tr>
+					</ItemTemplate>
+				</asp:Repeater>
+			</table>
+		</td>
+	</tr>
 </table>
 </div>

@@ -1,0 +1,36 @@
+<%@ Page language="c#" Inherits="Dynamsoft.ITA.Web.GlobalPermissionAdd" AutoEventWireup="false" %>
+<%@ Register TagPrefix="ita" TagName="HtmlHead" Src="~/HtmlHead.ascx" %>
+<%@ Register TagPrefix="ita" TagName="PageHeader" Src="~/PageHeader.ascx" %>
+<%@ Register TagPrefix="ita" TagName="AdminMenu" Src="~/AdminMenu.ascx" %>
+<%@ Register TagPrefix="ita" TagName="PageFooter" Src="~/PageFooter.ascx" %>
+<%@ Register TagPrefix="grid" Namespace="Dynamsoft.ITA.Framework" Assembly="Dynamsoft.ITA" %>
+<html>
+<head><ita:HtmlHead id="ucHtmlHead" runat="server" /></head>
+<body>
+<form id="Form1" method="post" runat="server">
+<ita:PageHeader id="ucPageHeader" runat="server" />
+<ita:AdminMenu id="ucAdminMenu" runat="server" />
+<h3>Add Global Permission</h3>
+<asp:Label id="lblErrMessage" runat="server" ForeColor="Red" />
+<table border="0" cellpadding="3" cellspacing="0">
+<tr><td><input type="radio" id="radUser" name="UserOrGroup" runat="server" /> User:</td><td><asp:DropDownList id="ddlUser" runat="server" /></td></tr>
+<tr><td><input type="radio" id="radGroup" name="UserOrGroup" runat="server" /> Group:</td><td><asp:DropDownList id="ddlGroup" runat="server" /></td></tr>
+</table>
+<asp:LinkButton id="btnCheckAll" runat="server" Visible="false" /><asp:LinkButton id="btnUncheckAll" runat="server" Visible="false" />
+<grid:ITAGrid id="grdAddGlobalPermission" runat="server" />
+<asp:LinkButton id="btnSave" runat="server">Save</asp:LinkButton> <asp:LinkButton id="btnCancel" runat="server">Cancel</asp:LinkButton>
+<asp:TextBox id="txtCurrentPageIndex" runat="server" style="display:none" Text="1" />
+<asp:TextBox id="txtSortExpression" runat="server" style="display:none" />
+<asp:TextBox id="txtCurrentGridRowAndColumn" runat="server" style="display:none" />
+<asp:TextBox id="checkBoxValue" runat="server" style="display:none" />
+<asp:TextBox id="oldcheckBoxValue" runat="server" style="display:none" />
+<asp:TextBox id="Key" runat="server" style="display:none" />
+<asp:TextBox id="changeColumnSeatInfo" runat="server" style="display:none" />
+<asp:TextBox id="changeRowSeatInfo" runat="server" style="display:none" />
+<asp:TextBox id="RadioValue" runat="server" style="display:none" />
+<asp:TextBox id="DropDownListValueInGrid" runat="server" style="display:none" />
+<asp:TextBox id="TextBoxValueInGrid" runat="server" style="display:none" />
+<ita:PageFooter id="ucPageFooter" runat="server" />
+</form>
+</body>
+</html>

@@ -1,0 +1,20 @@
+<%@ Page language="c#" Inherits="Dynamsoft.ITA.Web.ProjectAddInfo" AutoEventWireup="false" %>
+<%@ Register TagPrefix="ita" TagName="HtmlHead" Src="~/HtmlHead.ascx" %>
+<%@ Register TagPrefix="ita" TagName="PageHeader" Src="~/PageHeader.ascx" %>
+<%@ Register TagPrefix="ita" TagName="AdminMenu" Src="~/AdminMenu.ascx" %>
+<%@ Register TagPrefix="ita" TagName="PageFooter" Src="~/PageFooter.ascx" %>
+<html>
+<head><ita:HtmlHead id="ucHtmlHead" runat="server" /></head>
+<body>
+<form id="Form1" method="post" runat="server">
+<ita:PageHeader id="ucPageHeader" runat="server" />
+<ita:AdminMenu id="ucAdminMenu" runat="server" />
+<h3><span id="lblAddProject" runat="server"></span></h3>
+<asp:Label id="lblErrMessage" runat="server" ForeColor="Red" />
+<p><asp:Label id="Label1" runat="server" /><asp:Label id="lblInfo" runat="server" /></p>
+<p><asp:Label id="lblInfoTips" runat="server" /></p>
+<asp:LinkButton id="btnYes" runat="server">Return to list</asp:LinkButton>
+<ita:PageFooter id="ucPageFooter" runat="server" />
+</form>
+</body>
+</html>

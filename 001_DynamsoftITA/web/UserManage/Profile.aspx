@@ -1,0 +1,24 @@
+<%@ Page language="c#" Inherits="Dynamsoft.ITA.Web.Profile" AutoEventWireup="false" %>
+<%@ Register TagPrefix="ita" TagName="HtmlHead" Src="~/HtmlHead.ascx" %>
+<%@ Register TagPrefix="ita" TagName="PageHeader" Src="~/PageHeader.ascx" %>
+<%@ Register TagPrefix="ita" TagName="PageFooter" Src="~/PageFooter.ascx" %>
+<html>
+<head><ita:HtmlHead id="ucHtmlHead" runat="server" /></head>
+<body>
+<form id="Form1" method="post" runat="server">
+<ita:PageHeader id="ucPageHeader" runat="server" />
+<h3 id="lblProfile" runat="server">User Profile</h3>
+<asp:Label id="lblErrMessage" runat="server" ForeColor="Red" />
+<table border="0" cellpadding="3" cellspacing="0">
+<tr><td>User name:</td><td><input type="text" id="txtUserName" runat="server" /></td></tr>
+<tr><td>Email:</td><td><input type="text" id="txtEmail" runat="server" /></td></tr>
+<tr><td>Address:</td><td><input type="text" id="txtAddress" runat="server" /></td></tr>
+<tr><td>Telephone:</td><td><input type="text" id="txtTelephone" runat="server" /></td></tr>
+<tr><td>Cellphone:</td><td><input type="text" id="txtCellphone" runat="server" /></td></tr>
+<tr><td>Description:</td><td><textarea id="txtDescription" runat="server" rows="4" cols="40"></textarea></td></tr>
+</table>
+<asp:LinkButton id="btnSave" runat="server">Save</asp:LinkButton> <asp:LinkButton id="btnChangePassword" runat="server">Change Password</asp:LinkButton>
+<ita:PageFooter id="ucPageFooter" runat="server" />
+</form>
+</body>
+</html>
