@@ -83,7 +83,7 @@ namespace ITA.Tests
             var page = session.Get("SystemSettingManage/LicenseList.aspx");
             string serial = "SERIAL-" + Guid.NewGuid().ToString("N").Substring(0, 12);
             page = session.Submit(page, new Dictionary<string, string> { { page.NameOf("txtSerialNumber"), serial } }, eventTarget: "btnLicenseAdd");
-            Assert.Contains("Error adding license: invalid serial number.", page.Html);
+            Assert.True(page.Html.Contains("Error adding license: invalid serial number."), page.Url + page.Html);
             var db = Database.Open();
             try { Assert.Null(new LicenseAccess(db).SelectBySerialNumber(serial)); }
             finally { db.CloseConnection(); }
@@ -106,7 +106,7 @@ namespace ITA.Tests
             var session = Site.Admin();
             Assert.DoesNotContain(serial, session.Get("SystemSettingManage/LicenseList.aspx").Html);
             var page = session.Get("SystemSettingManage/LicenseDelete.aspx?LicenseId=" + licenseId);
-            Assert.Contains("Delete the serial number &quot;" + serial + "&quot;?", page.Html);
+            Assert.True(page.Html.Contains("Delete the serial number &quot;" + serial + "&quot;?"), page.Url + page.Html);
             page = session.Submit(page, eventTarget: "btnYes");
             Assert.EndsWith("LicenseList.aspx", page.Url.AbsolutePath);
 

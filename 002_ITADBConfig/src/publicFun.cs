@@ -215,6 +215,7 @@ namespace ITADBConfig
 					frmInputDbInfo.Text = "Configure Database Connection";
 					frmInputDbInfo.ShowInTaskbar = true;
 					frmInputDbInfo.ShowDialog();
+					frmInputDbInfo.Dispose();
 				}
 			}
 			catch (Exception exception)

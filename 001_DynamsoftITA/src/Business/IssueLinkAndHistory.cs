@@ -1034,8 +1034,8 @@ namespace Dynamsoft.ITA.Business
                             strFieldName = strFieldName + "(hours)";
                         }
 
-                        // Attachment ids are always left out of the created detail.
-                        if (iFieldId > 0 && iFieldId != (int)EnumSystemAndCommonField.enumAttachedFileCount)
+                        // Attachment ids and comments (which have no issue column) are left out of the created detail.
+                        if (iFieldId > 0 && iFieldId != (int)EnumSystemAndCommonField.enumAttachedFileCount && iFieldId != (int)EnumSystemAndCommonField.enumComment)
                         {
                             object objValue = null;
                             

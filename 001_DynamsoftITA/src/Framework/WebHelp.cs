@@ -248,10 +248,7 @@ namespace Dynamsoft.ITA.Framework
         public static string WorkflowManage_TransitionEdit = "ProjectManage/WorkflowManage/TransitionEdit.aspx";
         public static string WorkflowManage_TransitionList = "ProjectManage/WorkflowManage/TransitionList.aspx";
         public static string WorkflowManage_PermissionSet = "ProjectManage/WorkflowManage/TransitionPermissionSet.aspx";
-        /// <summary>
-        /// This workflow entry points into the FieldConfigurationManage folder, not WorkflowManage.
-        /// </summary>
-        public static string WorkflowManage_TransitionRuleDelete = "ProjectManage/FieldConfigurationManage/TransitionRuleDelete.aspx";
+        public static string WorkflowManage_TransitionRuleDelete = "ProjectManage/WorkflowManage/TransitionRuleDelete.aspx";
         public static string WorkflowManage_Manage = "ProjectManage/WorkflowManage/Workflow.aspx";
         /// <summary>
         /// Same page as FieldConfiguration_List; changing one path does not change the other.

@@ -216,6 +216,7 @@ namespace Dynamsoft.ITA.Web
 		{    
 			this.btnSave.Click += new System.EventHandler(this.btnSave_Click);
 			this.btnCancel.Click += new System.EventHandler(this.btnCancel_Click);
+			this.ddlField.SelectedIndexChanged += new System.EventHandler(this.ddlField_SelectedIndexChanged);
 		    this.Load += new System.EventHandler(this.Page_Load);
 		}
 		#endregion
@@ -288,6 +289,8 @@ namespace Dynamsoft.ITA.Web
 
 			int fieldId=int.Parse(ddlField.SelectedValue);
             Field objfield = new Field(fieldId, objDbProvider);
+			foreach(string sValue in objQueryHelper.GetAllowedValues(fieldId,GetIsGlobal()))
+				ddlValue.Items.Add(sValue);
 		}
 
 		private bool GetIsGlobal()

@@ -323,6 +323,7 @@ namespace Dynamsoft.ITA.Web
 		{    
 			this.btnSave.Click += new System.EventHandler(this.btnSave_Click);
 			this.btnCancel.Click += new System.EventHandler(this.btnCancel_Click);
+			this.ddlField.SelectedIndexChanged += new System.EventHandler(this.ddlField_SelectedIndexChanged);
 			this.Load += new System.EventHandler(this.Page_Load);
 
 		}

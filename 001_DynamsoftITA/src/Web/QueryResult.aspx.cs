@@ -434,6 +434,11 @@ public class QueryResult : HomeBasePage
 			Response.End();
 			
 		}
+		catch(System.Threading.ThreadAbortException)
+		{
+			// Response.End's abort ends the page here; Mono does not always raise it again at the end of a catch.
+			throw;
+		}
 		catch(ITAException ex)
 		{
 			lblErrMessage.Text = HttpUtility.HtmlEncode(ERRORPREFIX + ex.Message);

@@ -3,6 +3,7 @@
 <%@ Register TagPrefix="ita" TagName="UCITAGrid" Src="~/UCITAGrid.ascx" %>
 <html>
 <head><ita:HtmlHead id="ucHtmlHead" runat="server" />
+<style type="text/css">.DataGrid a[title]::after { content: attr(title); } /* the grid's image links show their names */</style>
 <script type="text/javascript">
 // Switches between the conditions tab and the display columns tab; the server reads the
 // open tab from txtIsShowQueryConditionTab.

@@ -2,7 +2,8 @@
 <%@ Register TagPrefix="ita" TagName="HtmlHead" Src="~/HtmlHead.ascx" %>
 <%@ Register TagPrefix="grid" Namespace="Dynamsoft.ITA.Framework" Assembly="Dynamsoft.ITA" %>
 <html>
-<head><ita:HtmlHead id="ucHtmlHead" runat="server" /></head>
+<head><ita:HtmlHead id="ucHtmlHead" runat="server" />
+<style type="text/css">.DataGrid a[title]::after { content: attr(title); } /* the grid's image links show their names */</style></head>
 <body>
 <form id="Form1" method="post" runat="server">
 <h3><asp:Label id="lblPageTitle" runat="server" /></h3>

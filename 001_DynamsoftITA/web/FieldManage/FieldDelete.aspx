@@ -1,0 +1,19 @@
+<%@ Page language="c#" Inherits="Dynamsoft.ITA.Web.FieldDelete" AutoEventWireup="false" %>
+<%@ Register TagPrefix="ita" TagName="HtmlHead" Src="~/HtmlHead.ascx" %>
+<%@ Register TagPrefix="ita" TagName="PageHeader" Src="~/PageHeader.ascx" %>
+<%@ Register TagPrefix="ita" TagName="AdminMenu" Src="~/AdminMenu.ascx" %>
+<%@ Register TagPrefix="ita" TagName="PageFooter" Src="~/PageFooter.ascx" %>
+<html>
+<head><ita:HtmlHead id="ucHtmlHead" runat="server" /></head>
+<body>
+<form id="Form1" method="post" runat="server">
+<ita:PageHeader id="ucPageHeader" runat="server" />
+<ita:AdminMenu id="ucAdminMenu" runat="server" />
+<h3><asp:Label id="lblPageTitle" runat="server">Delete</asp:Label></h3>
+<asp:Label id="lblErrMessage" runat="server" ForeColor="Red" />
+<p><img id="imgIcon" runat="server" src="../images/blank.gif" alt="" /> <asp:Label id="lblComfirm" runat="server" /></p>
+<asp:LinkButton id="btnYes" runat="server">Yes</asp:LinkButton> <asp:LinkButton id="btnNo" runat="server">No</asp:LinkButton>
+<ita:PageFooter id="ucPageFooter" runat="server" />
+</form>
+</body>
+</html>

@@ -1,0 +1,45 @@
+<%@ Page language="c#" Inherits="Dynamsoft.ITA.Web.TransitionList" AutoEventWireup="false" %>
+<%@ Register TagPrefix="ita" TagName="HtmlHead" Src="~/HtmlHead.ascx" %>
+<%@ Register TagPrefix="ita" TagName="PageHeader" Src="~/PageHeader.ascx" %>
+<%@ Register TagPrefix="ita" TagName="AdminMenu" Src="~/AdminMenu.ascx" %>
+<%@ Register TagPrefix="ita" TagName="PageFooter" Src="~/PageFooter.ascx" %>
+<%@ Register TagPrefix="ita" TagName="TreeView" Src="~/TreeView.ascx" %>
+<%@ Register TagPrefix="grid" Namespace="Dynamsoft.ITA.Framework" Assembly="Dynamsoft.ITA" %>
+<html>
+<head><ita:HtmlHead id="ucHtmlHead" runat="server" /></head>
+<body>
+<form id="Form1" method="post" runat="server">
+<ita:PageHeader id="ucPageHeader" runat="server" />
+<ita:AdminMenu id="ucAdminMenu" runat="server" />
+<table border="0" cellpadding="4" cellspacing="0" width="100%"><tr>
+<td valign="top" width="220"><ita:TreeView id="tvwProject" runat="server" /></td>
+<td valign="top">
+<h3><asp:Label id="lblPageTitle" runat="server" /></h3>
+<asp:Label id="lblErrMessage" runat="server" ForeColor="Red" /><asp:Label id="LblError" runat="server" ForeColor="Red" />
+<table border="0" cellpadding="2" cellspacing="0">
+<tr id="tdValue" runat="server"><td><asp:LinkButton id="btnAddTransition" runat="server">Add</asp:LinkButton></td></tr>
+</table>
+<grid:ITAGrid id="grdTransition" runat="server" />
+<asp:TextBox id="txtCurrentPageIndex" runat="server" style="display:none" Text="1" />
+<asp:TextBox id="txtSortExpression" runat="server" style="display:none" />
+<asp:TextBox id="txtCurrentGridRowAndColumn" runat="server" style="display:none" />
+<asp:TextBox id="checkBoxValue" runat="server" style="display:none" />
+<asp:TextBox id="oldcheckBoxValue" runat="server" style="display:none" />
+<asp:TextBox id="Key" runat="server" style="display:none" />
+<asp:TextBox id="changeColumnSeatInfo" runat="server" style="display:none" />
+<asp:TextBox id="changeRowSeatInfo" runat="server" style="display:none" />
+<asp:TextBox id="RadioValue" runat="server" style="display:none" />
+<asp:TextBox id="DropDownListValueInGrid" runat="server" style="display:none" />
+<asp:TextBox id="TextBoxValueInGrid" runat="server" style="display:none" />
+<script src="../../js/ITAGrid.js" type="text/javascript"></script>
+<table border="0" cellpadding="2" cellspacing="0">
+<tr id="Tr1" runat="server"><td><div id="NoteMessage" runat="server"><div id="NoteMessageTitle" runat="server"></div><div id="NoteMessageContent" runat="server"></div></div></td></tr>
+</table>
+<h4><asp:Label id="lblWorkflowTitle" runat="server" /></h4>
+<asp:Label id="LblWorkflowDiscription" runat="server" />
+<div id="WorkflowImage" runat="server"><asp:Image id="Image1" runat="server" AlternateText="Workflow diagram" /></div>
+</td></tr></table>
+<ita:PageFooter id="ucPageFooter" runat="server" />
+</form>
+</body>
+</html>

@@ -1,0 +1,30 @@
+<%@ Page language="c#" Inherits="Dynamsoft.ITA.Web.WorkflowPage" AutoEventWireup="false" %>
+<%@ Register TagPrefix="ita" TagName="HtmlHead" Src="~/HtmlHead.ascx" %>
+<%@ Register TagPrefix="ita" TagName="PageHeader" Src="~/PageHeader.ascx" %>
+<%@ Register TagPrefix="ita" TagName="AdminMenu" Src="~/AdminMenu.ascx" %>
+<%@ Register TagPrefix="ita" TagName="PageFooter" Src="~/PageFooter.ascx" %>
+<%@ Register TagPrefix="ita" TagName="TreeView" Src="~/TreeView.ascx" %>
+<html>
+<head><ita:HtmlHead id="ucHtmlHead" runat="server" /></head>
+<body>
+<form id="Form1" method="post" runat="server">
+<ita:PageHeader id="ucPageHeader" runat="server" />
+<ita:AdminMenu id="ucAdminMenu" runat="server" />
+<table border="0" cellpadding="4" cellspacing="0" width="100%"><tr>
+<td valign="top" width="220"><ita:TreeView id="tvwProject" runat="server" /></td>
+<td valign="top">
+<h3><asp:Label id="lblPageTitle" runat="server" /></h3>
+<asp:Label id="lblErrMessage" runat="server" ForeColor="Red" /><asp:Label id="LblError" runat="server" ForeColor="Red" />
+<%=strNavText%>
+<asp:LinkButton id="btnState" runat="server" Visible="false" />
+<asp:LinkButton id="btnTransition" runat="server" Visible="false" />
+<div id="NoteMessageTitle" runat="server">Notes</div>
+<div id="NoteMessageContent" runat="server"></div>
+<h4><asp:Label id="lblWorkflowTitle" runat="server" /></h4>
+<asp:Label id="LblWorkflowDiscription" runat="server" />
+<div id="WorkflowImage" runat="server"><asp:Image id="Image1" runat="server" AlternateText="Workflow diagram" /></div>
+</td></tr></table>
+<ita:PageFooter id="ucPageFooter" runat="server" />
+</form>
+</body>
+</html>
