@@ -649,7 +649,7 @@ INSERT INTO [dbo].[ITA_LayoutControl] ([LayoutControlId], [IssueTypeId], [Layout
 GO
 INSERT INTO [dbo].[ITA_Sequences] ([TableName], [MaxSequenceId]) VALUES ('ITA_Project', 2)
 INSERT INTO [dbo].[ITA_Sequences] ([TableName], [MaxSequenceId]) VALUES ('ITA_IssueType', 2)
-INSERT INTO [dbo].[ITA_Sequences] ([TableName], [MaxSequenceId]) VALUES ('ITA_Field', 25)
+INSERT INTO [dbo].[ITA_Sequences] ([TableName], [MaxSequenceId]) VALUES ('ITA_Field', 100)
 INSERT INTO [dbo].[ITA_Sequences] ([TableName], [MaxSequenceId]) VALUES ('ITA_FieldConfiguration', 28)
 INSERT INTO [dbo].[ITA_Sequences] ([TableName], [MaxSequenceId]) VALUES ('ITA_WorkflowState', 6)
 INSERT INTO [dbo].[ITA_Sequences] ([TableName], [MaxSequenceId]) VALUES ('ITA_WorkflowTransition', 8)

@@ -52,8 +52,7 @@ namespace ITA.Tests
                 Assert.Equal("45", page.FormFields()[page.NameOf("txtTimeout")]);
 
                 string today = DateTime.UtcNow.AddHours(5.5).ToString("yyyy-MM-dd");
-                var issue = session.Get("Issue/IssueInfo.aspx?IssueId=" + issueId);
-                Assert.True(issue.Html.Contains(today), issue.Html);
+                Assert.Matches(today + " \\d\\d:\\d\\d:\\d\\d [AP]M", session.Get("Issue/IssueInfo.aspx?IssueId=" + issueId).Html);
             }
             finally
             {
@@ -83,7 +82,7 @@ namespace ITA.Tests
             var page = session.Get("SystemSettingManage/LicenseList.aspx");
             string serial = "SERIAL-" + Guid.NewGuid().ToString("N").Substring(0, 12);
             page = session.Submit(page, new Dictionary<string, string> { { page.NameOf("txtSerialNumber"), serial } }, eventTarget: "btnLicenseAdd");
-            Assert.True(page.Html.Contains("Error adding license: invalid serial number."), page.Url + page.Html);
+            Assert.Contains("Error adding license: invalid serial number.", page.Html);
             var db = Database.Open();
             try { Assert.Null(new LicenseAccess(db).SelectBySerialNumber(serial)); }
             finally { db.CloseConnection(); }
@@ -106,7 +105,7 @@ namespace ITA.Tests
             var session = Site.Admin();
             Assert.DoesNotContain(serial, session.Get("SystemSettingManage/LicenseList.aspx").Html);
             var page = session.Get("SystemSettingManage/LicenseDelete.aspx?LicenseId=" + licenseId);
-            Assert.True(page.Html.Contains("Delete the serial number &quot;" + serial + "&quot;?"), page.Url + page.Html);
+            Assert.Contains("Delete the serial number \"" + serial + "\"?", page.Html);
             page = session.Submit(page, eventTarget: "btnYes");
             Assert.EndsWith("LicenseList.aspx", page.Url.AbsolutePath);
 

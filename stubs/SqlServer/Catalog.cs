@@ -98,12 +98,14 @@ static class Catalog
         return row != null ? Hash(password) == (string)row[0] : login.Equals("sa", CI);
     }
 
-    /// <summary>A SQL login other than sa opens a database other than master only as one of its users.</summary>
-    public static void CheckAccess(string login, string db)
+    /// <summary>Opening a database: a SQL login other than sa opens a database other than master only as
+    /// one of its users. Gives the database's collation.</summary>
+    public static string Access(string login, string db)
     {
-        if (!db.Equals("master", CI) && Master("SELECT 1 FROM __logins WHERE name = $0 AND windows = 0 AND name <> 'sa' " +
-                "AND NOT EXISTS (SELECT 1 FROM __users WHERE db = $1 AND login = $0)", login, db).Count > 0)
-            throw new SqlError(916, $"The server principal \"{login}\" is not able to access the database \"{db}\" under the current security context.", 14);
+        var row = Master("SELECT (SELECT collation FROM __databases WHERE name = $1), $1 <> 'master' COLLATE NOCASE AND $0 <> 'sa' COLLATE NOCASE AND EXISTS (SELECT 1 FROM __logins " +
+                         "WHERE name = $0 AND windows = 0) AND NOT EXISTS (SELECT 1 FROM __users WHERE db = $1 AND login = $0)", login, db)[0];
+        if (row[1] is 1L) throw new SqlError(916, $"The server principal \"{login}\" is not able to access the database \"{db}\" under the current security context.", 14);
+        return row[0] as string ?? DefaultCollation;
     }
 
     static bool LoginExists(string login) => login.Equals("sa", CI) || Master("SELECT 1 FROM __logins WHERE name = $0", login).Count > 0;

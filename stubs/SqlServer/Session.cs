@@ -62,11 +62,10 @@ sealed class Session : IDisposable
     public void Open(string db)
     {
         string path = Catalog.PathOf(db) ?? throw new SqlError(4060, $"Cannot open database \"{db}\" requested by the login. The login failed.", 11);
-        Catalog.CheckAccess(Login, db);
+        CaseSensitive = Catalog.CaseSensitive(Catalog.Access(Login, db));
         Conn?.Dispose();
         identity.Clear();
         attached.Clear();
-        CaseSensitive = Catalog.CaseSensitive(Catalog.CollationOf(db));
         TranCount = 0;
         Conn = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = path, Pooling = false }.ToString());
         Conn.Open();
@@ -83,7 +82,7 @@ sealed class Session : IDisposable
         if (!attached.Contains(db))
         {
             string path = Catalog.PathOf(db) ?? throw new SqlError(911, $"Database '{db}' does not exist. Make sure that the name is entered correctly.");
-            Catalog.CheckAccess(Login, db);
+            Catalog.Access(Login, db);
             Run($"ATTACH DATABASE @path AS {Rewriter.Q(db)}", new Dictionary<string, Var> { ["@path"] = new("nvarchar", path) });
             attached.Add(db);
         }

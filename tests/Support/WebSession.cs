@@ -25,6 +25,14 @@ namespace ITA.Tests
             return Read(client.GetAsync(Absolute(path)).Result);
         }
 
+        /// <summary>GETs the raw bytes of a URL (an image) and its media type.</summary>
+        public byte[] GetBytes(string path, out string mediaType)
+        {
+            var response = client.GetAsync(Absolute(path)).Result;
+            mediaType = response.Content.Headers.ContentType?.MediaType;
+            return response.Content.ReadAsByteArrayAsync().Result;
+        }
+
         /// <summary>Posts name/value pairs to a URL, as client script does.</summary>
         public WebPage PostFields(string path, IDictionary<string, string> fields)
         {

@@ -200,10 +200,10 @@ namespace Dynamsoft.ITA.UISupport
                         }
                         arrRulesForList[4] = strDetailValue;
                     }
-                    //only active Required, Empty, Read-only, when, when not rules get the configure link
-                    if (ruleType.GetRuleType() == (int)EnumFieldRuleType.enumRequired
-                        || ruleType.GetRuleType() == (int)EnumFieldRuleType.enumEmpty
-                        || ruleType.GetRuleType() == (int)EnumFieldRuleType.enumReadOnly
+                    //only active Allowed Values, Copy, Default, when, when not rules get the configure link
+                    if (ruleType.GetRuleType() == (int)EnumFieldRuleType.enumAllowValues
+                        || ruleType.GetRuleType() == (int)EnumFieldRuleType.enumCopy
+                        || ruleType.GetRuleType() == (int)EnumFieldRuleType.enumDefault
                || ruleType.GetRuleType() == (int)EnumFieldRuleType.enumWhen
                || ruleType.GetRuleType() == (int)EnumFieldRuleType.enumWhenNot)
                     {

@@ -2,7 +2,8 @@
 <asp:Label id="ErrorMessageText" runat="server"></asp:Label>
 <table id="tb_AddLink" runat="server" style="display:none">
 	<tr>
-		<td><asp:Label id="lblDescription" runat="server"></asp:Label>
+		<td><a href="javascript:ITA_LinkControl_OpenPicker();">Select issue to link</a> <asp:Label id="lblDescription" runat="server"></asp:Label>
+			Description: <input type="text" oninput="document.getElementById('<%=strAddedDescription.ClientID%>').value = this.value;" />
 			<input type="hidden" id="strAddedIssueId" runat="server" />
 			<input type="hidden" id="strAddedDescription" runat="server" />
 		</td>
@@ -10,7 +11,7 @@
 </table>
 <input type="hidden" id="strDeleted" runat="server" />
 <table border="1" cellpadding="2" cellspacing="0" width="100%">
-	<tr id="controlRow" runat="server"><td colspan="2">Linked issues:</td></tr>
+	<tr id="controlRow" runat="server"><td colspan="2">Linked issues: <a href="javascript:ITA_LinkControl_OpenPicker();">Add link</a></td></tr>
 	<asp:Repeater id="Repeater_Link" runat="server">
 		<ItemTemplate>
 			<tr>
@@ -21,6 +22,17 @@
 	</asp:Repeater>
 </table>
 <script type="text/javascript">
+// Opens the issue picker (UserControls/IssuePicker.aspx), which hands the chosen issue back here.
+function ITA_LinkControl_OpenPicker()
+{
+	document.getElementById("<%=tb_AddLink.ClientID%>").style.display = "";
+	window.open("<%=applicationPath%>/UserControls/IssuePicker.aspx?ProjectId=<%=iProjectId%>", "ITA_IssuePicker", "width=900,height=600,scrollbars=yes,resizable=yes");
+}
+function ITA_LinkControl_SetAddedLink(strIssueId, strTitle)
+{
+	document.getElementById("<%=strAddedIssueId.ClientID%>").value = strIssueId;
+	document.getElementById("<%=lblDescription.ClientID%>").textContent = strIssueId + ": " + strTitle;
+}
 // The link added on this form: [issue id, description] ("" when none).
 function GetAddedLinkInfo()
 {

@@ -1,0 +1,1 @@
+<%@ Page language="c#" Inherits="Dynamsoft.ITA.Web.UserControls.AttachmentDownload" AutoEventWireup="false" %>

@@ -1,0 +1,1 @@
+<%@ Page language="c#" Inherits="Dynamsoft.ITA.Web.IssueQuickSearch" AutoEventWireup="false" %>

@@ -1,0 +1,14 @@
+<%@ Page language="c#" Inherits="Dynamsoft.ITA.Web.IssueWatch" AutoEventWireup="false" %>
+<%@ Register TagPrefix="ita" TagName="HtmlHead" Src="~/HtmlHead.ascx" %>
+<html>
+<head><ita:HtmlHead id="ucHtmlHead" runat="server" /></head>
+<body>
+<form id="Form1" method="post" runat="server">
+<h3>Watch Issue</h3>
+<asp:Label id="lblErrMessage" runat="server" ForeColor="Red" />
+<p><asp:Label id="lblComfirm" runat="server" /></p>
+<p><asp:Label id="lblYes" runat="server" /><br /><asp:Label id="lblNo" runat="server" /></p>
+<p><asp:LinkButton id="btnYes" runat="server">Yes</asp:LinkButton> <asp:LinkButton id="btnNo" runat="server">No</asp:LinkButton></p>
+</form>
+</body>
+</html>

@@ -1,0 +1,182 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Dynamsoft.ITA.Business;
+using Dynamsoft.ITA.DataAccess;
+using Dynamsoft.ITA.Framework;
+using MimeKit;
+using netDumbster.smtp;
+using Xunit;
+
+namespace ITA.Tests
+{
+    /// <summary>SMTP settings and test mail, notifications and their delivery, forgotten password
+    /// (jobs J22, J32, J17). The mail goes to an SMTP server on loopback started here (port from
+    /// ITA_SMTP_PORT, or a free one); it stays up for the rest of the run, so the site's mail thread,
+    /// which keeps the settings saved here, goes on delivering without failing while other tests run.</summary>
+    public class EmailTests
+    {
+        static readonly Lazy<SimpleSmtpServer> mailServer = new Lazy<SimpleSmtpServer>(() =>
+        {
+            var port = Environment.GetEnvironmentVariable("ITA_SMTP_PORT");
+            var configuration = Configuration.Configure().WithAddress(System.Net.IPAddress.Loopback);
+            return (port == null ? configuration.WithRandomPort() : configuration.WithPort(int.Parse(port))).Build();
+        });
+
+        static string Unique(string prefix)
+        {
+            return prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
+        }
+
+        /// <summary>Saves the SMTP settings on SmtpServer.aspx: the loopback server, sending every minute.</summary>
+        static WebPage SaveSmtpSettings(WebSession session)
+        {
+            var page = session.Get("SystemSettingManage/SmtpServer.aspx");
+            return session.Submit(page, new Dictionary<string, string> {
+                { page.NameOf("txtServerName"), "127.0.0.1" }, { page.NameOf("txtServerPort"), mailServer.Value.Configuration.Port.ToString() },
+                { page.NameOf("txtReturnAddress"), "ita@example.com" }, { page.NameOf("txtSenderName"), "ITA" },
+                { page.NameOf("txtConnectionTimeOut"), "10" }, { page.NameOf("ddlServerInternal"), "Every Minute" },
+                { page.NameOf("txtMaxFailTimes"), "5" } }, eventTarget: "btnSave");
+        }
+
+        /// <summary>Waits for a mail to <paramref name="to"/> whose subject contains <paramref name="subject"/>.</summary>
+        static MimeMessage WaitForMail(string to, string subject, int seconds)
+        {
+            for (var end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; Thread.Sleep(500))
+                foreach (var received in mailServer.Value.ReceivedEmail)
+                {
+                    var mail = MimeMessage.Load(new MemoryStream(Encoding.UTF8.GetBytes(received.Data)));
+                    if (mail.To.Mailboxes.Any(m => m.Address == to) && mail.Subject.Contains(subject))
+                        return mail;
+                }
+            throw new Xunit.Sdk.XunitException("no mail to " + to + " about \"" + subject + "\" within " + seconds + " s");
+        }
+
+        [Fact]
+        public void SmtpSettingsAreSavedAndTheTestMailArrives()
+        {
+            var session = Site.Admin();
+            var saved = SaveSmtpSettings(session);
+            Assert.EndsWith("Information.aspx", saved.Url.AbsolutePath);
+            Assert.Contains("you have modified SMTP mail server", saved.Html);
+
+            var page = session.Get("SystemSettingManage/SmtpServer.aspx");
+            Assert.Equal(mailServer.Value.Configuration.Port.ToString(), page.ValueOf(page.NameOf("txtServerPort")));
+            Assert.Contains("<option selected=\"selected\" value=\"Every Minute\">", page.Html);
+            string to = Unique("smtp") + "@example.com";
+            page = session.Submit(page, new Dictionary<string, string> { { page.NameOf("txtrecipientEmailAddress"), to } }, eventTarget: "btnSend");
+            Assert.Contains("Email has been sent, please check it!", page.Html);
+            var mail = WaitForMail(to, "Mail Server Testing", 30);
+            Assert.Equal("ita@example.com", mail.From.Mailboxes.Single().Address);
+            Assert.Contains("configured successfully", mail.TextBody);
+        }
+
+        [Fact]
+        public void SmtpSettingsWithABadPortAreRefused()
+        {
+            var session = Site.Admin();
+            var page = session.Get("SystemSettingManage/SmtpServer.aspx");
+            page = session.Submit(page, new Dictionary<string, string> { { page.NameOf("txtServerPort"), "abc" } }, eventTarget: "btnSave");
+            Assert.EndsWith("SmtpServer.aspx", page.Url.AbsolutePath);
+            Assert.Matches("<span id=\"lblErrMessage\"[^>]*>Error: [^<]+</span>", page.Html);
+        }
+
+        /// <summary>A project from template 1 and its first issue type: (project id, issue type id).</summary>
+        static Tuple<int, int> NewProject()
+        {
+            var db = Database.Open();
+            try
+            {
+                int projectId = new Projects(db).CopyFromProjectTemplate(1, Unique("Mail project "), "", 1);
+                return Tuple.Create(projectId, new Project(projectId, db).GetIssueTypes().GetAllIssueTypes().Get(0).GetIssueTypeId());
+            }
+            finally { db.CloseConnection(); }
+        }
+
+        /// <summary>Adds a custom event on NotificationAdd.aspx: mail when the title becomes <paramref name="title"/>; returns the list page.</summary>
+        static WebPage AddTitleEvent(WebSession session, string query, string name, string title)
+        {
+            var page = session.Get("ProjectManage/NotificationManage/NotificationList.aspx?" + query);
+            page = session.Submit(page, eventTarget: "btnAdd");
+            Assert.EndsWith("NotificationAdd.aspx", page.Url.AbsolutePath);
+            page = session.Submit(page, new Dictionary<string, string> { { "ddlField", FieldConstant.Issue_Title.ToString() } }, eventTarget: "ddlField");
+            return session.Submit(page, new Dictionary<string, string> { { "txtName", name }, { "txtValue", title } }, eventTarget: "btnSave");
+        }
+
+        /// <summary>The id of the notification named <paramref name="name"/>, from the list's receiver link.</summary>
+        static string NotificationId(WebPage list, string name)
+        {
+            var m = Regex.Match(list.Html, Regex.Escape(name) + ".*?NotificationReceiverManage\\.aspx\\?NotificationId=(\\d+)", RegexOptions.Singleline);
+            Assert.True(m.Success, list.Html);
+            return m.Groups[1].Value;
+        }
+
+        [Fact]
+        public void NotifiedAdministratorReceivesTheChangeOfAnIssue()
+        {
+            var session = Site.Admin();
+            SaveSmtpSettings(session);
+            var p = NewProject();
+            string query = "IssueTypeId=" + p.Item2 + "&IsTemplate=False&ProjectOrTemplateId=" + p.Item1;
+            string name = Unique("Retitled "), before = Unique("Before "), after = Unique("After ");
+            long issueId;
+            var db = Database.Open();
+            try
+            {
+                issueId = new Issues(db).AddIssue(1, p.Item1, p.Item2, false, 0, "", false, "", new long[0],
+                    new[] { FieldConstant.Issue_State, FieldConstant.Issue_Title }, new object[] { "Active", before });
+            }
+            finally { db.CloseConnection(); }
+
+            var list = AddTitleEvent(session, query, name, after);
+            Assert.EndsWith("NotificationList.aspx", list.Url.AbsolutePath);
+            Assert.Contains(name, list.Html);
+            var receivers = session.Get("ProjectManage/NotificationManage/NotificationReceiverManage.aspx?NotificationId=" + NotificationId(list, name) + "&" + query);
+            string administrators = Regex.Match(receivers.Html, "<option value=\"(\\d+)\">Administrators</option>").Groups[1].Value;
+            receivers = session.Submit(receivers, new Dictionary<string, string> { { "ddlGroups", administrators } }, eventTarget: "btnAdd");
+            Assert.Contains("Administrators(Group)", receivers.Html);
+
+            // The administrator (a member of Administrators) gets the mail at the address of his profile.
+            string address = Unique("admin") + "@example.com";
+            db = Database.Open();
+            var admin = new User(1, db);
+            try { new UserAccess(db).Update(1, "Admin", address, admin.GetAddress(), admin.GetTelephone(), admin.GetCellphone(), admin.GetDescription(), true); }
+            finally { db.CloseConnection(); }
+            try
+            {
+                string xml = "<ITARoot><GlobalInfo><DateFormat>" + Site.Encode("M/d/yyyy") + "</DateFormat><DateTimeFormat>" + Site.Encode("M/d/yyyy HH:mm:ss")
+                    + "</DateTimeFormat><TimeZone>" + Site.Encode("0") + "</TimeZone><IssueRev>" + Site.Encode("1") + "</IssueRev></GlobalInfo><Fields><Field id=\""
+                    + FieldConstant.Issue_Title + "\"><DataType>1</DataType><Value>" + Site.Encode(after) + "</Value></Field></Fields><SysControls /></ITARoot>";
+                var edited = session.PostFields("UserControls/AjaxFunctions.aspx", new Dictionary<string, string> {
+                    { "ITA_AjaxMethod", "EditIssue" }, { "IssueId", issueId.ToString() }, { "Xml", xml } });
+                Assert.Contains("<ErrorType>0</ErrorType>", edited.Html);
+
+                var mail = WaitForMail(address, name, 150);
+                Assert.Contains(name + ": ", mail.Subject);
+                Assert.Matches("Title</td><td[^>]*>" + before + "</td><td[^>]*>" + after + "</td>", mail.HtmlBody);
+            }
+            finally
+            {
+                db = Database.Open();
+                try { new UserAccess(db).Update(1, "Admin", admin.GetEmail(), admin.GetAddress(), admin.GetTelephone(), admin.GetCellphone(), admin.GetDescription(), true); }
+                finally { db.CloseConnection(); }
+            }
+        }
+
+        [Fact]
+        public void Explore()
+        {
+            var session = Site.Admin();
+            var p = NewProject();
+            string query = "IssueTypeId=" + p.Item2 + "&IsTemplate=False&ProjectOrTemplateId=" + p.Item1;
+            var page = session.Get("ProjectManage/NotificationManage/NotificationList.aspx?" + query);
+            File.WriteAllText("/tmp/h17list.html", page.Html);
+            page = session.Submit(page, eventTarget: "btnAdd");
+            File.WriteAllText("/tmp/h17add.html", page.Url + "\n" + page.Html);
+        }
+    }
+}
