@@ -177,6 +177,10 @@ namespace ITA.Tests
                 int to = new WorkflowStates(issueTypeId, db).AddWorkflowState(state);
                 int groupId = new Groups(db).AddGroup(group, "");
                 new Dynamsoft.ITA.Business.Group(groupId, db).AddUserToGroup(member);
+                // The permission page offers the groups that are members of the project.
+                var rights = new EnumProjectPermissionTypeArray();
+                rights.Add(EnumProjectPermissionType.enumEditIssues);
+                new ProjectPermissions(new IssueType(issueTypeId, db).GetProjectOrTemplateId(), db).AddProjectPermissionToGroup(groupId, rights);
                 return new WorkflowTransitions(issueTypeId, db).AddWorkflowTransition(Unique("Approve"), from, to);
             });
             Assert.Contains(state, OfferedTo(outsider, issueTypeId, start));
@@ -185,7 +189,6 @@ namespace ITA.Tests
             var page = session.Get(Workflow + "TransitionPermissionSet.aspx?TransitionId=" + transitionId);
             string option = Regex.Match(page.Html, "<option value=\"(G_\\d+)\">" + Regex.Escape(group) + "\\(Group\\)</option>").Groups[1].Value;
             page = session.Submit(page, new Dictionary<string, string> { { page.NameOf("ddlUserOrGroup"), option } }, null, "btnAdd");
-            System.IO.File.WriteAllText("/tmp/h15perm.html", option + "\n" + page.Html);
             Assert.Contains(group + "(Group)", page.Html.Substring(page.Html.IndexOf("grdPermissionGrid")));
 
             Assert.DoesNotContain(state, OfferedTo(outsider, issueTypeId, start));

@@ -159,12 +159,12 @@ namespace Dynamsoft.ITA.Web
 										string email = "";
 										var arry = objEmail.GetReceiveEmailAddress();
 										// Blank addresses are skipped. Each remaining address is
-										// added with a trailing comma, which
-										// MailAddressCollection.Add parses as a list.
+										// added on its own: MailAddressCollection.Add refuses a
+										// trailing comma.
 										foreach(OpenSmtp.Mail.EmailAddress addr in arry){
 											if(addr.address.Trim()=="")
 												continue;
-											email = addr.address +",";
+											email = addr.address;
 											Msg.To.Add(email);
 										}
 										Msg.Subject = objEmail.GetEmailSubject();
