@@ -167,16 +167,134 @@ namespace ITA.Tests
             }
         }
 
-        [Fact]
-        public void Explore()
+        const string Manage = "ProjectManage/NotificationManage/";
+
+        /// <summary>A custom event on the issue type, put in the database: (query of the notification pages, notification id).</summary>
+        static Tuple<string, int> NewEvent(string name)
         {
-            var session = Site.Admin();
             var p = NewProject();
-            string query = "IssueTypeId=" + p.Item2 + "&IsTemplate=False&ProjectOrTemplateId=" + p.Item1;
-            var page = session.Get("ProjectManage/NotificationManage/NotificationList.aspx?" + query);
-            File.WriteAllText("/tmp/h17list.html", page.Html);
-            page = session.Submit(page, eventTarget: "btnAdd");
-            File.WriteAllText("/tmp/h17add.html", page.Url + "\n" + page.Html);
+            var db = Database.Open();
+            try
+            {
+                int id = new Notifications(p.Item2, db).AddNotification(name, EnumEventType.enumCustomEvent, FieldConstant.Issue_Title, "x", EnumEmailBodyFormat.HTML, false);
+                return Tuple.Create("IssueTypeId=" + p.Item2 + "&IsTemplate=False&ProjectOrTemplateId=" + p.Item1, id);
+            }
+            finally { db.CloseConnection(); }
+        }
+
+        [Fact]
+        public void ReceiversAreAddedAndRemoved()
+        {
+            string userName = Unique("receiver"), address = Unique("free") + "@example.com";
+            var e = NewEvent(Unique("Receivers "));
+            int userId = Site.AddUserBehindLicenceCheck(userName, "pw");
+            var db = Database.Open();
+            try
+            {
+                // The lists offer the members of the project.
+                var rights = new EnumProjectPermissionTypeArray();
+                rights.Add(EnumProjectPermissionType.enumViewIssues);
+                new ProjectPermissions(new IssueType(int.Parse(Regex.Match(e.Item1, "IssueTypeId=(\\d+)").Groups[1].Value), db).GetProjectOrTemplateId(), db).AddProjectPermissionToUser(userId, rights);
+            }
+            finally { db.CloseConnection(); }
+
+            var session = Site.Admin();
+            string manage = Manage + "NotificationReceiverManage.aspx?NotificationId=" + e.Item2 + "&" + e.Item1;
+            var page = session.Get(manage);
+            string administrators = Regex.Match(page.Html, "<option value=\"(\\d+)\">Administrators</option>").Groups[1].Value;
+            Assert.Contains("<option value=\"" + userId + "\">" + userName + "</option>", page.Html);
+            page = session.Submit(page, new Dictionary<string, string> { { "ddlUsers", userId.ToString() }, { "ddlGroups", administrators }, { "ckCreator", "on" } }, eventTarget: "btnAdd");
+            Assert.EndsWith("NotificationReceiverManage.aspx", page.Url.AbsolutePath);
+            Assert.Contains(userName + "(User)", page.Html);
+            Assert.Contains("Administrators(Group)", page.Html);
+            Assert.Contains("Creator(Role)", page.Html);
+            Assert.DoesNotContain("<option value=\"" + userId + "\">", page.Html);
+
+            // The free address is added on the page that adds receivers to the chosen events.
+            var add = session.Get(Manage + "NotificationReceiverAdd.aspx?NotificationId=" + e.Item2 + "&" + e.Item1);
+            var list = session.Submit(add, new Dictionary<string, string> { { "txtEmailAddress", address } }, eventTarget: "btnSave");
+            Assert.EndsWith("NotificationList.aspx", list.Url.AbsolutePath);
+            Assert.Contains(address, list.Html);
+
+            page = session.Get(manage);
+            var deletes = Regex.Matches(page.Html, "href='(NotificationReceiverDelete\\.aspx\\?[^']*)'").Cast<Match>().Select(m => new Uri(page.Url, m.Groups[1].Value)).ToList();
+            Assert.Equal(4, deletes.Count);
+            foreach (var delete in deletes)
+                session.Submit(session.Get(delete.ToString()), eventTarget: "btnYes");
+            page = session.Get(manage);
+            foreach (var receiver in new[] { userName + "(User)", "Administrators(Group)", "Creator(Role)", address })
+                Assert.DoesNotContain(receiver, page.Html);
+        }
+
+        [Fact]
+        public void ReceiverWithABadAddressIsRefused()
+        {
+            var e = NewEvent(Unique("Bad address "));
+            var session = Site.Admin();
+            var page = session.Get(Manage + "NotificationReceiverManage.aspx?NotificationId=" + e.Item2 + "&" + e.Item1);
+            page = session.Submit(page, new Dictionary<string, string> { { "txtEmailAddress", "not an address" } }, eventTarget: "btnAdd");
+            Assert.Matches("<span id=\"lblErrMessage\"[^>]*>Error adding receiver: [^<]+</span>", page.Html);
+            Assert.DoesNotContain("not an address", session.Get(Manage + "NotificationList.aspx?" + e.Item1).Html);
+        }
+
+        [Fact]
+        public void EventIsEditedAndDeleted()
+        {
+            string name = Unique("Edited "), value = Unique("Value ");
+            var e = NewEvent(Unique("Edit me "));
+            var session = Site.Admin();
+            string edit = Manage + "NotificationEdit.aspx?NotificationId=" + e.Item2 + "&" + e.Item1;
+            var page = session.Get(edit);
+            Assert.Equal("x", page.ValueOf("txtValue"));
+            page = session.Submit(page, new Dictionary<string, string> { { "ddlField", FieldConstant.Issue_State.ToString() } }, eventTarget: "ddlField");
+            Assert.Contains("<option value=\"Active\">Active</option>", page.Html);
+            var list = session.Submit(page, new Dictionary<string, string> { { "txtName", name }, { "txtValue", value } }, eventTarget: "btnSave");
+            Assert.Contains(name, list.Html);
+            page = session.Get(edit);
+            Assert.Equal(value, page.ValueOf("txtValue"));
+            Assert.Contains("<option selected=\"selected\" value=\"" + FieldConstant.Issue_State + "\">", page.Html);
+
+            page = session.Get(Manage + "NotificationDelete.aspx?NotificationId=" + e.Item2 + "&" + e.Item1);
+            list = session.Submit(page, eventTarget: "btnYes");
+            Assert.EndsWith("NotificationList.aspx", list.Url.AbsolutePath);
+            Assert.DoesNotContain(name, list.Html);
+        }
+
+        [Fact]
+        public void ForgottenPasswordIsResetThroughTheMailedLink()
+        {
+            string name = Unique("forgetful");
+            Site.AddUserBehindLicenceCheck(name, "oldPass1");
+            SaveSmtpSettings(Site.Admin());
+
+            var session = new WebSession();
+            var page = session.Get("UserManage/UserForgotPassword.aspx");
+            page = session.Submit(page, new Dictionary<string, string> { { "txtUserName", name } }, eventTarget: "btnSave");
+            Assert.Contains("An Email has been sent to the Email address associated with the given user name", page.Html);
+            var mail = WaitForMail(name + "@example.com", "Please reset your password", 30);
+            string link = Regex.Match(mail.HtmlBody, "href='([^']*UserSetPassword\\.aspx\\?code=[^']*)'").Groups[1].Value;
+            Assert.StartsWith(WebSession.SiteUrl + "/UserManage/UserSetPassword.aspx?code=", link);
+
+            page = session.Get(link);
+            page = session.Submit(page, new Dictionary<string, string> { { "txtNewPassword", "newPass2" }, { "txtRetypepassword", "newPass2" } }, eventTarget: "btnSave");
+            Assert.Contains("Success: your password has been changed.", page.Html);
+            // The link is spent.
+            Assert.Contains("Error: ", session.Get(link).Html);
+
+            // The new password passes; a user who is not the administrator then meets the licence check.
+            page = new WebSession().Login(name, "newPass2");
+            Assert.Contains("licen", page.Html, StringComparison.OrdinalIgnoreCase);
+            page = new WebSession().Login(name, "oldPass1");
+            Assert.Contains("invalid user name or password", page.Html);
+        }
+
+        [Fact]
+        public void UnknownUserNameOnTheForgottenPasswordPageShowsTheError()
+        {
+            var session = new WebSession();
+            var page = session.Get("UserManage/UserForgotPassword.aspx");
+            page = session.Submit(page, new Dictionary<string, string> { { "txtUserName", Unique("nobody") } }, eventTarget: "btnSave");
+            Assert.Contains("<span id=\"lblUserErrorMessage\" style=\"color:Red;\">Error: user cannot be found</span>", page.Html);
         }
     }
 }

@@ -22,7 +22,9 @@ namespace ITA.Tests
         // Field ids of the seed fields
         const int IssueType = 3, Priority = 6, EstimatedWork = 23, ActualWork = 24, Reason = 25;
 
-        static int projectId;
+        // The grid writes its rows with upper-case tags and either quote.
+        const RegexOptions Options = RegexOptions.IgnoreCase | RegexOptions.Singleline;
+        const string InRow = "(?:(?!</tr>).)*?";
 
         /// <summary>The Bug issue type of a new project from template 1 (it holds none of the common fields).</summary>
         static int NewIssueType()
@@ -30,7 +32,7 @@ namespace ITA.Tests
             var db = Database.Open();
             try
             {
-                projectId = new Projects(db).CopyFromProjectTemplate(1, "Rules " + Guid.NewGuid().ToString("N").Substring(0, 8), "", 1);
+                int projectId = new Projects(db).CopyFromProjectTemplate(1, "Rules " + Guid.NewGuid().ToString("N").Substring(0, 8), "", 1);
                 return new Project(projectId, db).GetIssueTypes().GetAllIssueTypes().Get(0).GetIssueTypeId();
             }
             finally { db.CloseConnection(); }
@@ -42,13 +44,12 @@ namespace ITA.Tests
             var page = session.Get(Rules + "FieldListInIssueType.aspx?IssueTypeId=" + issueTypeId);
             string fieldId = Regex.Match(page.Html, "<option[^>]*value=\"(\\d+)\"[^>]*>" + Regex.Escape(fieldName) + "</option>").Groups[1].Value;
             page = session.Submit(page, new Dictionary<string, string> { { page.NameOf("ddlFields"), fieldId } }, null, "btnAdd");
-            System.IO.File.WriteAllText("/tmp/h14-add.html", page.Url + "\n" + page.Html);
             return FieldConfigurationIn(page, fieldName);
         }
 
         static int FieldConfigurationIn(WebPage fieldList, string fieldName)
         {
-            var m = Regex.Match(fieldList.Html, ">" + Regex.Escape(fieldName) + "</td>[^\\n]*?FieldRuleList\\.aspx\\?FieldConfigurationId=(\\d+)");
+            var m = Regex.Match(fieldList.Html, ">" + Regex.Escape(fieldName) + "</td>" + InRow + "FieldRuleList\\.aspx\\?FieldConfigurationId=(\\d+)", Options);
             return m.Success ? int.Parse(m.Groups[1].Value) : 0;
         }
 
@@ -73,15 +74,21 @@ namespace ITA.Tests
             return int.Parse(Regex.Match(ruleGrid.ValueOf(ruleGrid.NameOf("checkBoxValue")), "\\b" + ruleType + "#(\\d+)\\|").Groups[1].Value);
         }
 
-        /// <summary>Ticks a rule on the field's rule list and follows its configure link through FieldRuleRouter.aspx.</summary>
+        /// <summary>Ticks a rule on the field's rule list and follows its configure link, which FieldRuleRouter.aspx sends on by the rule's type.</summary>
         static WebPage ConfigureRule(WebSession session, int fieldConfigurationId, int ruleType)
         {
             var list = SetActive(session, RuleList(session, fieldConfigurationId), ruleType, true);
-            return session.Get(Rules + "FieldRuleRouter.aspx?RuleId=" + RuleId(list, ruleType));
+            var link = Regex.Match(list.Html, "href=[\"'](FieldRuleRouter\\.aspx\\?RuleId=" + RuleId(list, ruleType) + "&[^\"']*)", Options);
+            Assert.True(link.Success, "no configure link");
+            return session.Get(Rules + WebUtility.HtmlDecode(link.Groups[1].Value));
         }
 
         static string CreateForm(WebSession session, int issueTypeId)
         {
+            var db = Database.Open();
+            int projectId;
+            try { projectId = new IssueType(issueTypeId, db).GetProjectOrTemplateId(); }
+            finally { db.CloseConnection(); }
             var page = session.Get("Issue/IssueCreate.aspx?ProjectId=" + projectId + "&IssueTypeId=" + issueTypeId);
             Assert.Contains("_ITA_Function_InitAllFields(", page.Html);
             return page.Html;
@@ -121,7 +128,7 @@ namespace ITA.Tests
             Assert.EndsWith("FieldRuleAllowedValues.aspx", page.Url.AbsolutePath);
             foreach (string value in new[] { "High", "Low" })
                 page = session.Submit(page, new Dictionary<string, string> { { page.NameOf("txtValue"), value } }, null, "btnAllowedValue");
-            string delete = WebUtility.HtmlDecode(Regex.Match(page.Html, ">Low</td>.*?href=\"(FieldRuleAllowedValuesDelete\\.aspx[^\"]*)\"", RegexOptions.Singleline).Groups[1].Value);
+            string delete = WebUtility.HtmlDecode(Regex.Match(page.Html, ">Low</td>" + InRow + "href=[\"'](FieldRuleAllowedValuesDelete\\.aspx[^\"']*)", Options).Groups[1].Value);
             page = session.Get(Rules + delete);
             Assert.Contains("Low", page.Html);
             page = session.Submit(page, null, null, "btnYes");
@@ -180,7 +187,7 @@ namespace ITA.Tests
             page = session.Submit(page, new Dictionary<string, string> {
                 { page.NameOf("ddlField"), Priority.ToString() }, { page.NameOf("txtValue"), "High" } }, null, "btnSave");
             Assert.Contains("Priority=High", page.Html);
-            string configure = WebUtility.HtmlDecode(Regex.Match(page.Html, "href=\"(FieldRuleWhenOrWhennotConfigure\\.aspx[^\"]*)\"").Groups[1].Value);
+            string configure = WebUtility.HtmlDecode(Regex.Match(page.Html, "href=[\"'](FieldRuleWhenOrWhennotConfigure\\.aspx[^\"']*)", Options).Groups[1].Value);
             page = SetActive(session, session.Get(Rules + configure), Required, true);
             Assert.Contains("When Priority = &quot;High&quot;", page.Html);
 
@@ -199,7 +206,7 @@ namespace ITA.Tests
             Assert.Contains("<Field id=\"25\">", CreateForm(session, issueTypeId));
 
             var page = session.Get(Rules + "FieldRemove.aspx?FieldConfigurationId=" + reason + "&IsFromIssueType=1");
-            Assert.Contains("Remove the field &quot;Reason&quot;", page.Html);
+            Assert.Contains("Remove the field \"Reason\"", page.Html);
             page = session.Submit(page, null, null, "btnYes");
             Assert.EndsWith("FieldListInIssueType.aspx", page.Url.AbsolutePath);
             Assert.Equal(0, FieldConfigurationIn(page, "Reason"));
@@ -232,7 +239,7 @@ namespace ITA.Tests
             int priority = AddField(session, issueTypeId, "Priority");
             var list = SetActive(session, RuleList(session, priority), Required, true);
             list = SetActive(session, list, Empty, true);
-            Assert.Contains("rule &quot;Required&quot; is incompatible with rule &quot;Empty&quot;", list.Html);
+            Assert.Contains("rule \"Empty\" is incompatible with rule \"Required\"", list.Html);
             Assert.Contains(Empty + "#0|false", list.ValueOf(list.NameOf("checkBoxValue")));
         }
 
@@ -255,7 +262,7 @@ namespace ITA.Tests
             var page = ConfigureRule(session, AddField(session, issueTypeId, "Estimated Work"), AllowedValues);
             page = session.Submit(page, new Dictionary<string, string> { { page.NameOf("txtValue"), "many" } }, null, "btnAllowedValue");
             Assert.Contains("please enter a double number", page.Html);
-            Assert.DoesNotContain(">many</td>", page.Html);
+            Assert.DoesNotMatch("(?i)>many</td>", page.Html);
         }
 
         [Fact]
