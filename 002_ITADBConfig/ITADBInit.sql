@@ -327,7 +327,8 @@ CREATE TABLE [dbo].[ITA_Issue] (
     [ActivatedDate] bigint NULL,
     [EstimatedWork] numeric(18,2) NULL,
     [ActualWork] numeric(18,2) NULL,
-    [Reason] nvarchar(256) NULL
+    [Reason] nvarchar(256) NULL,
+    [F15] nvarchar(256) NULL
 )
 GO
 CREATE TABLE [dbo].[ITA_Issue_History] (
@@ -354,6 +355,7 @@ CREATE TABLE [dbo].[ITA_Issue_History] (
     [EstimatedWork] numeric(18,2) NULL,
     [ActualWork] numeric(18,2) NULL,
     [Reason] nvarchar(256) NULL,
+    [F15] nvarchar(256) NULL,
     [OriginalStatus] nvarchar(256) NULL,
     [IsStateChange] bit NULL,
     [ChangedFields] ntext NULL
@@ -551,6 +553,7 @@ INSERT INTO [dbo].[ITA_Field] ([FieldId], [Name], [Description], [DataType], [Di
 INSERT INTO [dbo].[ITA_Field] ([FieldId], [Name], [Description], [DataType], [DigitNum], [FieldCategory], [CanAddRules]) VALUES (12, 'Changed By', 'User who last changed the issue', 8, 0, 1, 0)
 INSERT INTO [dbo].[ITA_Field] ([FieldId], [Name], [Description], [DataType], [DigitNum], [FieldCategory], [CanAddRules]) VALUES (13, 'Changed Date', 'Date the issue was last changed', 4, 0, 1, 0)
 INSERT INTO [dbo].[ITA_Field] ([FieldId], [Name], [Description], [DataType], [DigitNum], [FieldCategory], [CanAddRules]) VALUES (14, 'Comment', 'Comments', 6, 0, 1, 0)
+INSERT INTO [dbo].[ITA_Field] ([FieldId], [Name], [Description], [DataType], [DigitNum], [FieldCategory], [CanAddRules]) VALUES (15, 'Originated Email', 'E-mail address the issue originated from', 1, 0, 1, 0)
 INSERT INTO [dbo].[ITA_Field] ([FieldId], [Name], [Description], [DataType], [DigitNum], [FieldCategory], [CanAddRules]) VALUES (16, 'Attached File Count', 'Number of attached files', 2, 0, 1, 0)
 INSERT INTO [dbo].[ITA_Field] ([FieldId], [Name], [Description], [DataType], [DigitNum], [FieldCategory], [CanAddRules]) VALUES (17, 'Closed By', 'User who closed the issue', 8, 0, 2, 1)
 INSERT INTO [dbo].[ITA_Field] ([FieldId], [Name], [Description], [DataType], [DigitNum], [FieldCategory], [CanAddRules]) VALUES (18, 'Closed Date', 'Date the issue was closed', 4, 0, 2, 1)

@@ -396,6 +396,13 @@ CREATE TABLE [dbo].[ITA_Issue_History] (
     [ChangedFields] ntext NULL
 )
 GO
+IF NOT EXISTS (SELECT * FROM ITA_Field WHERE FieldId = 15)
+BEGIN
+ALTER TABLE [dbo].[ITA_Issue] ADD [F15] nvarchar(256) NULL
+ALTER TABLE [dbo].[ITA_Issue_History] ADD [F15] nvarchar(256) NULL
+INSERT INTO [dbo].[ITA_Field] ([FieldId], [Name], [Description], [DataType], [DigitNum], [FieldCategory], [CanAddRules]) VALUES (15, 'Originated Email', 'E-mail address the issue originated from', 1, 0, 1, 0)
+END
+GO
 IF NOT EXISTS (SELECT * FROM sysobjects WHERE name = 'ITA_Issue_Comment')
 CREATE TABLE [dbo].[ITA_Issue_Comment] (
     [CommentId] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,

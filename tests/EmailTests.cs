@@ -294,7 +294,7 @@ namespace ITA.Tests
             var session = new WebSession();
             var page = session.Get("UserManage/UserForgotPassword.aspx");
             page = session.Submit(page, new Dictionary<string, string> { { "txtUserName", Unique("nobody") } }, eventTarget: "btnSave");
-            Assert.Contains("<span id=\"lblUserErrorMessage\" style=\"color:Red;\">Error: user cannot be found</span>", page.Html);
+            Assert.Contains("<span id=\"lblUserErrorMessage\" style=\"color:Red;\">Error: user cannot be found.</span>", page.Html);
         }
     }
 }

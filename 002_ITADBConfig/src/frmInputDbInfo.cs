@@ -267,7 +267,7 @@ namespace ITADBConfig
 		{
 			if (this.operatType == 2)
 			{
-				this.Label1.Text = "Please input the database and the login Dynamsoft Issue Tracking Anywhere connects with:";
+				this.Label1.Text = "Please input the database and the login " + publicFun.ITA + " connects with:";
 				// The current settings come from the DbConfigure file beside the program.
 				if (publicFun.readInstallConfig())
 				{

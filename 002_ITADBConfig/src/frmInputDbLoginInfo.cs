@@ -172,7 +172,7 @@ namespace ITADBConfig
 
 		private void InputDbLoginInfo_Load(object sender, EventArgs e)
 		{
-			this.Label1.Text = "Please input the login name and password Dynamsoft Issue Tracking Anywhere will use to connect to the database '" + this.dbName + "':";
+			this.Label1.Text = "Please input the login name and password " + publicFun.ITA + " will use to connect to the database '" + this.dbName + "':";
 		}
 
 		private void btnOk_Click(object sender, EventArgs e)
@@ -205,7 +205,7 @@ namespace ITADBConfig
 			// An existing login is kept and its password is set to the one entered here.
 			if (dataSet.Tables[0].Rows.Count > 0)
 			{
-				string question = login.ToLower() == "sa" ? "The login name 'sa' is not recommended for Dynamsoft Issue Tracking Anywhere.\r\nDo you want to input another?" : "The login name '" + login + "' already exists on the database \r\nDo you want to input another?";
+				string question = login.ToLower() == "sa" ? "The login name 'sa' is not recommended for " + publicFun.ITA + ".\r\nDo you want to input another?" : "The login name '" + login + "' already exists on the database \r\nDo you want to input another?";
 				if (MessageBox.Show(question, publicFun.ITA, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes)
 				{
 					return;

@@ -1,0 +1,3 @@
+<%@ Page language="c#" Inherits="Dynamsoft.ITA.Web.Reports.DrawChart" AutoEventWireup="false" %>
+<%@ Register TagPrefix="zgw" Namespace="ZedGraph" Assembly="Dynamsoft.ITA" %>
+<zgw:ZedGraphWeb id="webChart" runat="server" />
