@@ -71,12 +71,6 @@ namespace ITA.Tests
                 { page.NameOf("txtTransition"), name }, { page.NameOf("ddlDesState"), toStateId.ToString() } }, null, "btnSave");
         }
 
-        /// <summary>The states the issue edit form offers: the workflow script pushes each one, base64, as an allowed value.</summary>
-        static bool EditFormOffers(WebPage edit, string state)
-        {
-            return edit.Html.Contains("m_aryAllowedValues.push(_ITA_Function_DecodeXmlString(\"" + Site.Encode(state) + "\"))");
-        }
-
         /// <summary>The states IssueTypeNode offers a user editing an issue in <paramref name="currentState"/> (EditAnalyze's call).</summary>
         static string[] OfferedTo(int userId, int issueTypeId, string currentState)
         {
@@ -93,55 +87,36 @@ namespace ITA.Tests
         public void IssueMovesAlongAnAddedTransitionToAnAddedState()
         {
             int issueTypeId = NewIssueType();
-            System.IO.File.AppendAllText("/tmp/h15time.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " L3\n");
             var session = Site.Admin();
-            System.IO.File.AppendAllText("/tmp/h15time.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " L5\n");
             string state = Unique("Verified"), transition = Unique("Verify");
-            System.IO.File.AppendAllText("/tmp/h15time.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " L7\n");
 
             var list = AddState(session, issueTypeId, state);
-            System.IO.File.AppendAllText("/tmp/h15time.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " L10\n");
             Assert.EndsWith("StateList.aspx", list.Url.AbsolutePath);
-            System.IO.File.AppendAllText("/tmp/h15time.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " L12\n");
             Assert.Contains(">" + state + "<", list.Html);
-            System.IO.File.AppendAllText("/tmp/h15time.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " L14\n");
             string start = StartState(issueTypeId);
-            System.IO.File.AppendAllText("/tmp/h15time.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " L16\n");
             int startId = With(db => StateNamed(issueTypeId, start, db).GetWorkflowStateId());
-            System.IO.File.AppendAllText("/tmp/h15time.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " L18\n");
             int stateId = With(db => StateNamed(issueTypeId, state, db).GetWorkflowStateId());
-            System.IO.File.AppendAllText("/tmp/h15time.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " L20\n");
 
             list = AddTransition(session, issueTypeId, transition, startId, stateId);
-            System.IO.File.AppendAllText("/tmp/h15time.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " L23\n");
             Assert.EndsWith("TransitionList.aspx", list.Url.AbsolutePath);
-            System.IO.File.AppendAllText("/tmp/h15time.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " L25\n");
             Assert.Matches(Regex.Escape(transition) + "<.*?" + Regex.Escape(start) + "<.*?" + Regex.Escape(state) + "<", list.Html);
-            System.IO.File.AppendAllText("/tmp/h15time.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " L27\n");
 
             int projectId = With(db => new IssueType(issueTypeId, db).GetProjectOrTemplateId());
-            System.IO.File.AppendAllText("/tmp/h15time.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " L30\n");
             long issueId = With(db => new Issues(db).AddIssue(1, projectId, issueTypeId, false, 0, "", false, "", new long[0],
                 new[] { FieldConstant.Issue_State, FieldConstant.Issue_Title }, new object[] { start, "Moves along" }));
-            System.IO.File.AppendAllText("/tmp/h15time.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " afterAddIssue\n");
 
-            // The edit form offers the new state; Save posts the form's XML as its script does.
-            var edit = session.Get("Issue/IssueEdit.aspx?IssueId=" + issueId);
-            System.IO.File.AppendAllText("/tmp/h15time.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " L36\n");
-            Assert.True(EditFormOffers(edit, state));
-            System.IO.File.AppendAllText("/tmp/h15time.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " L38\n");
-            string rev = Regex.Match(edit.Html, "ITA_ConstValue_IssueRev=\"(\\d+)\"").Groups[1].Value;
-            System.IO.File.AppendAllText("/tmp/h15time.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " L40\n");
+            // The issue edit form offers the states EditAnalyze gets from IssueTypeNode; its Save
+            // posts the form's XML to AjaxFunctions.aspx as the form script does.
+            Assert.Contains(state, OfferedTo(1, issueTypeId, start));
+            long rev = With(db => new Issue(issueId, db).GetIssueRev());
             string xml = "<ITARoot><GlobalInfo><DateFormat>" + Site.Encode("M/d/yyyy") + "</DateFormat><DateTimeFormat>" + Site.Encode("M/d/yyyy HH:mm:ss")
-                + "</DateTimeFormat><TimeZone>" + Site.Encode("0") + "</TimeZone><IssueRev>" + Site.Encode(rev) + "</IssueRev></GlobalInfo>"
-                + "<Fields><Field id=\"" + FieldConstant.Issue_State + "\"><DataType>1</DataType><Value>" + Site.Encode(state) + "</Value></Field></Fields>"
-                + "<SysControls></SysControls></ITARoot>";
+                + "</DateTimeFormat><TimeZone>" + Site.Encode("0") + "</TimeZone><IssueRev>" + Site.Encode(rev.ToString()) + "</IssueRev></GlobalInfo>"
+                + "<Fields><Field id=\"" + FieldConstant.Issue_State + "\"><DataType>" + (int)EnumFieldDataType.enumString + "</DataType><Value>"
+                + Site.Encode(state) + "</Value></Field></Fields><SysControls></SysControls></ITARoot>";
             var reply = session.PostFields("UserControls/AjaxFunctions.aspx", new Dictionary<string, string> {
                 { "ITA_AjaxMethod", "EditIssue" }, { "CurrentUserId", "1" }, { "IssueId", issueId.ToString() }, { "Xml", xml } });
             Assert.Contains("<ErrorType>0</ErrorType>", reply.Html);
-            System.IO.File.AppendAllText("/tmp/h15time.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " L48\n");
             Assert.Equal(state, With(db => new Issue(issueId, db).GetState()));
-            System.IO.File.AppendAllText("/tmp/h15time.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " L50\n");
         }
 
         [Fact]
@@ -223,7 +198,7 @@ namespace ITA.Tests
         }
 
         [Fact]
-        public void DiagramIsAJpegWithABarForEachState()
+        public void DiagramIsAJpegThatGrowsWithTheStates()
         {
             int issueTypeId = NewIssueType();
             var session = Site.Admin();

@@ -34,7 +34,7 @@ namespace ITA.Tests
         }
 
         /// <summary>Posts name/value pairs to a URL, as client script does.</summary>
-        public WebPage PostFields(string path, IDictionary<string, string> fields)
+        public WebPage PostFields(string path, IEnumerable<KeyValuePair<string, string>> fields)
         {
             return Read(client.PostAsync(Absolute(path), new FormUrlEncodedContent(fields)).Result);
         }

@@ -341,8 +341,9 @@ namespace Dynamsoft.ITA.Business
                 // modifier
                 string strModifier = "";
 
-                // modified date
-                int iModifiedDateId = (int)EnumSystemAndCommonField.enumChangedDate;
+                // state: its previous value is written as the history's OriginalStatus, its change
+                // as IsStateChange, which the trend, aging and time reports read
+                int iModifiedDateId = (int)EnumSystemAndCommonField.enumState;
 
                 //get current issue data, 
                 IssueAccess issueAccess = new IssueAccess(m_objDbProvider);
@@ -437,8 +438,8 @@ namespace Dynamsoft.ITA.Business
                                 // get modifier first, then calculate the changed fields
                                 if ( iFieldId == iModifiedDateId)
                                 {
-                                    // The modifier is read from the previous snapshot's value in
-                                    // the modified-date column, not from the current issue. This
+                                    // The original status is read from the previous snapshot's
+                                    // value in the state column, not from the current issue. This
                                     // happens before the change test.
                                     strModifier = rowLatestHistory.GetString(strFieldColumn);
                                 }
@@ -450,7 +451,7 @@ namespace Dynamsoft.ITA.Business
                                     // remove
                                     if (iFieldId == iModifiedDateId)
                                     {
-                                        // The flag follows the modified-date column only. It is
+                                        // The flag follows the state column only. It is
                                         // true when that column changed since the last snapshot
                                         // and false when it did not, whatever the other fields
                                         // did.

@@ -234,9 +234,9 @@ namespace Dynamsoft.ITA.Web {
 
                 chartInfo.ColumnIndexToProperty = new int[] {
                     (int)EnumDataSourcePosition.Picture,
-                    (int)EnumDataSourcePosition.Series,
                     (int)EnumDataSourcePosition.Legends_fieldId1,
-                    (int)EnumDataSourcePosition.Legends_fieldId2
+                    (int)EnumDataSourcePosition.Legends_fieldId2,
+                    (int)EnumDataSourcePosition.Series
                 };
 
                 chartInfo.StartDate = GetStartDate();
