@@ -33,13 +33,17 @@ namespace ITA.Tests
                 foreach (var title in new[] { "High/Active", "High/Resolved", "Low/Closed", "Low/Active" })
                     ids[title] = new Issues(db).AddIssue(admin.GetUserId(), projectId, issueTypeId, false, 0, "", false, "", new long[0],
                         new[] { FieldConstant.Issue_State, FieldConstant.Issue_Title, FieldConstant.Issue_Priority }, new object[] { "Active", title, title.Split('/')[0] });
-                // The average time report orders an issue's changes by ChangedDate, kept in whole seconds.
-                foreach (var step in new[] { "High/Resolved>Resolved", "Low/Closed>Resolved", "Low/Closed>Closed" })
+                // The average time report orders an issue's changes by ChangedDate, kept in whole
+                // seconds, so the changes come a second apart as they would by hand.
+                foreach (var batch in new[] { new[] { "High/Resolved>Resolved", "Low/Closed>Resolved" }, new[] { "Low/Closed>Closed" } })
                 {
-                    if (!step.StartsWith("Low/Closed>Resolved")) System.Threading.Thread.Sleep(1100);
-                    var issue = new Issue(ids[step.Split('>')[0]], db);
-                    issue.SetFieldValue(FieldConstant.Issue_State, step.Split('>')[1]);
-                    issue.Update(admin.GetUserId(), issue.GetIssueRev(), false, 0, "", new long[0], false, "", new long[0], new long[0]);
+                    System.Threading.Thread.Sleep(1100);
+                    foreach (var step in batch)
+                    {
+                        var issue = new Issue(ids[step.Split('>')[0]], db);
+                        issue.SetFieldValue(FieldConstant.Issue_State, step.Split('>')[1]);
+                        issue.Update(admin.GetUserId(), issue.GetIssueRev(), false, 0, "", new long[0], false, "", new long[0], new long[0]);
+                    }
                 }
                 return projectId;
             }
@@ -50,15 +54,12 @@ namespace ITA.Tests
         /// multiple lists, changed by <paramref name="values"/>.</summary>
         static WebPage View(WebSession session, WebPage page, Dictionary<string, string> values)
         {
-            var fields = new List<KeyValuePair<string, string>>();
-            var lists = Regex.Matches(page.Html, "<select name=\"(\\w+)\" multiple=\"multiple\"[^>]*>(.*?)</select>", RegexOptions.Singleline).Cast<Match>();
+            var lists = Regex.Matches(page.Html, "<select name=\"(\\w+)\" multiple=\"multiple\"[^>]*>(.*?)</select>", RegexOptions.Singleline).Cast<Match>().ToList();
+            var fields = page.FormFields().Where(f => !values.ContainsKey(f.Key) && f.Key != "__EVENTTARGET" && !lists.Any(l => l.Groups[1].Value == f.Key))
+                .Concat(values).ToList();
             foreach (var list in lists)
                 foreach (Match option in Regex.Matches(list.Groups[2].Value, "<option selected=\"selected\" value=\"([^\"]*)\""))
                     fields.Add(new KeyValuePair<string, string>(list.Groups[1].Value, WebUtility.HtmlDecode(option.Groups[1].Value)));
-            foreach (var field in page.FormFields().Concat(values))
-                if (!values.ContainsKey(field.Key) || values[field.Key] == field.Value)
-                    if (!lists.Any(l => l.Groups[1].Value == field.Key)) fields.Add(field);
-            fields.RemoveAll(f => f.Key == "__EVENTTARGET");
             fields.Add(new KeyValuePair<string, string>("__EVENTTARGET", "btnView"));
             return session.PostFields(new Uri(page.Url, WebUtility.HtmlDecode(page.FormAction())).ToString(), fields);
         }
@@ -86,7 +87,6 @@ namespace ITA.Tests
             string mediaType;
             byte[] bytes = session.GetBytes(chartUrl, out mediaType);
             Assert.Equal("image/jpeg", mediaType);
-            if (Environment.GetEnvironmentVariable("ITA_REPORT_PICTURES") is string folder) File.WriteAllBytes(Path.Combine(folder, name + ".jpg"), bytes);
             using (var picture = new Bitmap(new MemoryStream(bytes)))
             {
                 int coloured = 0;
@@ -136,6 +136,7 @@ namespace ITA.Tests
             string today = DateTime.Now.ToString("M/d/yyyy", CultureInfo.InvariantCulture);
             Assert.Equal(new[] { today + "|Active|4", today + "|Closed|1", today + "|Resolved|2" }, Rows(page));
             AssertDrawn(session, Chart(page), "trend-line");
+            // Area is the page's other display type (property 14), whose row the page keeps hidden.
             AssertDrawn(session, Chart(page).Replace("&14=4&", "&14=3&"), "trend-area");
 
             var byPriority = View(session, page, new Dictionary<string, string> { { "ddlField", "6" } });
@@ -151,7 +152,7 @@ namespace ITA.Tests
             // The range ends at the start of its end day, so today's changes count up to tomorrow.
             var view = View(session, page, new Dictionary<string, string> { { "ddlEndDate", "5" }, { "txtEndDate", Tomorrow() }, { "ddlPerPage", "0" } });
             var rows = Rows(view);
-            Assert.Equal(21, rows.Count);
+            Assert.Equal(3 * 7, rows.Count);   // each state in each of the 7 monthly intervals
             Assert.Equal(new[] { "Active|2", "Closed|1", "Resolved|1" }, rows.Where(r => r.StartsWith("0 - 1(")).Select(r => r.Substring(r.IndexOf('|') + 1)));
             Assert.All(rows.Where(r => !r.StartsWith("0 - 1(")), r => Assert.EndsWith("|0", r));
             AssertDrawn(session, Chart(view), "aging");

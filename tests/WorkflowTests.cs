@@ -105,12 +105,13 @@ namespace ITA.Tests
             long issueId = With(db => new Issues(db).AddIssue(1, projectId, issueTypeId, false, 0, "", false, "", new long[0],
                 new[] { FieldConstant.Issue_State, FieldConstant.Issue_Title }, new object[] { start, "Moves along" }));
 
-            // The issue edit form offers the states EditAnalyze gets from IssueTypeNode; its Save
-            // posts the form's XML to AjaxFunctions.aspx as the form script does.
-            Assert.Contains(state, OfferedTo(1, issueTypeId, start));
-            long rev = With(db => new Issue(issueId, db).GetIssueRev());
+            // The issue edit form offers the new state; its Save posts the form's XML to
+            // AjaxFunctions.aspx as the form script does.
+            var edit = session.Get("Issue/IssueEdit.aspx?IssueId=" + issueId);
+            Assert.Contains("m_aryAllowedValues.push(_ITA_Function_DecodeXmlString(\"" + Site.Encode(state) + "\"))", edit.Html);
+            string rev = Regex.Match(edit.Html, "ITA_ConstValue_IssueRev=\"(\\d+)\"").Groups[1].Value;
             string xml = "<ITARoot><GlobalInfo><DateFormat>" + Site.Encode("M/d/yyyy") + "</DateFormat><DateTimeFormat>" + Site.Encode("M/d/yyyy HH:mm:ss")
-                + "</DateTimeFormat><TimeZone>" + Site.Encode("0") + "</TimeZone><IssueRev>" + Site.Encode(rev.ToString()) + "</IssueRev></GlobalInfo>"
+                + "</DateTimeFormat><TimeZone>" + Site.Encode("0") + "</TimeZone><IssueRev>" + Site.Encode(rev) + "</IssueRev></GlobalInfo>"
                 + "<Fields><Field id=\"" + FieldConstant.Issue_State + "\"><DataType>" + (int)EnumFieldDataType.enumString + "</DataType><Value>"
                 + Site.Encode(state) + "</Value></Field></Fields><SysControls></SysControls></ITARoot>";
             var reply = session.PostFields("UserControls/AjaxFunctions.aspx", new Dictionary<string, string> {

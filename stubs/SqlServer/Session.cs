@@ -1,6 +1,11 @@
 // The SQL Server stand-in for this project: one client session. It keeps one SQLite connection
 // (so #temp tables live as SQLite TEMP tables for the whole session), runs T-SQL batches statement
 // by statement, and types the results after the columns' declared T-SQL types.
+// Transactions come near SQL Server's READ COMMITTED: the databases are in WAL mode, so a reader never
+// waits for a writer and sees the last commit; a transaction takes SQLite's write lock only at its first
+// write (BEGIN IMMEDIATE then), so that until then it holds nothing. A write waits for another
+// connection's commit at most BusyTimeout, shorter than the client's command timeout, and then fails.
+// A session's transaction ends with it (client disconnect, pooled reset, USE).
 using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
 using Microsoft.SqlServer.TransactSql.ScriptDom;
@@ -41,6 +46,8 @@ sealed class Session : IDisposable
     public SqliteConnection Conn;
     public string Db;
     public int TranCount;
+    const int BusyTimeout = 5000;
+    bool written; // the open transaction has written, so SQLite holds the write lock for it
     public bool NoCount, CaseSensitive;
     public Dictionary<string, Var> Vars = new(StringComparer.OrdinalIgnoreCase);
     readonly Dictionary<string, string> identity = new(StringComparer.OrdinalIgnoreCase);
@@ -67,11 +74,12 @@ sealed class Session : IDisposable
         identity.Clear();
         attached.Clear();
         TranCount = 0;
+        written = false;
         Conn = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = path, Pooling = false }.ToString());
         Conn.Open();
         Functions.Register(this);
         Db = Path.GetFileNameWithoutExtension(path);
-        Run("PRAGMA busy_timeout=30000; PRAGMA journal_mode=WAL; PRAGMA synchronous=NORMAL; " +
+        Run($"PRAGMA busy_timeout={BusyTimeout}; PRAGMA journal_mode=WAL; PRAGMA synchronous=NORMAL; " +
             "CREATE TABLE IF NOT EXISTS __identity(tbl TEXT PRIMARY KEY COLLATE NOCASE, type TEXT)");
     }
 
@@ -99,7 +107,6 @@ sealed class Session : IDisposable
     public void Begin()
     {
         if (TranCount++ > 0) return;
-        Run("BEGIN IMMEDIATE");
         tranId++;
         Sink.Env(8, Descriptor, Array.Empty<byte>());
     }
@@ -108,7 +115,7 @@ sealed class Session : IDisposable
     {
         if (TranCount == 0) throw new SqlError(3902, "The COMMIT TRANSACTION request has no corresponding BEGIN TRANSACTION.");
         if (--TranCount > 0) return;
-        Run("COMMIT");
+        End("COMMIT");
         Sink.Env(9, Array.Empty<byte>(), Descriptor);
     }
 
@@ -116,15 +123,22 @@ sealed class Session : IDisposable
     {
         if (TranCount == 0) throw new SqlError(3903, "The ROLLBACK TRANSACTION request has no corresponding BEGIN TRANSACTION.");
         TranCount = 0;
-        if (raw.sqlite3_get_autocommit(Conn.Handle) == 0) Run("ROLLBACK");
+        End("ROLLBACK");
         Sink.Env(10, Array.Empty<byte>(), Descriptor);
+    }
+
+    void End(string sql)
+    {
+        if (raw.sqlite3_get_autocommit(Conn.Handle) == 0) Run(sql);
+        written = false;
     }
 
     /// <summary>SQLite ends a transaction by itself on some errors; the client is told so.</summary>
     public void CheckTran()
     {
-        if (TranCount == 0 || raw.sqlite3_get_autocommit(Conn.Handle) == 0) return;
+        if (TranCount == 0 || !written || raw.sqlite3_get_autocommit(Conn.Handle) == 0) return;
         TranCount = 0;
+        written = false;
         Sink.Env(10, Array.Empty<byte>(), Descriptor);
     }
 
@@ -392,6 +406,11 @@ sealed class Session : IDisposable
                     rs.Decl[i] = raw.sqlite3_column_decltype(st, i).utf8_to_string();
                     rs.Table[i] = raw.sqlite3_column_table_name(st, i).utf8_to_string();
                 }
+                if (TranCount > 0 && !written && raw.sqlite3_stmt_readonly(st) == 0)
+                {
+                    if (raw.sqlite3_exec(db, "BEGIN IMMEDIATE") != raw.SQLITE_OK) throw Fail();
+                    written = true;
+                }
                 long before = raw.sqlite3_total_changes(db);
                 int rc;
                 while ((rc = raw.sqlite3_step(st)) == raw.SQLITE_ROW)
@@ -425,6 +444,7 @@ sealed class Session : IDisposable
         if ((x = Regex.Match(m, @"^no such table: (?:\w+\.)?(.+)$")).Success) return new SqlError(208, $"Invalid object name '{x.Groups[1].Value}'.");
         if ((x = Regex.Match(m, @"^no such column: (.+)$")).Success) return new SqlError(207, $"Invalid column name '{x.Groups[1].Value}'.");
         if ((x = Regex.Match(m, @"^(?:table|view) ""?(.+?)""? already exists")).Success) return new SqlError(2714, $"There is already an object named '{x.Groups[1].Value}' in the database.");
+        if (m.StartsWith("database is locked")) return new SqlError(1222, "Lock request time out period exceeded (the database is locked by another connection's transaction).");
         if (m.StartsWith("UNIQUE constraint failed")) return new SqlError(2627, $"Violation of PRIMARY KEY or UNIQUE KEY constraint. Cannot insert duplicate key ({m}).");
         if ((x = Regex.Match(m, @"^NOT NULL constraint failed: (.+)$")).Success) return new SqlError(515, $"Cannot insert the value NULL into column '{x.Groups[1].Value}'; column does not allow nulls.");
         return new SqlError(50000, m);
