@@ -43,16 +43,21 @@ namespace ITA.Tests
                 { page.NameOf("txtMaxFailTimes"), "5" } }, eventTarget: "btnSave");
         }
 
-        /// <summary>Waits for a mail to <paramref name="to"/> whose subject contains <paramref name="subject"/>.</summary>
+        /// <summary>Waits for a mail to <paramref name="to"/> whose subject contains <paramref name="subject"/>.
+        /// The site is asked for a page now and then: its mail thread runs while the application runs.</summary>
         static MimeMessage WaitForMail(string to, string subject, int seconds)
         {
-            for (var end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; Thread.Sleep(500))
+            var site = new WebSession();
+            for (int i = 0; i < seconds * 2; i++, Thread.Sleep(500))
+            {
+                if (i % 20 == 19) site.Get("Login.aspx");
                 foreach (var received in mailServer.Value.ReceivedEmail)
                 {
                     var mail = MimeMessage.Load(new MemoryStream(Encoding.UTF8.GetBytes(received.Data)));
                     if (mail.To.Mailboxes.Any(m => m.Address == to) && mail.Subject.Contains(subject))
                         return mail;
                 }
+            }
             throw new Xunit.Sdk.XunitException("no mail to " + to + " about \"" + subject + "\" within " + seconds + " s");
         }
 
@@ -82,7 +87,7 @@ namespace ITA.Tests
             var page = session.Get("SystemSettingManage/SmtpServer.aspx");
             page = session.Submit(page, new Dictionary<string, string> { { page.NameOf("txtServerPort"), "abc" } }, eventTarget: "btnSave");
             Assert.EndsWith("SmtpServer.aspx", page.Url.AbsolutePath);
-            Assert.Matches("<span id=\"lblErrMessage\"[^>]*>Error: [^<]+</span>", page.Html);
+            Assert.Contains("Error: SMTP server port number should be an integer between 1 and 65535", page.Html);
         }
 
         /// <summary>A project from template 1 and its first issue type: (project id, issue type id).</summary>
@@ -233,7 +238,7 @@ namespace ITA.Tests
             var session = Site.Admin();
             var page = session.Get(Manage + "NotificationReceiverManage.aspx?NotificationId=" + e.Item2 + "&" + e.Item1);
             page = session.Submit(page, new Dictionary<string, string> { { "txtEmailAddress", "not an address" } }, eventTarget: "btnAdd");
-            Assert.Matches("<span id=\"lblErrMessage\"[^>]*>Error adding receiver: [^<]+</span>", page.Html);
+            Assert.Contains("Error adding receiver: invalid Email format", page.Html);
             Assert.DoesNotContain("not an address", session.Get(Manage + "NotificationList.aspx?" + e.Item1).Html);
         }
 
