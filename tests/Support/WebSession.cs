@@ -53,6 +53,22 @@ namespace ITA.Tests
             return PostFields(action == null ? page.Url.ToString() : new Uri(page.Url, WebUtility.HtmlDecode(action)).ToString(), fields);
         }
 
+        /// <summary>Posts a page's multipart form back as <see cref="Submit"/> does, with a file in
+        /// its file input <paramref name="fileField"/>.</summary>
+        public WebPage SubmitFile(WebPage page, IDictionary<string, string> values, string button, string fileField, string fileName, byte[] content)
+        {
+            var fields = page.FormFields();
+            foreach (var pair in values) fields[pair.Key] = pair.Value;
+            fields[button] = page.ValueOf(button) ?? button;
+            var form = new MultipartFormDataContent();
+            foreach (var pair in fields) form.Add(new StringContent(pair.Value), "\"" + pair.Key + "\"");
+            var file = new ByteArrayContent(content);
+            file.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/octet-stream");
+            form.Add(file, "\"" + fileField + "\"", "\"" + fileName + "\"");
+            var action = page.FormAction();
+            return Read(client.PostAsync(action == null ? page.Url : new Uri(page.Url, WebUtility.HtmlDecode(action)), form).Result);
+        }
+
         public WebPage Login(string user, string password)
         {
             var page = Get("Login.aspx");

@@ -20,7 +20,7 @@
 	<tr id="controlRow" runat="server">
 		<td>File: <input type="file" id="fileAttachment" runat="server" /></td>
 		<td>Description: <asp:TextBox id="txt_Description" runat="server" /></td>
-		<td><input type="submit" id="submit" runat="server" value="Upload" onserverclick="submit_ServerClick" onclick="document.getElementById('UploadState').value = '1';" /></td>
+		<td><input type="submit" id="btnUpload" runat="server" value="Upload" onserverclick="submit_ServerClick" onclick="document.getElementById('UploadState').value = '1';" /></td>
 	</tr>
 </table>
 <input type="hidden" id="strAttachmentId" runat="server" />
