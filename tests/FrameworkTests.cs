@@ -20,5 +20,14 @@ namespace ITA.Tests
         {
             Assert.Equal("21232F297A57A5A743894A0E4A801FC3", Cryption.MD5Encrypt("admin"));
         }
+
+        [Fact]
+        public void FullUrlKeepsTheCaseOfTheRequestForTheReturnToIt()
+        {
+            string url = "http://127.0.0.1/ITA/Queries/QueryResult.aspx?QueryId=5";
+            System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.HttpRequest("", url, "QueryId=5"), new System.Web.HttpResponse(System.IO.TextWriter.Null));
+            try { Assert.Equal(url, UrlHelper.GetFullUrl()); }
+            finally { System.Web.HttpContext.Current = null; }
+        }
     }
 }

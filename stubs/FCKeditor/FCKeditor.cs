@@ -1,8 +1,10 @@
 // Stand-in for the FCKeditor.Net rich-text editor server control (FredCK.FCKeditorV2.FCKeditor),
 // which can't be had here. It is the plainest control that posts its text: a textarea whose id is
-// its ClientID and whose name is its UniqueID; the posted text becomes its Value.
+// its ClientID and whose name is its UniqueID. Like the editor, its Value is HTML: the textarea shows
+// it as plain text, and the posted text becomes its Value HTML-encoded with line breaks as <br>.
 using System;
 using System.Collections.Specialized;
+using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -15,7 +17,7 @@ namespace FredCK.FCKeditorV2
 	public class FCKeditor : Control, IPostBackDataHandler
 	{
 		/// <summary>
-		/// The text of the editor, as rendered and as posted back.
+		/// The HTML of the editor, as rendered and as posted back.
 		/// </summary>
 		public string Value
 		{
@@ -76,13 +78,17 @@ namespace FredCK.FCKeditorV2
 				writer.AddStyleAttribute(HtmlTextWriterStyle.Height, Height.ToString());
 			}
 			writer.RenderBeginTag(HtmlTextWriterTag.Textarea);
-			writer.Write(HttpUtility.HtmlEncode(Value));
+			writer.Write(HttpUtility.HtmlEncode(HttpUtility.HtmlDecode(Regex.Replace(Regex.Replace(Value, @"<br\s*/?>", "\n", RegexOptions.IgnoreCase), "<[^>]*>", ""))));
 			writer.RenderEndTag();
 		}
 
 		public bool LoadPostData(string postDataKey, NameValueCollection postCollection)
 		{
 			string strPosted = postCollection[postDataKey];
+			if (strPosted != null)
+			{
+				strPosted = HttpUtility.HtmlEncode(strPosted.Replace("\r\n", "\n")).Replace("\n", "<br>");
+			}
 			if (strPosted == null || strPosted == Value)
 			{
 				return false;

@@ -11,7 +11,7 @@ namespace Dynamsoft.ITA.Framework
 
 		public static string GetFullUrl()
 		{
-			String strAbsUrl = HttpContext.Current.Request.Url.ToString().ToLower();
+			String strAbsUrl = HttpContext.Current.Request.Url.ToString();
 			return strAbsUrl;
 		}
 

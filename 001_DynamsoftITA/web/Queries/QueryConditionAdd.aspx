@@ -26,6 +26,7 @@ function setConditionValue(value) {
 <img id="imgCalendar" runat="server" src="../images/blank.gif" alt="" />
 <% if (imgCalendar.Visible) { %>(date as <%=HttpUtility.HtmlEncode(txtDateFormat.Value)%>)<% } %>
 <input type="hidden" id="txtValue" runat="server" />
+<script type="text/javascript">if (document.getElementById("txtValue").value == "" && document.getElementById("ddlValue").selectedIndex >= 0) setConditionValue(document.getElementById("ddlValue").value);</script>
 <input type="text" id="txtDateFormat" runat="server" style="display:none" /></td>
 <td><asp:DropDownList id="ddlRight" runat="server" /></td>
 </tr>

@@ -20,10 +20,11 @@ function GetInsertedAttachmentIDs()
 	var objIds = _ITA_AttachmentControl_GetFrameField("strAttachmentId");
 	return objIds ? objIds.value.replace(/,+$/, "") : "";
 }
-// The ids of the attachments removed on this form: the list page keeps none.
+// The ids of the attachments removed on this form, comma separated ("" when none).
 function GetDeletedAttachmentIDs()
 {
-	return "";
+	var objIds = _ITA_AttachmentControl_GetFrameField("strDeletedAttachmentId");
+	return objIds ? objIds.value.replace(/,+$/, "") : "";
 }
 // An upload still running holds the save back.
 function _ITA_AttachmentControl_CheckWhenSubmit()

@@ -11,11 +11,12 @@
 	</asp:Repeater>
 </table>
 <script type="text/javascript">
-// The comment typed in the editor (a textarea), sent with the issue on Save.
+// The comment typed in the editor (a textarea), sent with the issue on Save as the editor would
+// send it: HTML-encoded, with line breaks as <br>.
 function GetCommentText()
 {
 	var objEditor = document.getElementById("<%=strFCKClientId%>");
-	return objEditor ? objEditor.value : "";
+	return objEditor ? objEditor.value.replace(/&/g, "&amp;").replace(/</g, "&lt;").replace(/>/g, "&gt;").replace(/"/g, "&quot;").replace(/\n/g, "<br>") : "";
 }
 // Called before the Comment tab is shown on the create and edit pages: the editor is always in
 // edit mode, so there is nothing to switch.

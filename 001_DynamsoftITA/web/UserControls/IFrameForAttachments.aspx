@@ -9,7 +9,7 @@
 	<asp:Repeater id="Repeater_Attachment" runat="server">
 		<ItemTemplate>
 			<tr>
-				<td><a href="<%# applicationPath %>/Issue/AttachmentDownload.aspx?attachmentid=<%# DataBinder.Eval(Container.DataItem, "AttachmentId") %>" target="_blank"><%# DataBinder.Eval(Container.DataItem, "FileName") %></a></td>
+				<td><a href="<%# applicationPath %>/Issue/AttachmentDownload.aspx?attachmentid=<%# DataBinder.Eval(Container.DataItem, "AttachmentId") %>" target="_blank"><%# DataBinder.Eval(Container.DataItem, "FileName") %></a> <asp:PlaceHolder runat="server" Visible='<%# Request.QueryString["state"] == "edit" %>'><a href="#" onclick="document.getElementById('strDeletedAttachmentId').value += '<%# DataBinder.Eval(Container.DataItem, "AttachmentId") %>,'; this.parentNode.parentNode.style.display = 'none'; return false;">Remove</a></asp:PlaceHolder></td>
 				<td><%# DataBinder.Eval(Container.DataItem, "Description") %></td>
 				<td><%# DataBinder.Eval(Container.DataItem, "CreatedDate") %></td>
 			</tr>
@@ -25,6 +25,7 @@
 </table>
 <input type="hidden" id="strAttachmentId" runat="server" />
 <input type="hidden" id="UploadState" runat="server" value="0" />
+<input type="hidden" id="strDeletedAttachmentId" />
 </form>
 </body>
 </html>

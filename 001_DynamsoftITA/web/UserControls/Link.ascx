@@ -15,7 +15,7 @@
 	<asp:Repeater id="Repeater_Link" runat="server">
 		<ItemTemplate>
 			<tr>
-				<td><a href="LinkedIssueInfo.aspx?IssueId=<%# DataBinder.Eval(Container.DataItem, "IssueId") %>" target="_blank"><%# DataBinder.Eval(Container.DataItem, "IssueId") %>: <%# DataBinder.Eval(Container.DataItem, "Title") %></a></td>
+				<td><a href="LinkedIssueInfo.aspx?IssueId=<%# DataBinder.Eval(Container.DataItem, "IssueId") %>" target="_blank"><%# DataBinder.Eval(Container.DataItem, "IssueId") %>: <%# DataBinder.Eval(Container.DataItem, "Title") %></a> <asp:PlaceHolder runat="server" Visible="<%# !IsView %>"><a href="#" onclick="ITA_LinkControl_DeleteLink(this, '<%# DataBinder.Eval(Container.DataItem, "LinkId") %>'); return false;">Remove</a></asp:PlaceHolder></td>
 				<td><%# DataBinder.Eval(Container.DataItem, "Description") %></td>
 			</tr>
 		</ItemTemplate>
@@ -39,6 +39,13 @@ function GetAddedLinkInfo()
 	var objId = document.getElementById("<%=strAddedIssueId.ClientID%>");
 	var objDescription = document.getElementById("<%=strAddedDescription.ClientID%>");
 	return [objId ? objId.value : "", objDescription ? objDescription.value : ""];
+}
+// Hides the link's row and adds its id to the ids sent as deleted on Save.
+function ITA_LinkControl_DeleteLink(objAnchor, strLinkId)
+{
+	var objDeleted = document.getElementById("<%=strDeleted.ClientID%>");
+	objDeleted.value += (objDeleted.value == "" ? "" : ",") + strLinkId;
+	objAnchor.parentNode.parentNode.style.display = "none";
 }
 // The ids of the links deleted on this form, comma separated ("" when none).
 function GetDeletedLinkIDs()
