@@ -1,4 +1,4 @@
-<%@ Page language="c#" Inherits="Dynamsoft.ITA.Web.PermissionError" AutoEventWireup="false" %>
+<%@ Page language="c#" Inherits="Dynamsoft.ITA.Web.PermissionError" AutoEventWireup="false" ValidateRequest="false" %>
 <%@ Register TagPrefix="ita" TagName="HtmlHead" Src="~/HtmlHead.ascx" %>
 <%@ Register TagPrefix="ita" TagName="PageHeader" Src="~/PageHeader.ascx" %>
 <html>

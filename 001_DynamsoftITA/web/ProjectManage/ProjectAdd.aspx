@@ -15,7 +15,7 @@
 <tr><td>Name:</td><td><input type="text" id="txtProjectName" runat="server" size="50" /></td></tr>
 <tr><td>Description:</td><td><textarea id="txtDescription" runat="server" rows="4" cols="50"></textarea></td></tr>
 <tr><td><span id="lblProjectTemplate" runat="server">Template:</span></td>
-<td><asp:DropDownList id="ddlProjectTemplate" runat="server" /></td></tr>
+<td><asp:DropDownList id="ddlProjectTemplate" runat="server" onchange="document.getElementById('lblTemplateDescription').innerHTML = document.getElementById('ddlProjectTemplateDescription').options[this.selectedIndex].text;" /></td></tr>
 <tr id="trTemplateDescription" runat="server"><td></td>
 <td><span id="lblTemplateDescription" runat="server"></span>
 <asp:DropDownList id="ddlProjectTemplateDescription" runat="server" style="display:none" /></td></tr>

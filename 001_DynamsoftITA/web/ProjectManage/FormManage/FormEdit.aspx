@@ -50,7 +50,7 @@ function enableOrder(chk, id) { document.getElementById(id).disabled = !chk.chec
 <td valign="top"><input type="submit" id="btnSave" runat="server" value="Save tabs" /></td></tr>
 </table>
 <p><b><asp:Label id="lblPreview" runat="server">Preview</asp:Label></b></p>
-<div id="divcontrols" runat="server"></div>
+<div id="divcontrols" runat="server" EnableViewState="false"></div>
 <table id="ITA_FormTabTable" runat="server" border="0" cellpadding="3" cellspacing="0" width="100%">
 <tr><td id="tab_td_0" runat="server"></td><td id="tab_td_1" runat="server"></td><td id="tab_td_2" runat="server"></td><td id="tab_td_3" runat="server"></td></tr>
 <tr><td colspan="4"><div id="tab_div_0" runat="server"></div><div id="tab_div_1" runat="server"></div><div id="tab_div_2" runat="server"></div><div id="tab_div_3" runat="server"></div></td></tr>
