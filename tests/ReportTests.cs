@@ -102,11 +102,6 @@ namespace ITA.Tests
 
         static readonly Lazy<int> project = new Lazy<int>(ProjectWithIssues);
 
-        static string Tomorrow()
-        {
-            return DateTime.Now.AddDays(1).ToString("M/d/yyyy", CultureInfo.InvariantCulture);
-        }
-
         [Fact]
         public void DistributionCountsIssuesByPriorityInPieBarAndStackedBar()
         {
@@ -149,8 +144,8 @@ namespace ITA.Tests
         {
             var session = Site.Admin();
             var page = session.Get("Reports/Aging.aspx?ProjectId=" + project.Value);
-            // The range ends at the start of its end day, so today's changes count up to tomorrow.
-            var view = View(session, page, new Dictionary<string, string> { { "ddlEndDate", "5" }, { "txtEndDate", Tomorrow() }, { "ddlPerPage", "0" } });
+            // End date @today, the default: the range takes in the whole end day, so today's changes count.
+            var view = View(session, page, new Dictionary<string, string> { { "ddlPerPage", "0" } });
             var rows = Rows(view);
             Assert.Equal(3 * 7, rows.Count);   // each state in each of the 7 monthly intervals
             Assert.Equal(new[] { "Active|2", "Closed|1", "Resolved|1" }, rows.Where(r => r.StartsWith("0 - 1(")).Select(r => r.Substring(r.IndexOf('|') + 1)));
@@ -163,7 +158,7 @@ namespace ITA.Tests
         {
             var session = Site.Admin();
             var page = session.Get("Reports/Time.aspx?ProjectId=" + project.Value);
-            var view = View(session, page, new Dictionary<string, string> { { "ddlEndDate", "5" }, { "txtEndDate", Tomorrow() } });
+            var view = View(session, page, new Dictionary<string, string>());   // End date @today
             Assert.Equal(new[] { "Active|4", "Closed|1", "Resolved|2" }, Rows(view).Select(r => r.Substring(0, r.LastIndexOf('|'))));
         }
 

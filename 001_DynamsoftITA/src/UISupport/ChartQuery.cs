@@ -1198,7 +1198,7 @@ namespace Dynamsoft.ITA.UISupport
             DateTimeHelper dateTimeHelper = new DateTimeHelper();
             DateTime dtStartDate = objChartInfo.StartDate.Date == new DateTime() ? dateTimeHelper.ToLocalDateTime(GetMinCreateTimeForAgingAndTime(objChartInfo)).Date : objChartInfo.StartDate;
             DateTime dtFromDate = dateTimeHelper.ToSystemDateTime(dtStartDate.Date);
-            DateTime dtToDate = dateTimeHelper.ToSystemDateTime(objChartInfo.EndDate.Date);
+            DateTime dtToDate = dateTimeHelper.ToSystemDateTime(objChartInfo.EndDate.Date.AddDays(1));
 
             long lStartDate = dtFromDate.Ticks;
             long lEndDate = dtToDate.Ticks;
@@ -1561,7 +1561,7 @@ namespace Dynamsoft.ITA.UISupport
             DateTimeHelper dateTimeHelper = new DateTimeHelper();
             DateTime dtStartDate = objChartInfo.StartDate.Date == new DateTime() ? dateTimeHelper.ToLocalDateTime(GetMinCreateTimeForAgingAndTime(objChartInfo)).Date : objChartInfo.StartDate;
             DateTime dtFromDate = dateTimeHelper.ToSystemDateTime(dtStartDate.Date);
-            DateTime dtToDate = dateTimeHelper.ToSystemDateTime(objChartInfo.EndDate.Date);
+            DateTime dtToDate = dateTimeHelper.ToSystemDateTime(objChartInfo.EndDate.Date.AddDays(1));
 
             // iNum is a day count. It stays -1 only if the interval is none of the four listed.
             double iNum = -1;
@@ -2142,7 +2142,7 @@ namespace Dynamsoft.ITA.UISupport
             DateTime dtStartDate = objChartInfo.StartDate.Date == new DateTime() ? dateTimeHelper.ToLocalDateTime(GetMinCreateTimeForAgingAndTime(objChartInfo)).Date : objChartInfo.StartDate;
             DateTime dtFromDate = dateTimeHelper.ToSystemDateTime(dtStartDate.Date);
 
-            DateTime dtToDate = dateTimeHelper.ToSystemDateTime(objChartInfo.EndDate.Date);
+            DateTime dtToDate = dateTimeHelper.ToSystemDateTime(objChartInfo.EndDate.Date.AddDays(1));
 
             LongArray lIssueIdList = GetIssueIDListForTime(objChartInfo);
 
@@ -2244,7 +2244,7 @@ namespace Dynamsoft.ITA.UISupport
             DateTimeHelper dateTimeHelper = new DateTimeHelper();
             DateTime dtStartDate = objChartInfo.StartDate.Date == new DateTime() ? dateTimeHelper.ToLocalDateTime(GetMinCreateTimeForAgingAndTime(objChartInfo)).Date : objChartInfo.StartDate;
             DateTime dtFromDate = dateTimeHelper.ToSystemDateTime(dtStartDate.Date);
-            DateTime dtToDate = dateTimeHelper.ToSystemDateTime(objChartInfo.EndDate.Date);
+            DateTime dtToDate = dateTimeHelper.ToSystemDateTime(objChartInfo.EndDate.Date.AddDays(1));
 
             long lStartDate = dtFromDate.Ticks;
             long lEndDate = dtToDate.Ticks;
@@ -2596,7 +2596,7 @@ namespace Dynamsoft.ITA.UISupport
                 + " Where IssueTypeId in ({0}) AND ITA_Issue_History.CreatedDate >={1}"
                 + " AND ITA_Issue_History.ChangedDate < {2} And ITA_Issue_History.IsStateChange = '1' order by IssueId"
                 , strIssueTypeIdList
-                , objChartInfo.StartDate.Ticks, objChartInfo.EndDate.Ticks);
+                , objChartInfo.StartDate.Ticks, objChartInfo.EndDate.Date.AddDays(1).Ticks);
 
             SqlStatement objSqlStatement = new SqlStatement(strSelectString);
 

@@ -212,10 +212,10 @@ namespace Dynamsoft.ITA.UISupport
                         rowInfo[4] = logValue;
 
                     }
-                    //can update default value
+                    //Default, Copy and Allowed Values rules get the configure link
                     if (roRuleType.GetRuleType() == (int)EnumFieldRuleType.enumDefault ||
                         roRuleType.GetRuleType() == (int)EnumFieldRuleType.enumCopy ||
-                        roRuleType.GetRuleType() == (int)EnumFieldRuleType.enumServerDefault)
+                        roRuleType.GetRuleType() == (int)EnumFieldRuleType.enumAllowValues)
                     {
                         if (
                              rowInfo[1] == "true"
