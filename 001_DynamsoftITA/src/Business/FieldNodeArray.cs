@@ -49,7 +49,7 @@ namespace Dynamsoft.ITA.Business
                 objDbProvider.RollbackTransaction();
                 m_hashFieldId.Clear();
                 Clear();
-                return;
+                throw;
             }
 		}
 
