@@ -370,7 +370,7 @@ namespace Dynamsoft.ITA.Business
             {
                 m_objDbProvider.BeginTransaction(IsolationLevel.Serializable);
                 DataAccess.NotificationDetailAccess daNotificationDetail = new DataAccess.NotificationDetailAccess(m_objDbProvider);
-                daNotificationDetail.Delete(m_iNotificationId);
+                daNotificationDetail.DeleteByNotificationId(iNotificationId);
                 m_objDbProvider.CommitTransaction();
             }
             catch (ITAException itaex)
