@@ -408,11 +408,12 @@ namespace Dynamsoft.ITA.Business
 				isChanged = GetIsChanged();
 				if((!isChanged) &&
 					(!isAddComment) &&
-					(arrAttachmentIdAddedList.Length <= 0) &&
-					(arrAttachmentIdDeletedList.Length <= 0) &&
+					(arrAttachmentIdAddedList == null || arrAttachmentIdAddedList.Length <= 0) &&
+					(arrAttachmentIdDeletedList == null || arrAttachmentIdDeletedList.Length <= 0) &&
 					(!isAddLink) &&
-					(arrLinkIdDeletedList.Length <= 0))
+					(arrLinkIdDeletedList == null || arrLinkIdDeletedList.Length <= 0))
 				{
+					m_objDbProvider.CommitTransaction();
 					return;
 				}
 
@@ -691,7 +692,7 @@ namespace Dynamsoft.ITA.Business
 							// change.
 							if(arrAttachmentIdAddedList == null && arrAttachmentIdDeletedList != null ||
 								arrAttachmentIdAddedList != null && arrAttachmentIdDeletedList == null ||
-								arrAttachmentIdAddedList.Length != arrAttachmentIdDeletedList.Length)
+								arrAttachmentIdAddedList != null && arrAttachmentIdDeletedList != null && arrAttachmentIdAddedList.Length != arrAttachmentIdDeletedList.Length)
 							{
 								isModifySystemField = true;
 							}
