@@ -472,7 +472,10 @@ namespace Dynamsoft.ITA.Business
                         }
 
                         //remove last comma
-                        sbHistoryFieldIds.Remove(sbHistoryFieldIds.Length - 1, 1);
+                        if (sbHistoryFieldIds.Length > 0)
+                        {
+                            sbHistoryFieldIds.Remove(sbHistoryFieldIds.Length - 1, 1);
+                        }
                         strChangedFields = sbHistoryFieldIds.ToString();
 
                     }
