@@ -148,6 +148,11 @@ namespace Dynamsoft.ITA.Business
                 {
                     throw new ITAException(EnumITAException.enumIssueTypeNotExist);
                 }
+                // The issue type must belong to the project whose permissions were checked above.
+                if (objIssueType.GetProjectOrTemplateId() != iProjectId)
+                {
+                    throw new ITAException(EnumITAException.enumIssueTypeNotExist);
+                }
 
                 #region AddStatement
 
