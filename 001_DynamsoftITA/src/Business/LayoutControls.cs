@@ -83,7 +83,7 @@ namespace Dynamsoft.ITA.Business
 					foreach( DataRow dr in dt.Rows)
 					{
 						iLayoutControlId = Convert.ToInt32( dr[LayoutControlAccess.LayoutControlId].ToString() );
-						iLayoutControlId2 = Convert.ToInt32( dr[LayoutControlAccess.LayoutControlId].ToString() );
+						iLayoutControlId2 = m_iIssueTypeId;
 						enumLayoutControlType = (EnumLayoutControlType)Convert.ToInt32( dr[LayoutControlAccess.LayoutControlId].ToString() );
 
 						iParentControlId = Convert.ToInt32( dr[LayoutControlAccess.ParentLayoutControlId].ToString() );
@@ -144,7 +144,7 @@ namespace Dynamsoft.ITA.Business
 					foreach( DataRow dr in dt.Rows)
 					{
 						iLayoutControlId = Convert.ToInt32( dr[LayoutControlAccess.LayoutControlId].ToString() );
-						iLayoutControlId2 = Convert.ToInt32( dr[LayoutControlAccess.LayoutControlId].ToString() );
+						iLayoutControlId2 = m_iIssueTypeId;
 						enumLayoutControlType = (EnumLayoutControlType)Convert.ToInt32( dr[LayoutControlAccess.LayoutControlId].ToString() );
 
 						iParentControlId = Convert.ToInt32( dr[LayoutControlAccess.ParentLayoutControlId].ToString() );
@@ -366,11 +366,11 @@ namespace Dynamsoft.ITA.Business
 			{
 				if( iXPosition < 1 )
 				{
-					throw new Exception("Error: Please enter an integer no less than 1.");
+					throw new ArgumentException("Error: Please enter an integer no less than 1.");
 				}
 				if( iHeight < 1 || iHeight > 1000 )
 				{
-					throw new Exception("Error: Please enter an integer between 1 and 1000.");
+					throw new ArgumentException("Error: Please enter an integer between 1 and 1000.");
 				}
 				m_objDbProvider.BeginTransaction( System.Data.IsolationLevel.Serializable );
 
