@@ -178,7 +178,10 @@ namespace Dynamsoft.ITA.Business
                 {
                     // Insert first, because the id returned here is needed before the rule's own
                     // data can be copied.
-                    int iNotificationId = AddNotification(objNotification.GetEventName(), objNotification.GetEventType(), objNotification.GetEmailBodyFormat(), objNotification.GetIsIncludeComment());
+                    string strEventName = objNotification.GetEventName().Trim();
+                    ValidateFields(strEventName);
+                    NotificationAccess notificationAccess = new NotificationAccess(m_objDbProvider);
+                    int iNotificationId = notificationAccess.Insert(m_iIssueTypeId, objNotification.GetEventType(), strEventName, objNotification.GetEventFieldId(), objNotification.GetEmailBodyFormat(), objNotification.GetIsIncludeComment());
                     Notification notification = new Notification(iNotificationId, m_iIssueTypeId, objNotification.GetEventName(), objNotification.GetEventType(), objNotification.GetEventFieldId(), objNotification.GetEmailBodyFormat(), objNotification.GetIsIncludeComment(), m_objDbProvider);
                     // Must run after the insert above. A failure here rolls back the inserted rows
                     // along with it.
