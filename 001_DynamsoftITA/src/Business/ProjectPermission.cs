@@ -252,7 +252,10 @@ namespace Dynamsoft.ITA.Business
                     {
                         if ( this.m_isUser )
                         {
-                            nss.DeleteTheUser( this.m_iUserOrGroupId );
+                            if (!allProjectPermissions.CheckHasProjectPermission(this.m_iUserOrGroupId, true))
+                            {
+                                nss.DeleteTheUser( this.m_iUserOrGroupId );
+                            }
                         }
                         else
                         {
