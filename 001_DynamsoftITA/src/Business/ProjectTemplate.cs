@@ -570,7 +570,7 @@ namespace Dynamsoft.ITA.Business
 		
 		protected bool IsProjectOrTemplateMember(int iUserOrGroupId, bool isUser)
 		{
-			return GetProjectPermissions().CheckHasProjectPermission(iUserOrGroupId, true);
+			return GetProjectPermissions().CheckHasProjectPermission(iUserOrGroupId, isUser);
 		}
 
 		#region validation
