@@ -1014,6 +1014,8 @@ namespace Dynamsoft.ITA.Business
 						if(strValue.IndexOf("@today") == 0 
 							&& Regex.IsMatch(strValue, @"(\@(t|T)(o|O)(d|D)(a|A)(y|Y))|(\@(t|T)(o|O)(d|D)(a|A)(y|Y)(\+|\-)[0-9]+)"))
 						{
+							strValue = FilterUnusualCharactors(strValue, false);
+
 							Regex regex = new Regex("[0-9]+");
 
 							if(regex.IsMatch(strValue))
