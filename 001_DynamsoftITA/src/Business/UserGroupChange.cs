@@ -46,7 +46,7 @@ namespace Dynamsoft.ITA.Business
 				UserGroupChangeAccess objUserGroupChangeAccess=new UserGroupChangeAccess(m_objDbProvide);
 
 				DataResultTable drt=objUserGroupChangeAccess.SelectUserGroupChange();
-				DateTime dtLastTime=new DateTime(2007,1,1);
+				DateTime dtLastTime=DateTimeHelper.GetSystemNow();
 				if(drt.GetRows().Count==0)
 				{
 					dtLastTime=DateTimeHelper.GetSystemNow();
