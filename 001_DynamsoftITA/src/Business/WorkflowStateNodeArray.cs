@@ -24,7 +24,11 @@ namespace Dynamsoft.ITA.Business
 			//mark the return int variable named index
 			int index = List.Add(objWorkflowStateNode);
 			//add the kv into hashstatename
-			m_hashStateName.Add(objWorkflowStateNode.GetStateName(), index);
+			// State names may differ only in case; the first such state keeps the key.
+			if (!m_hashStateName.Contains(objWorkflowStateNode.GetStateName().ToLower()))
+			{
+				m_hashStateName.Add(objWorkflowStateNode.GetStateName().ToLower(), index);
+			}
 		}
 
 		/// <summary>
