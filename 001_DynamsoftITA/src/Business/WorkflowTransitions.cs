@@ -400,13 +400,11 @@ namespace Dynamsoft.ITA.Business
 			}
 			catch(ITAException ia)
 			{
-				this.m_objDbProvider.RollbackTransaction();				
 				LogHelper.Write(System.Reflection.MethodBase.GetCurrentMethod(),ia.Message);
 				throw ia;
 			}
 			catch(System.SystemException e)
 			{
-				this.m_objDbProvider.RollbackTransaction();
 				LogHelper.Write(System.Reflection.MethodBase.GetCurrentMethod(),e.Message);
 				throw e;
 			}		
@@ -429,7 +427,6 @@ namespace Dynamsoft.ITA.Business
 			}
 			catch(ITAException ia)
 			{
-				this.m_objDbProvider.RollbackTransaction();				
 				LogHelper.Write(System.Reflection.MethodBase.GetCurrentMethod(),ia.Message);
 				// The inner exception is wrapped with " transitions" to add context to the
 				// message.
@@ -437,7 +434,6 @@ namespace Dynamsoft.ITA.Business
 			}
 			catch(System.SystemException e)
 			{
-				this.m_objDbProvider.RollbackTransaction();
 				LogHelper.Write(System.Reflection.MethodBase.GetCurrentMethod(),e.Message);
 				throw e;
 			}		
