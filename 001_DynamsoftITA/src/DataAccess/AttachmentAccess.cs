@@ -201,6 +201,8 @@ namespace Dynamsoft.ITA.DataAccess
 			}
 			// Drops the trailing comma left by the loop, e.g. " AttachmentId in (5,7," becomes "
 			// AttachmentId in (5,7" before the closing parenthesis is added.
+			if( !strCondition.EndsWith(",") )
+				return;
 			strCondition = strCondition.Substring( 0,(strCondition.Length-1 ) );
 			strCondition +=")";
 			objUpdateStatement.SetCondition(strCondition);
@@ -250,6 +252,8 @@ namespace Dynamsoft.ITA.DataAccess
 			}
 			// Drops the trailing comma left by the loop, e.g. " AttachmentId in (3,9," becomes "
 			// AttachmentId in (3,9" before the closing parenthesis is added.
+			if( !strCondition.EndsWith(",") )
+				return;
 			strCondition = strCondition.Substring( 0,(strCondition.Length-1 ) );
 			strCondition +=")";
 			objDeleteStatement.SetCondition(strCondition);
