@@ -101,7 +101,7 @@ namespace Dynamsoft.ITA.DataAccess
 			sqlAdd.AddDbParameter(new DbParameter(ReceiverType, (int)enumReceiverType));
 			sqlAdd.AddDbParameter(new DbParameter(UserOrGroupId, iUserOrGroupId));
 			m_objDbProvider.Add(sqlAdd);
-			return iNotificationId;
+			return iNotificationReceiverId;
 		}
 		//Perform the delete operation by specified receiver id. 
 		public void Delete(int iNotificationReceiverId)
