@@ -37,7 +37,8 @@ namespace Dynamsoft.ITA.Framework
             int System.Collections.IComparer.Compare(object x, object y)
             {                const BindingFlags objFlags= BindingFlags.Instance|
                     BindingFlags.Public|
-                    BindingFlags.InvokeMethod;
+                    BindingFlags.InvokeMethod|
+                    BindingFlags.GetProperty;
                 object   objRetX=m_objType.InvokeMember(m_strKey,objFlags,null, x,null);
                 object   objRetY=m_objType.InvokeMember(m_strKey,objFlags,null, y,null);
                 if(m_isAsc==false)
