@@ -49,8 +49,8 @@ namespace Dynamsoft.ITA.Framework
             if (strString == null)
                 return false;
             // Up to 18 digits in all, e.g. iDigitNum 2 allows 16 integer digits and 1-2 fraction
-            // digits; the unescaped "." matches any character.
-            Regex objDigit = new Regex(@"^[+-]{0,1}[0-9]{0,"+(18-iDigitNum)+@"}(.[0-9]{1,"+iDigitNum+"}){0,1}$" );
+            // digits; the fraction must follow a literal ".".
+            Regex objDigit = new Regex(@"^[+-]{0,1}[0-9]{0,"+(18-iDigitNum)+@"}" + (iDigitNum > 0 ? @"(\.[0-9]{1,"+iDigitNum+"}){0,1}" : "") + "$" );
             return objDigit.IsMatch(strString);
         }
 
@@ -151,9 +151,9 @@ namespace Dynamsoft.ITA.Framework
         {
             if (sourceString == null || sourceString == "")
                 return "";
-            // Escapes only double quotes for a JavaScript string literal; backslashes and newlines
-            // stay as they are.
-            string strReturn = sourceString.Replace("\"", "\\\"");
+            // Escapes backslashes, double quotes, line breaks and "</" for a JavaScript string
+            // literal.
+            string strReturn = sourceString.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", "\\r").Replace("\n", "\\n").Replace("</", "<\\/");
             return strReturn;
         }
 
@@ -340,9 +340,9 @@ namespace Dynamsoft.ITA.Framework
             if (url == null || url == string.Empty)
                 return "";
             else if (url.IndexOf("://") != -1)
-                return HttpUtility.UrlEncode(url);
+                return HttpUtility.UrlPathEncode(url);
             else
-                return "http://" + HttpUtility.UrlEncode(url);
+                return "http://" + HttpUtility.UrlPathEncode(url);
         }
 
         // if strValue is &, web.config will reject this request(Request.ValidationError)
