@@ -55,13 +55,14 @@ namespace Dynamsoft.ITA.Framework
             strITAConn = strITAConn.Replace(ITASERVERIP_CONST, strDBServerIP);
             strITAConn = strITAConn.Replace(ITADB_CONST, strDBName);
 
-            // The shared m_objITADbConfig object is changed and then put into session by
-            // reference, so every session gets the same instance and holds the values from the
-            // latest call.
-            m_objITADbConfig.dbConnectionString.Value = strITAConn;
-            m_objITADbConfig.dbServerIP.Value = strDBServerIP;
+            // Each session gets its own config object built from the shared template, so
+            // sessions do not overwrite each other's values.
+            DbConfig objSessionDbConfig = new DbConfig();
+            objSessionDbConfig.dbType.Value = m_objITADbConfig.dbType.Value;
+            objSessionDbConfig.dbConnectionString.Value = strITAConn;
+            objSessionDbConfig.dbServerIP.Value = strDBServerIP;
 
-            System.Web.HttpContext.Current.Session[ITADB_SESSION] = m_objITADbConfig;
+            System.Web.HttpContext.Current.Session[ITADB_SESSION] = objSessionDbConfig;
         }
 
         /// <summary>
