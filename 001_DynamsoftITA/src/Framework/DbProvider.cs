@@ -750,6 +750,7 @@ namespace Dynamsoft.ITA.Framework
                 }
                 catch (SystemException)
                 {
+                    throw;
                 }
                 finally
                 {
@@ -817,6 +818,7 @@ namespace Dynamsoft.ITA.Framework
                         this.m_objConnection.Open();
                     }
 
+                    this.m_objDTCIsolationLevel = il;
                     // Only these four levels are mapped. Any other level leaves the session's
                     // current isolation level in place.
                     if (il == System.Data.IsolationLevel.ReadCommitted)
