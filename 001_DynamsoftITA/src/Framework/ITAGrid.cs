@@ -13,7 +13,7 @@ namespace Dynamsoft.ITA.Framework
     [ToolboxData("<{0}:NewGrid runat =\"server\" id=\"viDataGrid\"></{0}:NewGrid>" +
                 "<asp:TextBox ID=\"txtCurrentPageIndex\" Runat=\"server\" style='display:none' text=\"1\"></asp:TextBox>" +
                 "<asp:TextBox ID=\"txtSortExpression\" Runat=\"server\" style='display:none' text=\"\"></asp:TextBox>" +
-                "<asp:TextBox ID=\"checkBoxValue Runat=\"server\" style='display:none'></asp:TextBox>" +
+                "<asp:TextBox ID=\"checkBoxValue\" Runat=\"server\" style='display:none'></asp:TextBox>" +
                 "<asp:TextBox ID=\"Key\" Runat=\"server\" style='display:none'></asp:TextBox>" +
                 "<asp:TextBox ID=\"changeColumnSeatInfo\" Runat=\"server\" style='display:none'></asp:TextBox>" +
                 "<asp:TextBox ID=\"RadioValue\" Runat=\"server\" style='display:none'></asp:TextBox>" +
@@ -1156,7 +1156,7 @@ namespace Dynamsoft.ITA.Framework
                 }
             }
             rowNumber = truelength;
-            raioVaueLength = radioAllRows.Length / truelength;
+            raioVaueLength = truelength > 0 ? radioAllRows.Length / truelength : 0;
             for (int rowIndex = 0; rowIndex < rowNumber; rowIndex++)
             {
                 if (rowIndex > 0)
@@ -1222,7 +1222,7 @@ namespace Dynamsoft.ITA.Framework
                 tempUrl += "&";
             }
             //concat the url with the parameters of each line
-            string[] urlParaPairs = urlParameters[col].Split('|');//get the parameter-pair
+            string[] urlParaPairs = urlParameters[col] != null ? urlParameters[col].Split('|') : new string[0];//get the parameter-pair
             for (int i = 0; i < urlParaPairs.Length; i++)
             {
                 if (i > 0)
@@ -1248,7 +1248,7 @@ namespace Dynamsoft.ITA.Framework
             //concat the url with extra pageindex
             int thisPageIndex = GetFooterInfo(this.source).GetPageIndex() + 1;
             string tempPageIndex = thisPageIndex.ToString();
-            return tempUrl + "&PageIndex=" + tempPageIndex;
+            return tempUrl + (tempUrl.IndexOf("?") < 0 ? "?" : "&") + "PageIndex=" + tempPageIndex;
         }
         /// <summary>
         /// 取得指定行、列的URL,apply for multi-data with Delete function
@@ -1273,7 +1273,7 @@ namespace Dynamsoft.ITA.Framework
             }
 
             //取得要显示的多值类型的列的值，根据："#name,testid|Delete,0" 类型格式拼成链接
-            string[] urlParaPairs = urlParameters[col].Split('|');//得到参数对
+            string[] urlParaPairs = urlParameters[col] != null ? urlParameters[col].Split('|') : new string[0];//得到参数对
 
             for (int i = 0; i < urlParaPairs.Length; i++)//逐对
             {
@@ -1309,7 +1309,7 @@ namespace Dynamsoft.ITA.Framework
             //concat the url with extra pageindex
             int thisPageIndex = GetFooterInfo(this.source).GetPageIndex() + 1;
             string tempPageIndex = thisPageIndex.ToString();
-            return tempUrl + "&PageIndex=" + tempPageIndex;
+            return tempUrl + (tempUrl.IndexOf("?") < 0 ? "?" : "&") + "PageIndex=" + tempPageIndex;
         }
         #endregion
         #region 设定改变显示页的toolbar
