@@ -312,8 +312,8 @@ namespace Dynamsoft.ITA.Framework
 			IDbDataParameter[] sqlParams = TranslateParameters(dbParamCollection);
 			foreach (IDbDataParameter parameter in sqlParams) 
 			{
-				// Null values and InputOutput parameters are sent as DBNull.
-				if (parameter.Value == null || parameter.Direction == ParameterDirection.InputOutput) 
+				// Null values are sent as DBNull.
+				if (parameter.Value == null) 
 				{
 					parameter.Value = DBNull.Value;
 				}
