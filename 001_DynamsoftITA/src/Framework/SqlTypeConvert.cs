@@ -46,7 +46,7 @@ namespace Dynamsoft.ITA.Framework
 					ret = SqlDbType.Text;break;
 				case DBTYPE.NText:
 					ret = SqlDbType.NText;break;
-				// There is no SqlDbType.Decimal case in To, so converting a Decimal back throws.
+				// Read back through To, a Decimal column comes back as DBTYPE.Decimal.
 				case DBTYPE.Decimal:
 					ret = SqlDbType.Decimal;break;
 				case DBTYPE.DateTime:
@@ -96,6 +96,8 @@ namespace Dynamsoft.ITA.Framework
 					ret = DBTYPE.Text;break;
 				case SqlDbType.NText:
 					ret = DBTYPE.NText;break;
+				case SqlDbType.Decimal:
+					ret = DBTYPE.Decimal;break;
 				case SqlDbType.DateTime:
 					ret = DBTYPE.DateTime;break;
 				case SqlDbType.SmallDateTime:
