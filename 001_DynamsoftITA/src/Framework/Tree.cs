@@ -207,7 +207,7 @@ namespace Dynamsoft.ITA.Framework
                     // A placeholder with the node id is appended before the recursion renders the
                     // children after it. Once it is known whether the node has children, the
                     // placeholder is replaced with the node's opening markup.
-                    string strChildTemplacate = @"@#$#@#$%^&*()~_+" + childNode.Id;
+                    string strChildTemplacate = @"@#$#@#$%^&*()~_+" + childNode.Id + @"@#$#@#$%^&*()~_+";
                     treeHTML.Append(strChildTemplacate);
 
                     //render the node html
