@@ -18,8 +18,9 @@ namespace Dynamsoft.ITA.Framework
 		public static string GetPerfixUrl()
 		{
 			String strAbsUrl = HttpContext.Current.Request.Url.ToString().ToLower();
-			String strPathName = HttpContext.Current.Request.ApplicationPath.ToLower();
-			String strPerfixPath = strAbsUrl.Substring(0, strAbsUrl.IndexOf(strPathName) + strPathName.Length);
+			String strPathName = GetApplicationPath().ToLower();
+			String strAuthority = HttpContext.Current.Request.Url.GetLeftPart(UriPartial.Authority).ToLower();
+			String strPerfixPath = strAbsUrl.Substring(0, strAbsUrl.IndexOf(strPathName, strAuthority.Length) + strPathName.Length);
 
 			return strPerfixPath;
 		}
@@ -169,7 +170,7 @@ namespace Dynamsoft.ITA.Framework
 			if (HttpContext.Current.Request.QueryString["BackUrl"] != null && HttpContext.Current.Request.QueryString["BackUrl"].ToString() != "")
 			{
 				string strEncodedBackUrl = HttpContext.Current.Request.QueryString["BackUrl"].ToString();
-				string strDecodedBackUrl = UrlHelper.Decode(strEncodedBackUrl);
+				string strDecodedBackUrl = UrlHelper.Decode(strEncodedBackUrl).TrimStart('/', '\\');
 				strBackUrl = GetApplicationPath() + "/" + strDecodedBackUrl;
 			}
 			return strBackUrl;
