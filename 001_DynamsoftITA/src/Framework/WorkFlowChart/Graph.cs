@@ -1061,10 +1061,10 @@ namespace Dynamsoft.ITA.Framework.WorkFlowChart
 			{
 				LeftCount[i]=new int[4];
 			}
-			for(int j=0;j<iTransCount-1;j++)
+			for(int j=0;j<iTransCount;j++)
 			{
 				int k=StateGraph.GetSequenceIdByStateId(((Transition)StateGraph.m_aryTransitions[j]).GetOrigStateID());
-				int l=StateGraph.GetSequenceIdByStateId(((Transition)StateGraph.m_aryTransitions[j]).GetOrigStateID());
+				int l=StateGraph.GetSequenceIdByStateId(((Transition)StateGraph.m_aryTransitions[j]).GetDestStateID());
 				if(k>l)
 				{
 					LeftCount[k-1][2]++;
