@@ -829,14 +829,14 @@ namespace Dynamsoft.ITA.UISupport
 
             string strWhere = string.Format(" {0} AND ({1}) AND ITA_Issue_History.ChangedDate >={2}"
                 + " AND ITA_Issue_History.ChangedDate < {3} And ITA_Issue_History.IsStateChange = '1'"
-                , objChartInfo.ProjectId == 0 ? " " : string.Format(" Where ITA_Issue_History.IssueTypeId in ({0})", strIssueTypeIdList)
+                , objChartInfo.ProjectId == 0 ? " Where 1=1 " : string.Format(" Where ITA_Issue_History.IssueTypeId in ({0})", strIssueTypeIdList)
                 , strStartDateWhere, lStartDate, lEndDate
                 );
 
             
             string strWhereInner = string.Format(" {0} AND ({1}) AND IssueHistory.ChangedDate >={2}"
                 + " AND IssueHistory.ChangedDate < {3} And IssueHistory.IsStateChange ='1'"
-                , objChartInfo.ProjectId == 0 ? " " : string.Format(" Where IssueHistory.IssueTypeId in ({0})", strIssueTypeIdList)
+                , objChartInfo.ProjectId == 0 ? " Where 1=1 " : string.Format(" Where IssueHistory.IssueTypeId in ({0})", strIssueTypeIdList)
                 , strStateNameList , lStartDate, lEndDate
                 );
 
@@ -988,7 +988,7 @@ namespace Dynamsoft.ITA.UISupport
             {
                 strIssueTypeIdList = "0";
             }
-            string strSelectString = string.Format("Select Min(CreatedDate)  as CreatedDate from  ITA_Issue Where IssueTypeId in ({0})"
+            string strSelectString = string.Format("Select Min(CreatedDate)  as CreatedDate from  ITA_Issue Where IssueTypeId in ({0}) Having Min(CreatedDate) is not null"
                 , strIssueTypeIdList);
 
             SqlStatement objSqlStatement = new SqlStatement(strSelectString);
@@ -2323,7 +2323,7 @@ namespace Dynamsoft.ITA.UISupport
             string strWhereClausure = string.Format(" {0} AND ({1}) AND ITA_Issue_History.CreatedDate >={2}"
                 + " AND ITA_Issue_History.ChangedDate <= {3} And ITA_Issue_History.IsStateChange = '1'"
                 + " And ITA_Issue_History.IssueId ={4} "                
-                , objChartInfo.ProjectId == 0 ? " " : string.Format(" Where ITA_Issue_History.IssueTypeId in ({0})", strIssueTypeIdList)
+                , objChartInfo.ProjectId == 0 ? " Where 1=1 " : string.Format(" Where ITA_Issue_History.IssueTypeId in ({0})", strIssueTypeIdList)
                 , strStartDateWhere, lStartDate, lEndDate, lIssueId);
 
             for (int i = 0; i < objChartInfo.ColumnIndexToProperty.Length; i++)
