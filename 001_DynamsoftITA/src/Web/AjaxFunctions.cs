@@ -133,6 +133,11 @@ namespace Dynamsoft.ITA.Web
             DbProvider conn = null;
             try
             {
+                User currentUser = AccountController.GetCurrentUser();
+                if (currentUser == null || currentUser.GetUserName() != "Admin")
+                {
+                    throw new ITAException(EnumITAException.enumUserNotLogin);
+                }
                 conn = new DbProvider();
                 string oldPass = Request.Form["OldPassword"];
                 oldPass = Common.DecodeValueInXml(oldPass);
@@ -164,6 +169,11 @@ namespace Dynamsoft.ITA.Web
             DbProvider conn = null;
             try
             {
+                User currentUser = AccountController.GetCurrentUser();
+                if (currentUser == null || currentUser.GetUserName() != "Admin")
+                {
+                    throw new ITAException(EnumITAException.enumUserNotLogin);
+                }
                 conn = new DbProvider();
                 GeneralConfiguration gc = new GeneralConfiguration(conn);
                 gc.SetGeneralConfigurationInfo(false);
@@ -203,6 +213,11 @@ namespace Dynamsoft.ITA.Web
                 strNewProjectName = Common.DecodeValueInXml(strNewProjectName);
                 int iCreateProjectType = int.Parse(Request.Form["CreateProjectType"]);
 
+                User currentUser = AccountController.GetCurrentUser();
+                if (currentUser == null || currentUser.GetUserName() != "Admin")
+                {
+                    throw new ITAException(EnumITAException.enumUserNotLogin);
+                }
                 conn = new DbProvider();
                 bool existError = false;
                 Dynamsoft.ITA.Business.User user = new Dynamsoft.ITA.Business.User("Admin", conn);
