@@ -34,7 +34,7 @@ namespace Dynamsoft.ITA.Web
 
             m_strPath = UrlHelper.GetApplicationPath();
             m_strRequestPageWithoutParameter = UrlHelper.GetAbsoluteUrlWithoutParameter();
-            if (m_strRequestPageWithoutParameter.IndexOf(".aspx") > 0 || m_strRequestPageWithoutParameter.IndexOf(".htm") > 0 || m_strRequestPageWithoutParameter.IndexOf(".html") > 0)
+            if (m_strRequestPageWithoutParameter.IndexOf(".aspx", StringComparison.OrdinalIgnoreCase) > 0 || m_strRequestPageWithoutParameter.IndexOf(".htm", StringComparison.OrdinalIgnoreCase) > 0 || m_strRequestPageWithoutParameter.IndexOf(".html", StringComparison.OrdinalIgnoreCase) > 0)
             {
                 if (!CompareUrl("Login.aspx") && !CompareUrl("Logout.aspx")
                     && !CompareUrl("UserControls/Ajaxfunctions.aspx") && !CompareUrl("UserControls/CreateIssueNav.aspx") && !CompareUrl("UserControls/HomeHead.aspx")
