@@ -99,7 +99,7 @@ namespace Dynamsoft.ITA.Web
 			else if(m_objChartInfo.ChartDisplayType == EnumDisplayType.enumLine)
 			{
 				GraphPane objGraphPane = null;
-				// Only aging and trend charts get a line pane. For any other type, null is added
+				// Only aging and trend charts get a line pane. For any other type, no pane is added
 				// to the master pane.
 				if(m_objChartInfo.ChartType == EnumChartType.enumAging)
 					
@@ -108,6 +108,8 @@ namespace Dynamsoft.ITA.Web
 					if(m_objChartInfo.ChartType == EnumChartType.enumTrend)
 				
 						objGraphPane = CreateLinePane();
+				if(objGraphPane == null)
+					return;
 			
 				mPane.Add(objGraphPane);
 			}
