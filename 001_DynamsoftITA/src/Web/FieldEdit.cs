@@ -154,8 +154,8 @@ namespace Dynamsoft.ITA.Web
 			}
 			catch(ITAException ex)
 			{	
-				// Only the stored name is encoded here; the exception message is appended as is.
-				this.lblErrMessage.Text = this.ERRORMESSAGEPEFIX + "\"" + HttpUtility.HtmlEncode(strFieldName) + "\": " + ex.Message;
+				// Both the stored name and the exception message are encoded here.
+				this.lblErrMessage.Text = this.ERRORMESSAGEPEFIX + "\"" + HttpUtility.HtmlEncode(strFieldName) + "\": " + HttpUtility.HtmlEncode(ex.Message);
 				enumSave = EnumFlag.ITAException;
 				if (ex.GetExceptionEnum().Equals(EnumITAException.enumFieldNotExist))
 				{
