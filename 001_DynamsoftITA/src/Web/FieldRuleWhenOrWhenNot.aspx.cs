@@ -242,8 +242,8 @@ namespace Dynamsoft.ITA.Web
             }
             catch (ITAException ex)
             {
-                // This message is not HTML-encoded, unlike the other error messages on this page.
-                this.lblErrMessage.Text = "Error: " + ex.Message;
+                // This message is HTML-encoded, like the other error messages on this page.
+                this.lblErrMessage.Text = HttpUtility.HtmlEncode("Error: " + ex.Message);
             }
             catch (Exception ex)
             {
