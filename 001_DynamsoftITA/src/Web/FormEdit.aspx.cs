@@ -227,7 +227,7 @@ namespace Dynamsoft.ITA.Web
 			}
 			catch (ITAException exp)
 			{
-				this.lblErrMessage.Text = "Error deleting field \"" + strFieldName + "\": " + exp.Message;
+				this.lblErrMessage.Text = HttpUtility.HtmlEncode("Error deleting field \"" + strFieldName + "\": " + exp.Message);
 			}
 			catch (Exception exp)
 			{
@@ -646,7 +646,7 @@ namespace Dynamsoft.ITA.Web
 			}
 			catch (ITAException exp)
 			{
-                this.lblErrMessage.Text = "Error adding field \"" + strFieldName + "\": " + exp.Message;
+                this.lblErrMessage.Text = HttpUtility.HtmlEncode("Error adding field \"" + strFieldName + "\": " + exp.Message);
 			}
 			catch (Exception exp)
 			{
