@@ -96,8 +96,8 @@ public class IssueMenu : System.Web.UI.UserControl
 				{
 					IssueType issueType=(IssueType)(liIssueTypes[i]);
 					// Drop-down leaves use ids 3100, 3200, ..., under the "3000" parent. With 10
-					// or more issue types the ids reach 4000 and above, the same range used by the
-					// last-used items below.
+					// or more issue types the ids reach 4000 and above; the last-used items below
+					// start above the highest leaf id.
 					int iMenu=3000+(i+1)*100;//plus 100,for leaf in DefaultMenu
 					strLastIssueType+=DrawDropMenu(iMenu.ToString(),issueType.GetName() );
 					str3v+=DrawSwitch(iMenu.ToString(),iProjectId,issueType.GetIssueTypeId());
@@ -112,10 +112,11 @@ public class IssueMenu : System.Web.UI.UserControl
 						IssueType issueType=(IssueType)(lastIssueType[i]);
 						string strIssueTypeName=" Create " + issueType.GetName();
 						string strToolTip = " Create " + issueType.GetName();
-						// Last-used items take ids 3000, 4000, ... Each one also gets its own
+						// Last-used items take multiples of 1000 above the highest drop-down id,
+						// so they never share an id with the parent or a leaf. Each one also gets its own
 						// switch case, so the same issue type may appear in more than one case
 						// under different ids.
-						int j=2000+(i+1)*1000;//active showsubfunction
+						int j=((3000+liIssueTypes.Count*100)/1000+1+i)*1000;//active showsubfunction
 						strSubStyle+=DrawMenu(j.ToString(),strIssueTypeName,iProjectId,issueType.GetIssueTypeId(),path,false,strToolTip);
 						str3v+=DrawSwitch(j.ToString(),iProjectId,issueType.GetIssueTypeId());
 					}
