@@ -487,17 +487,17 @@ namespace Dynamsoft.ITA.Web
 				System.Net.Mail.MailAddress mailAddressFrom = null;
 
 				// The sender is built from whichever of return address and sender name were
-				// entered. If only a name is given, that name is passed to MailAddress as the
-				// address. If neither is given, a fixed literal is used as both address and
-				// display name.
+				// entered. If only a name is given, the recipient address is used with that name
+				// as display name. If neither is given, the recipient address is used with a
+				// fixed literal as display name.
 				if( txtReturnAddress.Value.Trim()=="" && txtSenderName.Value.Trim() != "" )
-					mailAddressFrom = new System.Net.Mail.MailAddress(txtSenderName.Value.Trim());
+					mailAddressFrom = new System.Net.Mail.MailAddress(txtrecipientEmailAddress.Value.Trim(), txtSenderName.Value.Trim());
 				else if( txtSenderName.Value.Trim() == "" && txtReturnAddress.Value.Trim() != "" )
 					mailAddressFrom = new System.Net.Mail.MailAddress(txtReturnAddress.Value.Trim());
 				else if( txtSenderName.Value.Trim() != "" && txtReturnAddress.Value.Trim() != "" )
 					mailAddressFrom = new System.Net.Mail.MailAddress(txtReturnAddress.Value.Trim(), txtSenderName.Value.Trim());
 				else
-					mailAddressFrom = new System.Net.Mail.MailAddress("IssueTrackingAnywhere","IssueTrackingAnywhere");
+					mailAddressFrom = new System.Net.Mail.MailAddress(txtrecipientEmailAddress.Value.Trim(),"IssueTrackingAnywhere");
 
 				System.Net.Mail.MailMessage objMailMessage = new System.Net.Mail.MailMessage();
 				objMailMessage.From = mailAddressFrom;
