@@ -383,7 +383,7 @@ namespace Dynamsoft.ITA.Web
 				GeneralConfiguration generalConfiguration = new GeneralConfiguration(provider);
 				// Hosted installs never send the timeout, so its stored value stays unchanged.
 				if(CommonHosted.CheckIsHosted())
-					generalConfiguration.SetGeneralConfigurationInfo(attachmentMaxSize, ddlTimeZone.SelectedItem.Text, ddlDateFormat.SelectedItem.Text, ddlTimeFormat.SelectedItem.Text);
+					generalConfiguration.SetGeneralConfigurationInfo(Convert.ToInt32(generalConfiguration.GetAttachmentMaxSize()), ddlTimeZone.SelectedItem.Text, ddlDateFormat.SelectedItem.Text, ddlTimeFormat.SelectedItem.Text);
 				else
 					generalConfiguration.SetGeneralConfigurationInfo(attachmentMaxSize, ddlTimeZone.SelectedItem.Text, ddlDateFormat.SelectedItem.Text, ddlTimeFormat.SelectedItem.Text,this.txtTimeout.Text);
 		
