@@ -79,7 +79,7 @@ namespace Dynamsoft.ITA.Web
                 if (transition.GetOrigWorkflowStateId() != 0)
                 {
                     WorkflowState origState = new WorkflowState(transition.GetOrigWorkflowStateId(), dbPro);
-                    lblOrigStateName.Text = origState.GetStateName();
+                    lblOrigStateName.Text = HttpUtility.HtmlEncode(origState.GetStateName());
                 }
                 else
                 {
@@ -87,8 +87,8 @@ namespace Dynamsoft.ITA.Web
                 }
 
                 WorkflowState destState = new WorkflowState(transition.GetDestWorkflowStateId(), dbPro);
-                lblDestStateName.Text = destState.GetStateName();
-                lblPageTitle.Text = "Transition \"" + transition.GetTransitionName() + "\" Management";
+                lblDestStateName.Text = HttpUtility.HtmlEncode(destState.GetStateName());
+                lblPageTitle.Text = "Transition \"" + HttpUtility.HtmlEncode(transition.GetTransitionName()) + "\" Management";
             }  
             catch (ITAException ITAe)
             {
