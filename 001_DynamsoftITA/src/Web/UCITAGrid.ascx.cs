@@ -30,6 +30,7 @@ namespace Dynamsoft.ITA.Web
 			get { return _Source;}
 			set 
 			{ 
+				_Source=value;
 				grdControl.Source=value;
 			}
 		}
@@ -37,7 +38,7 @@ namespace Dynamsoft.ITA.Web
 		public String TableWidth
 		{
 			get { return  tableWidth;}
-			set { grdControl.TableWidth=value;}
+			set { tableWidth=value; grdControl.TableWidth=value;}
 		}
 		public string GetSortInfo()
 		{
