@@ -222,10 +222,18 @@ namespace Dynamsoft.ITA.Web
                     string sEmail = objUser.GetEmail();
                     string sUserName = objUser.GetUserName();
 
-                    // The first hosted provider is replaced here without being closed; only this
-                    // one is closed in finally.
+                    // The first hosted provider is replaced here and closed once ForgotPassword
+                    // is done; the replacement is closed in finally.
+                    DbProvider objFirstDbProvider = objDbProvider;
                     objDbProvider = new DbProvider(CommonHosted.GetHostedDBConfig());
-                    organization.ForgotPassword(lUserId, sEmail, sUserName, strCode);
+                    try
+                    {
+                        organization.ForgotPassword(lUserId, sEmail, sUserName, strCode);
+                    }
+                    finally
+                    {
+                        objFirstDbProvider.CloseConnection();
+                    }
 
                     //Because the DBHostedSetting is create in ForgotPassword, so here reset it.
 					serverIp = organization.GetDBServerIP();
