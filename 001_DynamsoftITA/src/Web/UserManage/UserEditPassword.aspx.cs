@@ -163,7 +163,7 @@ namespace Dynamsoft.ITA.Web.UserManage
 				string strErrMessage=ex.Message;
 				strErrMessage=strErrMessage.Replace("%d",this.m_iPasswordMinLength.ToString());
 				strErrMessage=strErrMessage.Replace("%h",this.m_iPasswordHistoryCount.ToString());
-				lblErrMessage.Text=ERRORMESSAGEPEFIX +"\""+ strUserName +"\": "+ strErrMessage;
+				lblErrMessage.Text=HttpUtility.HtmlEncode(ERRORMESSAGEPEFIX +"\""+ strUserName +"\": "+ strErrMessage);
 
 				//Clear user input
 				txtPassword.Value="";
