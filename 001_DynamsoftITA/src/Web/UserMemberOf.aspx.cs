@@ -181,7 +181,7 @@ namespace Dynamsoft.ITA.Web
 			}
 			catch(ITAException exp)
 			{
-				lblErrMessage.Text = ERRORMESSAGEPEFIX[1] + selectedItem.Text + "\": " + exp.Message;
+				lblErrMessage.Text = ERRORMESSAGEPEFIX[1] + HttpUtility.HtmlEncode(selectedItem.Text) + "\": " + exp.Message;
 			}
 			catch(Exception exp)
 			{
@@ -242,7 +242,7 @@ namespace Dynamsoft.ITA.Web
 			}
 			catch(ITAException exp)
 			{
-				lblErrMessage.Text = ERRORMESSAGEPEFIX[1] + selectedItem.Text + "\": " + exp.Message;			
+				lblErrMessage.Text = ERRORMESSAGEPEFIX[1] + HttpUtility.HtmlEncode(selectedItem.Text) + "\": " + exp.Message;			
 			}
 			catch(Exception exp)
 			{
@@ -311,7 +311,7 @@ namespace Dynamsoft.ITA.Web
 			}
 			catch(ITAException exp)
 			{
-				lblErrMessage.Text = ERRORMESSAGEPEFIX[2] + selectedItem.Text + "\": " + exp.Message;
+				lblErrMessage.Text = ERRORMESSAGEPEFIX[2] + HttpUtility.HtmlEncode(selectedItem.Text) + "\": " + exp.Message;
 			}
 			catch(Exception exp)
 			{
@@ -383,7 +383,7 @@ namespace Dynamsoft.ITA.Web
 			}
 			catch(ITAException exp)
 			{
-				lblErrMessage.Text = ERRORMESSAGEPEFIX[2] + selectedItem.Text + "\": " + exp.Message;
+				lblErrMessage.Text = ERRORMESSAGEPEFIX[2] + HttpUtility.HtmlEncode(selectedItem.Text) + "\": " + exp.Message;
 			}
 			catch(Exception exp)
 			{
