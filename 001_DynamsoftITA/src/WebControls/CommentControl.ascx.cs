@@ -146,7 +146,9 @@ namespace Dynamsoft.ITA.WebControls
 		private void Repeater_Comment_ItemDataBound(object sender, RepeaterItemEventArgs e)
 		{
 			HtmlGenericControl commentContent = (HtmlGenericControl)e.Item.FindControl("CommentContent");
-			commentContent.InnerHtml = DataBinder.Eval(e.Item.DataItem, "Comment").ToString();
+			// Shown as the editor shows a stored value: its line breaks kept, any other tag dropped.
+			string strComment = System.Text.RegularExpressions.Regex.Replace(DataBinder.Eval(e.Item.DataItem, "Comment").ToString(), @"<br\s*/?>", "\n", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+			commentContent.InnerHtml = HttpUtility.HtmlEncode(HttpUtility.HtmlDecode(System.Text.RegularExpressions.Regex.Replace(strComment, "<[^>]*>", ""))).Replace("\n", "<br>");
 		}
 		
 	}
