@@ -145,7 +145,7 @@ namespace ITADBConfig
 					}, null, null);
                 Microsoft.VisualBasic.CompilerServices.NewLateBinding.LateSet(objAppRoot, null, "AccessWrite", new object[]
 					{
-						true
+						false
 					}, null, null);
                 Microsoft.VisualBasic.CompilerServices.NewLateBinding.LateSet(objAppRoot, null, "EnableDirBrowsing", new object[]
 					{
