@@ -426,13 +426,11 @@ namespace Dynamsoft.ITA.Business
 			}
 			catch( ITAException ex )
 			{
-				m_objDbProvider.RollbackTransaction();
 				LogHelper.Write( MethodInfo.GetCurrentMethod(), ex.Message);
 				throw ex;
 			}
 			catch( SystemException ex )
 			{
-				m_objDbProvider.RollbackTransaction();
 				LogHelper.Write( MethodInfo.GetCurrentMethod(), ex.Message);
 				throw ex;
 			}

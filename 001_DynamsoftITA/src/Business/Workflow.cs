@@ -154,7 +154,7 @@ namespace Dynamsoft.ITA.Business
 		}
 
 		/// <summary>
-		/// No transaction is begun here, yet the handlers still call RollbackTransaction.
+		/// No transaction is begun here; the caller rolls back its own.
 		/// </summary>
 		public void CheckTheFieldIsUsedInWorkflow(int iFieldId)
 		{
@@ -164,13 +164,11 @@ namespace Dynamsoft.ITA.Business
 			}			
 			catch(ITAException ex)
 			{
-				m_objDbProvider.RollbackTransaction();
 				LogHelper.Write(MethodInfo.GetCurrentMethod(), ex.Message);
 				throw new ITAException(" workflow", ex);
 			}
 			catch(System.SystemException ex)
 			{
-				m_objDbProvider.RollbackTransaction();
 				LogHelper.Write(MethodInfo.GetCurrentMethod(), ex.Message);
 				throw ex;
 			}
