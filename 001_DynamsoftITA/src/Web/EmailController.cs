@@ -116,16 +116,12 @@ namespace Dynamsoft.ITA.Web
 						if (ret)
 						{
 							MailAddress addfrom = null;
-							// The sender name is used as the address when no return address is
-							// set, so it must be a valid address there.
-							if(objSmtpServer.GetSenderName()!="" && objSmtpServer.GetReturnAddress()==""){
-								addfrom = new MailAddress(objSmtpServer.GetSenderName());
-							}else if(objSmtpServer.GetSenderName()=="" && objSmtpServer.GetReturnAddress()!=""){
+							// With no return address set, each mail is sent from its recipient's
+							// address, as the test mail on the SMTP settings page is.
+							if(objSmtpServer.GetSenderName()=="" && objSmtpServer.GetReturnAddress()!=""){
 								addfrom = new MailAddress(objSmtpServer.GetReturnAddress());
 							}else if(objSmtpServer.GetSenderName()!="" && objSmtpServer.GetReturnAddress()!=""){
 								addfrom = new MailAddress(objSmtpServer.GetReturnAddress(),objSmtpServer.GetSenderName());
-							}else{
-								addfrom = new MailAddress("IssueTrackingAnywhere","IssueTrackingAnywhere");
 							}
 
 							Dynamsoft.ITA.Business.IssueNotificationEmails objIssueNotificationEmails = new Dynamsoft.ITA.Business.IssueNotificationEmails(objDbProvider);
@@ -167,12 +163,15 @@ namespace Dynamsoft.ITA.Web
 											email = addr.address;
 											Msg.To.Add(email);
 										}
+										if(addfrom == null && email != "")
+											Msg.From = new MailAddress(email, objSmtpServer.GetSenderName()!="" ? objSmtpServer.GetSenderName() : "IssueTrackingAnywhere");
 										Msg.Subject = objEmail.GetEmailSubject();
 										Msg.IsBodyHtml = objEmail.IsHTML();
 										Msg.Body = objEmail.GetEmailBody();
 
 										Msg.Sender = Msg.From;
-										Msg.ReplyTo = Msg.From;
+										if(Msg.From != null)
+											Msg.ReplyTo = Msg.From;
 										try
 										{
 											objSmtpClient.Send(Msg);
