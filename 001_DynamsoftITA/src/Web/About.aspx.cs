@@ -25,7 +25,7 @@ namespace Dynamsoft.ITA.Web
 		{
 			
 			// strPath is the application root with a trailing slash, e.g. "/app/".
-			strPath = Request.ApplicationPath + "/";
+			strPath = Request.ApplicationPath.TrimEnd('/') + "/";
 
 			// The hosted build shows its own edition name.
 			if( CommonHosted.CheckIsHosted() )

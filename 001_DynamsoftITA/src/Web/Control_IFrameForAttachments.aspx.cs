@@ -28,7 +28,7 @@ namespace Dynamsoft.ITA.Web
 
 		protected string applicationPath
 		{
-			get { return Request.ApplicationPath;}
+			get { return Request.ApplicationPath.TrimEnd('/');}
 		}
 		protected bool IsView
 		{

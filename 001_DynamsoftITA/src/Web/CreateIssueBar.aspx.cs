@@ -28,9 +28,8 @@ namespace Dynamsoft.ITA.Web
 			try
 			{
 				this.InitHelpLink();
-				// The result has no double slash only while ApplicationPath has no trailing slash;
-				// a root application path of "/" would give "//".
-				string strAppPath=Request.ApplicationPath+"/";
+				// A trailing slash is trimmed first, so a root application path gives "/".
+				string strAppPath=Request.ApplicationPath.TrimEnd('/')+"/";
 				objDbProvider=new DbProvider();
 				int iProjectId=int.Parse(UrlHelper.GetParameter("ProjectId"));
 				// The raw parameter text is kept for page script, while iProjectId above is the

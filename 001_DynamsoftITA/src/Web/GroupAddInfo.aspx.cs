@@ -22,9 +22,8 @@ namespace Dynamsoft.ITA.Web
         private void Page_Load(object sender, System.EventArgs e)
         {
             
-            // ApplicationPath is "/" at a site root, which makes this "//"; under a virtual
-            // directory it is "/app/".
-            string app_path=HttpContext.Current.Request.ApplicationPath+"/";
+            // "/" at a site root; under a virtual directory it is "/app/".
+            string app_path=HttpContext.Current.Request.ApplicationPath.TrimEnd('/')+"/";
             // Each help link differs only in its Page number: 20 for users, 12 for global
             // permissions, 64 for project permissions.
             string strTempUrl=app_path+"Help/index.htm?Page=20";

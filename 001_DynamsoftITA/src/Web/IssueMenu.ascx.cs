@@ -34,12 +34,12 @@ public class IssueMenu : System.Web.UI.UserControl
 
 	private string GetPath()
 	{
-		return Request.ApplicationPath+"/";
+		return Request.ApplicationPath.TrimEnd('/')+"/";
 	}
 
 	private void Page_Load(object sender, System.EventArgs e)
 	{
-		strPath=Request.ApplicationPath+"/";
+		strPath=Request.ApplicationPath.TrimEnd('/')+"/";
 		strControlId=this.ID;
 	}
 
