@@ -82,7 +82,7 @@ namespace Dynamsoft.ITA.Web
 		{		
 			if( Request.QueryString["IsFromHome"] != null && String.Compare(Request.QueryString["IsFromHome"], "True") == 0)
 			{             
-				string strRedirect = UrlHelper.GetBackUrl().Replace("'", "\\'").Replace("\"", "\\\"");
+				string strRedirect = UrlHelper.GetBackUrl().Replace("\\", "\\\\").Replace("'", "\\'").Replace("\"", "\\\"").Replace("</", "<\\/");
 				string strScript = "<script language='javascript'>top.HomeRightFrame.HomeContentFrame.location.href='" + strRedirect + "'</script>";
 				Response.Write(strScript);
 			}
