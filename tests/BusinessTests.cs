@@ -61,5 +61,39 @@ namespace ITA.Tests
             }
             finally { db.CloseConnection(); }
         }
+
+        [Fact]
+        public void EditWithNothingChangedLetsTheNextEditOnItsConnectionCommit()
+        {
+            long issueId = IssueTests.NewIssue("Unchanged");
+            var db = Database.Open();
+            try
+            {
+                var issue = new Issue(issueId, db);
+                issue.Update(1, issue.GetIssueRev(), false, 0, "", null, false, "", null, null);
+                issue = new Issue(issueId, db);
+                issue.SetFieldValue(FieldConstant.Issue_Title, "Changed");
+                issue.Update(1, issue.GetIssueRev(), false, 0, "", new long[0], false, "", new long[0], new long[0]);
+            }
+            finally { db.CloseConnection(); }
+            db = Database.Open();
+            try { Assert.Equal("Changed", new Issue(issueId, db).GetTitle()); }
+            finally { db.CloseConnection(); }
+        }
+
+        [Fact]
+        public void IssueIsRefusedForAnIssueTypeOfAnotherProject()
+        {
+            int otherTypeId, projectId = IssueTests.NewProject(out otherTypeId);
+            IssueTests.NewProject(out otherTypeId);
+            var db = Database.Open();
+            try
+            {
+                var e = Assert.Throws<ITAException>(() => new Issues(db).AddIssue(1, projectId, otherTypeId, false, 0, "", false, "", new long[0],
+                    new[] { FieldConstant.Issue_State, FieldConstant.Issue_Title }, new object[] { "Active", "Misplaced" }));
+                Assert.Equal(EnumITAException.enumIssueTypeNotExist, e.GetExceptionEnum());
+            }
+            finally { db.CloseConnection(); }
+        }
     }
 }

@@ -81,6 +81,20 @@ namespace ITA.Tests
         }
 
         [Fact]
+        public void TestMailWithoutAReturnAddressIsSentFromTheRecipient()
+        {
+            var session = Site.Admin();
+            var page = session.Get("SystemSettingManage/SmtpServer.aspx");
+            string to = Unique("noreturn") + "@example.com";
+            page = session.Submit(page, new Dictionary<string, string> {
+                { page.NameOf("txtServerName"), "127.0.0.1" }, { page.NameOf("txtServerPort"), mailServer.Value.Configuration.Port.ToString() },
+                { page.NameOf("txtReturnAddress"), "" }, { page.NameOf("txtSenderName"), "ITA" }, { page.NameOf("txtConnectionTimeOut"), "10" },
+                { page.NameOf("txtMaxFailTimes"), "5" }, { page.NameOf("txtrecipientEmailAddress"), to } }, eventTarget: "btnSend");
+            Assert.Contains("Email has been sent, please check it!", page.Html);
+            Assert.Equal(to, WaitForMail(to, "Mail Server Testing", 30).From.Mailboxes.Single().Address);
+        }
+
+        [Fact]
         public void SmtpSettingsWithABadPortAreRefused()
         {
             var session = Site.Admin();

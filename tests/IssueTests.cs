@@ -99,5 +99,18 @@ namespace ITA.Tests
             try { Assert.NotEqual("Overwritten", new Issue(issueId, db).GetTitle()); }
             finally { db.CloseConnection(); }
         }
+
+        [Fact]
+        public void CommentShowsItsLineBreaksButNoMarkup()
+        {
+            long issueId = NewIssue("Commented " + Unique());
+            var session = Site.Admin();
+            var form = new IssueForm(session.Get("Issue/IssueEdit.aspx?IssueId=" + issueId));
+            form.Comment = "<b>Seen</b> twice<br>Tom &amp; Jerry";
+            var saved = form.Save(session);
+            Assert.Equal("0", saved.Key);
+            var info = session.Get(saved.Value.Substring("/ITA/".Length));
+            Assert.Contains("Seen twice<br>Tom &amp; Jerry", info.Html);
+        }
     }
 }

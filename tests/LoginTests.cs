@@ -47,5 +47,13 @@ namespace ITA.Tests
             Assert.EndsWith("Login.aspx", page.Url.AbsolutePath);
             Assert.Contains("licen", page.Html, StringComparison.OrdinalIgnoreCase);
         }
+
+        [Fact]
+        public void OnlyTheLoggedInAdministratorMayCheckHisPassword()
+        {
+            var check = new System.Collections.Generic.Dictionary<string, string> { { "ITA_AjaxMethod", "CheckOldPassword" }, { "OldPassword", Site.Encode(Site.AdminPassword) } };
+            Assert.StartsWith("Error:", new WebSession().PostFields("UserControls/AjaxFunctions.aspx", check).Html.Trim());
+            Assert.Equal("True", Site.Admin().PostFields("UserControls/AjaxFunctions.aspx", check).Html.Trim());
+        }
     }
 }

@@ -140,6 +140,19 @@ namespace ITA.Tests
         }
 
         [Fact]
+        public void TrendFromNoStartDateOfAProjectWithoutIssuesHasNoRows()
+        {
+            int issueTypeId, projectId = IssueTests.NewProject(out issueTypeId);
+            var session = Site.Admin();
+            var page = session.Get("Reports/Trend.aspx?ProjectId=" + projectId);
+            // Custom Day with no date: the range starts at the project's first issue.
+            var view = View(session, page, new Dictionary<string, string> { { "ddlStartDate", "5" }, { "txtStartDate", "" } });
+            Assert.EndsWith("Trend.aspx", view.Url.AbsolutePath);
+            Assert.DoesNotContain("Error", view.Html);
+            Assert.Empty(Rows(view));
+        }
+
+        [Fact]
         public void AgingCountsIssuesByHowLongTheyHaveBeenInTheirState()
         {
             var session = Site.Admin();
