@@ -14,8 +14,8 @@ using Xunit;
 
 namespace ITA.Tests
 {
-    /// <summary>SMTP settings and test mail, notifications and their delivery, forgotten password
-    /// (jobs J22, J32, J17). The mail goes to an SMTP server on loopback started here (port from
+    /// <summary>SMTP settings and test mail, notifications and their delivery, forgotten password.
+    /// The mail goes to an SMTP server on loopback started here (port from
     /// ITA_SMTP_PORT, or a free one); it stays up for the rest of the run, so the site's mail thread,
     /// which keeps the settings saved here, goes on delivering without failing while other tests run.</summary>
     public class EmailTests

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace ITA.Tests
 {
-    /// <summary>Field configuration and field rules (job J29). Rules act in the browser: the issue
+    /// <summary>Field configuration and field rules. Rules act in the browser: the issue
     /// form's generated script (Analyze, UISupport/Rule_*.cs) sets the flags and values that
     /// js/IssueForm.js applies, and GetAllowedValues answers the form's list. On save the server acts
     /// only on the posted Empty and ServerDefault flags (IssueField.GetValue); it does not check

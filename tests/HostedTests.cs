@@ -6,7 +6,7 @@ using Xunit;
 
 namespace ITA.Tests
 {
-    /// <summary>Hosted mode (job J1's organisation box and lockout, J17's validation code) on the site that
+    /// <summary>Hosted mode (the login page's organisation box and lockout, the forgotten-password validation code) on the site that
     /// scripts/test starts with ITA_HOSTED=1 at ITA_HOSTED_URL: organisations 1 and 2 (org1@example.com,
     /// org2@example.com) in the hosted database at ITA_HOSTED_CONNECTION, each with its own database.</summary>
     public class HostedTests

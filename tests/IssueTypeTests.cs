@@ -9,7 +9,7 @@ using Xunit;
 
 namespace ITA.Tests
 {
-    /// <summary>Issue types (J28), global fields (J20) and the form layout (J31). A global field is a
+    /// <summary>Issue types, global fields and the form layout. A global field is a
     /// column F&lt;id&gt; of the issue tables and views (Fields.AddField alters them); an issue is
     /// created as the form's script posts it to UserControls/AjaxFunctions.aspx.</summary>
     public class IssueTypeTests
@@ -226,7 +226,7 @@ namespace ITA.Tests
             var session = Site.Admin();
             string query = "IssueTypeId=" + issueTypeId + "&" + Project(projectId);
 
-            // The field joins the issue type (J29's page), then goes on the form as a whole row.
+            // The field joins the issue type (the field configuration page), then goes on the form as a whole row.
             var page = session.Get("ProjectManage/FieldConfigurationManage/FieldListInIssueType.aspx?" + query);
             session.Submit(page, new Dictionary<string, string> { { page.NameOf("ddlFields"), fieldId.ToString() } }, null, "btnAdd");
             page = session.Get("ProjectManage/FormManage/FormEdit.aspx?" + query);

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace ITA.Tests
 {
-    /// <summary>Log in, the first-login wizard, home, log out (jobs J1, J2, J3, J33).</summary>
+    /// <summary>Log in, the first-login wizard, home, log out.</summary>
     public class LoginTests
     {
         [Fact]

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace ITA.Tests
 {
-    /// <summary>Projects and project templates, project permissions (jobs J26, J27).</summary>
+    /// <summary>Projects and project templates, project permissions.</summary>
     public class ProjectTests
     {
         static string Unique(string prefix)

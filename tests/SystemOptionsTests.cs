@@ -8,7 +8,7 @@ using Xunit;
 
 namespace ITA.Tests
 {
-    /// <summary>System options and the licence list (jobs J23, J25).</summary>
+    /// <summary>System options and the licence list.</summary>
     public class SystemOptionsTests
     {
         const string Options = "SystemSettingManage/SystemOptions.aspx";

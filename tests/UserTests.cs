@@ -9,8 +9,8 @@ using Xunit;
 
 namespace ITA.Tests
 {
-    /// <summary>Users, groups, global permissions, own profile and password policy (jobs J16, J18,
-    /// J19, J21, J24). Adding a user meets the licence check that the licence stand-in refuses, so
+    /// <summary>Users, groups, global permissions, own profile and password policy.
+    /// Adding a user meets the licence check that the licence stand-in refuses, so
     /// the tests of what follows start from users put in the database behind it.</summary>
     public class UserTests
     {

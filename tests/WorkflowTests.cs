@@ -8,7 +8,7 @@ using Xunit;
 
 namespace ITA.Tests
 {
-    /// <summary>Workflow: states, transitions, transition permissions and the diagram (job J30).</summary>
+    /// <summary>Workflow: states, transitions, transition permissions and the diagram.</summary>
     public class WorkflowTests
     {
         const string Workflow = "ProjectManage/WorkflowManage/";

@@ -166,7 +166,7 @@ namespace Dynamsoft.ITA.UISupport
                 arl.Add(objGridHeader);
             }
 
-            //Manage. BugID:2232
+            //Manage.
             columnIndex = (int)VillageColumns.Manage;
             // The parameter string maps query names to column indexes, e.g. "IsTemplate,
             // <IsTemplate index>|ProjectOrTemplateId,<id index>", so the link carries both values
@@ -221,7 +221,6 @@ namespace Dynamsoft.ITA.UISupport
             else
             {
                 Projects objProList = new Projects(m_objDbProvider);
-                //权限管理中bug2260处修改.
 				if(tag)//如果用户是全局管理员,则直接填充用户Grid.
 				{
 					objDataList = objProList.GetAllProjects();
@@ -273,7 +272,6 @@ namespace Dynamsoft.ITA.UISupport
                 ProjectPermissions pp = new ProjectPermissions(objTemp.GetId(), m_objDbProvider);
                 if (!m_IsTemplate) // not a template
                 {
-                    //bug2223,start.
                     Boolean projManagPerm = false;
                     // Manage is "1" only when the manage-project check does not throw; for
                     // non-global users already filtered above this is always "1".
@@ -285,7 +283,6 @@ namespace Dynamsoft.ITA.UISupport
                     }
                     catch {}
                     strArrSubItem[(int)VillageColumns.Manage] = projManagPerm ? "1" : "0";
-                    //bug2223,end.
                 }
                 else
                     strArrSubItem[(int)VillageColumns.Manage] = "1";
