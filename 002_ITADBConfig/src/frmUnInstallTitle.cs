@@ -179,15 +179,15 @@ namespace ITADBConfig
 				{
 					publicFun.setLogInfo("Searching for an existing Dynamsoft Issue Tracking Anywhere database ... Find.");
 					int answer = (int)MessageBox.Show(this, "Do you want to keep the existing Dynamsoft Issue Tracking Anywhere database on this server?", "Dynamsoft Issue Tracking Anywhere", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
-					// 6 is DialogResult.Yes, which keeps the database. 2 is DialogResult.Cancel.
+					// Yes keeps the database.
 					// No is the only answer that reaches the delete call.
-					if (answer == 6)
+					if (answer == (int)DialogResult.Yes)
 					{
 						publicFun.setLogInfo("Asking for database's fate ... Keep existing.");
 						result = 3;
 						return result;
 					}
-					if (answer == 2)
+					if (answer == (int)DialogResult.Cancel)
 					{
 						publicFun.setLogInfo("Canceling Dynamsoft Issue Tracking Anywhere Uninstall!");
 						result = 0;

@@ -651,19 +651,19 @@ namespace Dynamsoft.ITA.Business
 						strOld = null;
 						// Fields 1, 2 and 3 set strNew but never set isModifySystemField, so they
 						// cannot trigger a notice here.
-						if(iEventFieldId == 1)
+						if(iEventFieldId == (int)EnumSystemAndCommonField.enumIssueId)
 						{
 							strNew = GetIssueId().ToString();
 						}
-						else if(iEventFieldId == 2)
+						else if(iEventFieldId == (int)EnumSystemAndCommonField.enumProject)
 						{
 							strNew = m_strProjectName;
 						}
-						else if(iEventFieldId == 3)
+						else if(iEventFieldId == (int)EnumSystemAndCommonField.enumIssueType)
 						{
 							strNew = m_strIssueTypeName;
 						}
-						else if(iEventFieldId == 12)
+						else if(iEventFieldId == (int)EnumSystemAndCommonField.enumChangedBy)
 						{
 							strNew = strUserName;
 							if(m_strOldChangedByUserName != strNew)
@@ -671,7 +671,7 @@ namespace Dynamsoft.ITA.Business
 								isModifySystemField = true;
 							}
 						}
-						else if(iEventFieldId == 13)
+						else if(iEventFieldId == (int)EnumSystemAndCommonField.enumChangedDate)
 						{
 							// Formatted as date only from local time, so the condition must be
 							// written in yyyy-MM-dd form.
@@ -679,7 +679,7 @@ namespace Dynamsoft.ITA.Business
 							strNew = aDateTimeHelper.ToDateString(localTime);
 							isModifySystemField = true;
 						}
-						else if(iEventFieldId == 11)
+						else if(iEventFieldId == (int)EnumSystemAndCommonField.enumRev)
 						{
 							strNew = (lRev + 1).ToString();
 							isModifySystemField = true;

@@ -35,7 +35,7 @@ namespace Dynamsoft.ITA.Business
         public void Sort(bool isAsc)
         {
             // Sorts the inner list in place with TabNameComparer. isAsc picks the direction.
-            this.InnerList.Sort(new TabNameComparer((bool)isAsc));
+            this.InnerList.Sort(new TabNameComparer(isAsc));
         }
     }
 

@@ -1050,12 +1050,12 @@ namespace Dynamsoft.ITA.Business
 
 				foreach (DataResultRow drUserInGroup in drtUserInGroup.GetRows())
 				{										
-					Group aGroupSigle = new Group(drUserInGroup.GetInt32(UserInGroupAccess.ParentGroupId), (DbProvider)m_objDbProvider);
+					Group aGroupSigle = new Group(drUserInGroup.GetInt32(UserInGroupAccess.ParentGroupId), m_objDbProvider);
 					aGroup.Add(aGroupSigle);
 				}
 
 				//@@Add the default group Everyone into the return group array 
-				Group aGroupEveryOne = new Group("Everyone", (DbProvider)m_objDbProvider);
+				Group aGroupEveryOne = new Group("Everyone", m_objDbProvider);
 				aGroup.Add(aGroupEveryOne);
 
 				//sort the Group list by name

@@ -68,7 +68,7 @@ namespace Dynamsoft.ITA.DataAccess
 		{
 			AddStatement sqlAdd = new AddStatement();
 			sqlAdd.SetTableName(GetTableName());
-			sqlAdd.AddDbParameter(new DbParameter(IsUser, (int)1));
+			sqlAdd.AddDbParameter(new DbParameter(IsUser, 1));
 			sqlAdd.AddDbParameter(new DbParameter(UserOrGroupId, iUserId));
 			sqlAdd.AddDbParameter(new DbParameter(ParentGroupId, iGroupId));
 			int iUserInGroupId = Convert.ToInt32(m_objDbProvider.AddReturnId(sqlAdd));

@@ -35,8 +35,8 @@ namespace Dynamsoft.ITA.Web
 		/// <summary>
 		/// Kept as strings so they can be compared directly with ListItem values.
 		/// </summary>
-		public string iAgileTemplate = 2.ToString();
-		public string iTeamTemplate = 1.ToString();
+		public string iAgileTemplate = ((int)EnumProjectTemplate.enumAgileTeamProjectTemplate).ToString();
+		public string iTeamTemplate = ((int)EnumProjectTemplate.enumTeamProjectTemplate).ToString();
 		public string Path;
 
 		/// <summary>
