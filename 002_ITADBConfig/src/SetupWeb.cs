@@ -86,7 +86,6 @@ namespace ITADBConfig
                 catch (Exception ex)
                 {
                     Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
-                    Exception e = ex;
                     Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
                 }
 
@@ -195,7 +194,6 @@ namespace ITADBConfig
                 catch (Exception ex)
                 {
                     Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
-                    Exception e = ex;
                     Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
                 }
 
@@ -275,7 +273,6 @@ namespace ITADBConfig
             catch (Exception ex)
             {
                 Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
-                Exception e = ex;
                 Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
             }
             finally

@@ -409,8 +409,7 @@ public partial class frmInstallTitle
                         catch (Exception ex)
                         {
                             ProjectData.SetProjectError(ex);
-                            var ex1 = ex;
-                            publicFun.setLogInfo("Error updating database object:" + ex1.Message);
+                            publicFun.setLogInfo("Error updating database object:" + ex.Message);
                             dMsgRead = null;
                             blnReturn = false;
                             ProjectData.ClearProjectError();
@@ -429,8 +428,7 @@ public partial class frmInstallTitle
         catch (Exception ex)
         {
             ProjectData.SetProjectError(ex);
-            var e = ex;
-            Interaction.MsgBox(e.Message, 0, "Error");
+            Interaction.MsgBox(ex.Message, 0, "Error");
             publicFun.setLogInfo("Update database object ... Failed.");
             publicFun.setLogInfo("The Dynamsoft Issue Tracking Anywhere installation will be canceled.");
             blnReturn = false;
@@ -466,8 +464,7 @@ public partial class frmInstallTitle
         catch (Exception ex)
         {
             ProjectData.SetProjectError(ex);
-            var e = ex;
-            MessageBox.Show(this, e.Message, "Dynamsoft Issue Tracking Anywhere", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            MessageBox.Show(this, ex.Message, "Dynamsoft Issue Tracking Anywhere", MessageBoxButtons.OK, MessageBoxIcon.Error);
             retString = "";
             ProjectData.ClearProjectError();
         }
@@ -533,10 +530,9 @@ public partial class frmInstallTitle
         catch (Exception ex)
         {
             ProjectData.SetProjectError(ex);
-            var e = ex;
             publicFun.setLogInfo("Checking database  ... Failed.");
             publicFun.setLogInfo("The Dynamsoft Issue Tracking Anywhere installation will be canceled.");
-            MessageBox.Show(this, e.Message, "Dynamsoft Issue Tracking Anywhere", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            MessageBox.Show(this, ex.Message, "Dynamsoft Issue Tracking Anywhere", MessageBoxButtons.OK, MessageBoxIcon.Error);
             // Any query error cancels the install.
             retValue = 0;
             ProjectData.ClearProjectError();
@@ -569,7 +565,6 @@ public partial class frmInstallTitle
         catch (Exception ex)
         {
             ProjectData.SetProjectError(ex);
-            var e = ex;
             retString = "";
             ProjectData.ClearProjectError();
         }
@@ -593,8 +588,7 @@ public partial class frmInstallTitle
         catch (Exception ex)
         {
             ProjectData.SetProjectError(ex);
-            var e = ex;
-            MessageBox.Show(this, e.Message, "Dynamsoft Issue Tracking Anywhere", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            MessageBox.Show(this, ex.Message, "Dynamsoft Issue Tracking Anywhere", MessageBoxButtons.OK, MessageBoxIcon.Error);
             retTable = null;
             ProjectData.ClearProjectError();
         }
@@ -636,17 +630,16 @@ public partial class frmInstallTitle
         catch (Exception ex)
         {
             ProjectData.SetProjectError(ex);
-            var e = ex;
             publicFun.setLogInfo("Creating database ... Failed.");
             publicFun.setLogInfo("The Dynamsoft Issue Tracking Anywhere installation will be canceled.");
-            int temp = (int)MessageBox.Show(this, e.Message + "\r\nDo you want to try again?", "Dynamsoft Issue Tracking Anywhere", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
+            int answer = (int)MessageBox.Show(this, ex.Message + "\r\nDo you want to try again?", "Dynamsoft Issue Tracking Anywhere", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
             ProjectData.ClearProjectError();
-            if (temp == (int)DialogResult.Yes) // Yes
+            if (answer == (int)DialogResult.Yes) // Yes
             {
                 retValue = 2;       //Retry
                 return retValue;
             }
-            else if (temp == (int)DialogResult.No) // No
+            else if (answer == (int)DialogResult.No) // No
             {
                 retValue = 0;       //Cancel
                 return retValue;
@@ -748,8 +741,7 @@ public partial class frmInstallTitle
                         catch (Exception ex)
                         {
                             ProjectData.SetProjectError(ex);
-                            var ex1 = ex;
-                            publicFun.setLogInfo("Error creating database object:" + ex1.Message);
+                            publicFun.setLogInfo("Error creating database object:" + ex.Message);
                             dMsgRead = null;
                             blnReturn = false;
                             ProjectData.ClearProjectError();
@@ -768,8 +760,7 @@ public partial class frmInstallTitle
         catch (Exception ex)
         {
             ProjectData.SetProjectError(ex);
-            var e = ex;
-            Interaction.MsgBox(e.Message, 0, "Error");
+            Interaction.MsgBox(ex.Message, 0, "Error");
             publicFun.setLogInfo("Creating database object ... Failed.");
             publicFun.setLogInfo("The Dynamsoft Issue Tracking Anywhere installation will be canceled.");
             blnReturn = false;
@@ -809,8 +800,7 @@ public partial class frmInstallTitle
         catch (Exception ex)
         {
             ProjectData.SetProjectError(ex);
-            var e = ex;
-            Interaction.MsgBox(e.Message, 0, "Error");
+            Interaction.MsgBox(ex.Message, 0, "Error");
             blnReturn = false;
             ProjectData.ClearProjectError();
         }
@@ -839,8 +829,7 @@ public partial class frmInstallTitle
         catch (Exception ex)
         {
             ProjectData.SetProjectError(ex);
-            var e = ex;
-            Interaction.MsgBox(e.Message, 0, "Error");
+            Interaction.MsgBox(ex.Message, 0, "Error");
             blnReturn = false;
             ProjectData.ClearProjectError();
         }
@@ -854,7 +843,6 @@ public partial class frmInstallTitle
     /// </summary>
     private object closeConnection(SqlConnection conn)
     {
-        object closeConnection = default;
         try
         {
             // A null or already closed connection is left alone.
@@ -866,10 +854,9 @@ public partial class frmInstallTitle
         catch (Exception ex)
         {
             ProjectData.SetProjectError(ex);
-            var e = ex;
             ProjectData.ClearProjectError();
         }
 
-        return closeConnection;
+        return null;
     }
 }

@@ -221,8 +221,7 @@ namespace ITADBConfig
 			catch (Exception exception)
 			{
 				ProjectData.SetProjectError(exception);
-				Exception exception2 = exception;
-				MessageBox.Show(exception2.Message, ITA, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+				MessageBox.Show(exception.Message, ITA, MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				publicFun.SaveResult("0");
 				ProjectData.ClearProjectError();
 			}
@@ -277,8 +276,7 @@ namespace ITADBConfig
             catch (Exception exception1)
             {
                 ProjectData.SetProjectError(exception1);
-                Exception exception = exception1;
-                MessageBox.Show(HWND, exception.Message, publicFun.ITA, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                MessageBox.Show(HWND, exception1.Message, publicFun.ITA, MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 ProjectData.ClearProjectError();
             }
 
@@ -312,8 +310,7 @@ namespace ITADBConfig
             catch (Exception exception1)
             {
                 ProjectData.SetProjectError(exception1);
-                Exception exception = exception1;
-                MessageBox.Show(HWND, exception.Message, ITA, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                MessageBox.Show(HWND, exception1.Message, ITA, MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 ProjectData.ClearProjectError();
                 return false;
             }
@@ -338,8 +335,7 @@ namespace ITADBConfig
             catch (Exception exception1)
             {
                 ProjectData.SetProjectError(exception1);
-                Exception exception = exception1;
-                if ((MessageBox.Show(HWND, exception.Message, ITA, MessageBoxButtons.AbortRetryIgnore, MessageBoxIcon.Hand) == DialogResult.Retry))
+                if ((MessageBox.Show(HWND, exception1.Message, ITA, MessageBoxButtons.AbortRetryIgnore, MessageBoxIcon.Hand) == DialogResult.Retry))
                 {
                     ProjectData.ClearProjectError();
                     return 2;
@@ -446,8 +442,7 @@ namespace ITADBConfig
             catch (Exception exception1)
             {
                 ProjectData.SetProjectError(exception1);
-                Exception exception = exception1;
-                Console.WriteLine("Check SQL Server Requirements failed: {0}", exception.Message);
+                Console.WriteLine("Check SQL Server Requirements failed: {0}", exception1.Message);
                 ProjectData.ClearProjectError();
                 return false;
             }
@@ -654,7 +649,6 @@ namespace ITADBConfig
                 catch (Exception exception1)
                 {
                     ProjectData.SetProjectError(exception1);
-                    Exception exception = exception1;
                     ProjectData.ClearProjectError();
                 }
 
@@ -666,7 +660,6 @@ namespace ITADBConfig
                 catch (Exception exception2)
                 {
                     ProjectData.SetProjectError(exception2);
-                    Exception exception = exception2;
                     ProjectData.ClearProjectError();
                 }
 
@@ -678,7 +671,6 @@ namespace ITADBConfig
                 catch (Exception exception3)
                 {
                     ProjectData.SetProjectError(exception3);
-                    Exception exception = exception3;
                     ProjectData.ClearProjectError();
                 }
 
@@ -690,7 +682,6 @@ namespace ITADBConfig
                 catch (Exception exception4)
                 {
                     ProjectData.SetProjectError(exception4);
-                    Exception exception = exception4;
                     ProjectData.ClearProjectError();
                 }
 
@@ -715,15 +706,14 @@ namespace ITADBConfig
             catch (Exception exception5)
             {
                 ProjectData.SetProjectError(exception5);
-                Exception exception = exception5;
-                int str = (int)MessageBox.Show(exception.Message + "\r\nDo you want to try again?", ITA, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
-                if (str == (int)DialogResult.Yes)
+                int answer = (int)MessageBox.Show(exception5.Message + "\r\nDo you want to try again?", ITA, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
+                if (answer == (int)DialogResult.Yes)
                 {
                     nRetVal = 2;
                     ProjectData.ClearProjectError();
                     return nRetVal;
                 }
-                else if (str == (int)DialogResult.No)
+                else if (answer == (int)DialogResult.No)
                 {
                     nRetVal = 0;
                     ProjectData.ClearProjectError();
@@ -776,7 +766,6 @@ namespace ITADBConfig
             catch (Exception exception1)
             {
                 ProjectData.SetProjectError(exception1);
-                Exception exception = exception1;
                 Console.Out.Flush();
                 setLogInfo("Failed ... IIS not found.");
                 setLogInfo("The Dynamsoft Issue Tracking Anywhere installation will be canceled.");
@@ -841,10 +830,9 @@ namespace ITADBConfig
                 catch (Exception exception1)
                 {
                     ProjectData.SetProjectError(exception1);
-                    Exception exception = exception1;
                     setLogInfo("Granting permissions on local folders ... Failed.");
                     setLogInfo("The Dynamsoft Issue Tracking Anywhere installation will be canceled.");
-                    setLogInfo("    " + exception.Message);
+                    setLogInfo("    " + exception1.Message);
                     ProjectData.ClearProjectError();
                     return false;
                 }
@@ -886,7 +874,6 @@ namespace ITADBConfig
             catch (Exception exception1)
             {
                 ProjectData.SetProjectError(exception1);
-                Exception exception = exception1;
                 strContent = "";
                 blnChanged = false;
                 ProjectData.ClearProjectError();
@@ -963,8 +950,7 @@ namespace ITADBConfig
                 catch (Exception exception1)
                 {
                     ProjectData.SetProjectError(exception1);
-                    Exception exception = exception1;
-                    MessageBox.Show(exception.Message, publicFun.ITA, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                    MessageBox.Show(exception1.Message, publicFun.ITA, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                     blnChanged = false;
                     ProjectData.ClearProjectError();
                 }
@@ -1055,9 +1041,8 @@ namespace ITADBConfig
             catch (Exception exception1)
             {                
                 ProjectData.SetProjectError(exception1);
-                Exception exception = exception1;
 
-                MessageBox.Show(exception.Message, publicFun.ITA, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                MessageBox.Show(exception1.Message, publicFun.ITA, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 nRetVal = 0;
                 ProjectData.ClearProjectError();
                 
