@@ -93,7 +93,7 @@ namespace Dynamsoft.ITA.UISupport
 
             GridInfo objGridInfo = new GridInfo();
             // Default sort is by project name ascending when strSortInfo gives nothing usable.
-            int sortColumnIndex = (int)VillageColumns.ProjectId;
+            int sortColumnIndex = (int)ProjectOrTemplateColumns.ProjectId;
             EnumSortType enumSortType = EnumSortType.enumAsc;
 			//解析strSortInfo
             PopulatePublic.DoSortForGrid(strSortInfo, ref sortColumnIndex, ref enumSortType);
@@ -102,7 +102,7 @@ namespace Dynamsoft.ITA.UISupport
             //设置GridHeaderList
             System.Collections.ArrayList arlGridHeaders = GetGridHeaderList(enumSortType, tag);
             // Headers are built before values because the header order decides the visible
-            // columns; the values array is indexed by VillageColumns, not by header position.
+            // columns; the values array is indexed by ProjectOrTemplateColumns, not by header position.
             objGridInfo.SetHeaderList(arlGridHeaders);
             //设置数据
             objGridInfo = LoadValues(objGridInfo, sortColumnIndex, enumSortType,tag);
@@ -118,7 +118,7 @@ namespace Dynamsoft.ITA.UISupport
             GridHeader objGridHeader = null;
             // The id and IsTemplate columns are hidden but must exist, since the Manage and Delete
             // links read their values by column index.
-            int columnIndex = (int)VillageColumns.ProjectOrTemplateId;
+            int columnIndex = (int)ProjectOrTemplateColumns.ProjectOrTemplateId;
             objGridHeader = new GridHeader(columnIndex,
                 "", EnumDisplayFormat.enumPlainText);
             objGridHeader.SetIsVisible(false);
@@ -126,7 +126,7 @@ namespace Dynamsoft.ITA.UISupport
             arl.Add(objGridHeader);
 
             //Hidden IsTemplate.
-            columnIndex = (int)VillageColumns.IsTemplate;
+            columnIndex = (int)ProjectOrTemplateColumns.IsTemplate;
             objGridHeader = new GridHeader(columnIndex,
                 "", EnumDisplayFormat.enumPlainText);
             objGridHeader.SetIsVisible(false);
@@ -134,7 +134,7 @@ namespace Dynamsoft.ITA.UISupport
             arl.Add(objGridHeader);
 
             //Project Identifier.
-            columnIndex = (int)VillageColumns.ProjectId;
+            columnIndex = (int)ProjectOrTemplateColumns.ProjectId;
             objGridHeader = new GridHeader(columnIndex,
                 "Name",
                 EnumDisplayFormat.enumPlainText);
@@ -144,7 +144,7 @@ namespace Dynamsoft.ITA.UISupport
             arl.Add(objGridHeader);
 
             //Project Description.
-            columnIndex = (int)VillageColumns.ProjectDescription;
+            columnIndex = (int)ProjectOrTemplateColumns.ProjectDescription;
             objGridHeader = new GridHeader(columnIndex,
                 "Description",
                 EnumDisplayFormat.enumPlainText);
@@ -156,7 +156,7 @@ namespace Dynamsoft.ITA.UISupport
             if (!m_IsTemplate)
             {
                 //IsActive 
-                columnIndex = (int)VillageColumns.IsActive;
+                columnIndex = (int)ProjectOrTemplateColumns.IsActive;
                 objGridHeader = new GridHeader(columnIndex,
                     "Is Active",
                     EnumDisplayFormat.enumPlainText);
@@ -167,14 +167,14 @@ namespace Dynamsoft.ITA.UISupport
             }
 
             //Manage.
-            columnIndex = (int)VillageColumns.Manage;
+            columnIndex = (int)ProjectOrTemplateColumns.Manage;
             // The parameter string maps query names to column indexes, e.g. "IsTemplate,
             // <IsTemplate index>|ProjectOrTemplateId,<id index>", so the link carries both values
             // of the row.
             objGridHeader = new ImageGridHeader(
                 "Manage", "ProjectManage.aspx", "IsTemplate, "
-                + (int)VillageColumns.IsTemplate + "|ProjectOrTemplateId,"
-                + (int)VillageColumns.ProjectOrTemplateId,
+                + (int)ProjectOrTemplateColumns.IsTemplate + "|ProjectOrTemplateId,"
+                + (int)ProjectOrTemplateColumns.ProjectOrTemplateId,
                 PopulatePublic.GetImageUrl(EnumImageName.enumConfigure), 5, columnIndex);
             arl.Add(objGridHeader);
 
@@ -183,11 +183,11 @@ namespace Dynamsoft.ITA.UISupport
 			if (hasDeleteIcon || m_IsTemplate)
 			{
 				//Delete.
-				columnIndex = (int)VillageColumns.Delete;
+				columnIndex = (int)ProjectOrTemplateColumns.Delete;
 				objGridHeader = new ImageGridHeader("Delete",
 					"ProjectDelete.aspx", "IsTemplate, "
-					+ (int)VillageColumns.IsTemplate + "|ProjectOrTemplateId,"
-					+ (int)VillageColumns.ProjectOrTemplateId,
+					+ (int)ProjectOrTemplateColumns.IsTemplate + "|ProjectOrTemplateId,"
+					+ (int)ProjectOrTemplateColumns.ProjectOrTemplateId,
 						PopulatePublic.GetImageUrl(EnumImageName.enumDelete), 5, columnIndex);
 				arl.Add(objGridHeader);
 			}
@@ -252,21 +252,21 @@ namespace Dynamsoft.ITA.UISupport
             {
                 ProjectOrTemplate objTemp = (ProjectOrTemplate)objDataList[index];
                 AssertHelper.Assert(objTemp != null, "the ProjectOrTemplate cannot be null in ProjectOrTemplateList.");
-                // Eight slots are indexed by VillageColumns values, so every column used below
+                // Eight slots are indexed by ProjectOrTemplateColumns values, so every column used below
                 // must stay below 8.
                 string[] strArrSubItem = new string[8];
-                strArrSubItem[(int)VillageColumns.ProjectOrTemplateId] = objTemp.GetId().ToString();
-                strArrSubItem[(int)VillageColumns.IsTemplate] = m_IsTemplate.ToString();
-                strArrSubItem[(int)VillageColumns.ProjectId] = objTemp.GetName();
-                strArrSubItem[(int)VillageColumns.ProjectDescription] = objTemp.GetDescription();
+                strArrSubItem[(int)ProjectOrTemplateColumns.ProjectOrTemplateId] = objTemp.GetId().ToString();
+                strArrSubItem[(int)ProjectOrTemplateColumns.IsTemplate] = m_IsTemplate.ToString();
+                strArrSubItem[(int)ProjectOrTemplateColumns.ProjectId] = objTemp.GetName();
+                strArrSubItem[(int)ProjectOrTemplateColumns.ProjectDescription] = objTemp.GetDescription();
                 // Templates also fill IsActive, but no header shows it when m_IsTemplate is true.
                 if(objTemp.GetIsActive())
                 {
-                    strArrSubItem[(int)VillageColumns.IsActive] = "True";
+                    strArrSubItem[(int)ProjectOrTemplateColumns.IsActive] = "True";
                 }
                 else
                 {
-                    strArrSubItem[(int)VillageColumns.IsActive] = "False";
+                    strArrSubItem[(int)ProjectOrTemplateColumns.IsActive] = "False";
                 }
                 // Created for every row, but only used for projects.
                 ProjectPermissions pp = new ProjectPermissions(objTemp.GetId(), m_objDbProvider);
@@ -282,12 +282,12 @@ namespace Dynamsoft.ITA.UISupport
                         projManagPerm = true;
                     }
                     catch {}
-                    strArrSubItem[(int)VillageColumns.Manage] = projManagPerm ? "1" : "0";
+                    strArrSubItem[(int)ProjectOrTemplateColumns.Manage] = projManagPerm ? "1" : "0";
                 }
                 else
-                    strArrSubItem[(int)VillageColumns.Manage] = "1";
+                    strArrSubItem[(int)ProjectOrTemplateColumns.Manage] = "1";
 
-                strArrSubItem[(int)VillageColumns.Delete] = "1";
+                strArrSubItem[(int)ProjectOrTemplateColumns.Delete] = "1";
                 arlValues.Add(strArrSubItem);
             }
             // Sorting happens after all rows are built, on the string values, so the sort is

@@ -3,7 +3,7 @@ namespace Dynamsoft.ITA.UISupport
 	/// <summary>
 	/// Slots of a project or template grid row (ProjectOrTemplatePopulate).
 	/// </summary>
-	public enum VillageColumns
+	public enum ProjectOrTemplateColumns
 	{
 		ProjectOrTemplateId = 0,
 		IsTemplate = 1,
