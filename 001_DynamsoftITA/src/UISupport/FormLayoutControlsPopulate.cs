@@ -1045,7 +1045,7 @@ namespace Dynamsoft.ITA.UISupport
             strbHTML.Append("return;}");
             DebugScript.AppendEnter(strbHTML);
 
-            string strAppName = HttpContext.Current.Request.ApplicationPath.TrimEnd('/');
+            string strAppName = UrlHelper.GetApplicationPath();
             string strAjaxPagePath = WebClientDefine.GetAjaxPagePath();
             strbHTML.AppendFormat("var AjaxFunctionUrl = \"{0}{1}\";", strAppName, strAjaxPagePath);
 

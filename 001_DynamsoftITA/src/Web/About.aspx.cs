@@ -25,7 +25,7 @@ namespace Dynamsoft.ITA.Web
 		{
 			
 			// strPath is the application root with a trailing slash, e.g. "/app/".
-			strPath = Request.ApplicationPath.TrimEnd('/') + "/";
+			strPath = UrlHelper.GetApplicationPath() + "/";
 
 			// The hosted build shows its own edition name.
 			if( CommonHosted.CheckIsHosted() )

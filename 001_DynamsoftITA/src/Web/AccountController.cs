@@ -200,7 +200,7 @@ namespace Dynamsoft.ITA.Web
 								if (gc.GetIsFirstLogin())
 								{
 									//Wizard.aspx
-									retUrl = HttpContext.Current.Request.ApplicationPath.TrimEnd('/') + "/Wizard.aspx";
+									retUrl = UrlHelper.GetApplicationPath() + "/Wizard.aspx";
 								}
 							}
 							return retUrl;
@@ -247,7 +247,7 @@ namespace Dynamsoft.ITA.Web
 						if (gc.GetIsFirstLogin())
 						{
 							//Wizard.aspx
-							retUrl = HttpContext.Current.Request.ApplicationPath.TrimEnd('/') + "/Wizard.aspx";
+							retUrl = UrlHelper.GetApplicationPath() + "/Wizard.aspx";
 						}
 					}
 

@@ -22,8 +22,8 @@ namespace Dynamsoft.ITA.Web
 		private void Page_Load(object sender, System.EventArgs e)
 		{
 			// ApplicationPath has no trailing slash on a virtual directory but is "/" at the site
-			// root, so any trailing slash is trimmed before one is added.
-			path = Request.ApplicationPath.TrimEnd('/') + "/";
+			// root; GetApplicationPath gives "" there, so one slash is added.
+			path = UrlHelper.GetApplicationPath() + "/";
 
 			IsHosted = CommonHosted.CheckIsHosted();
 

@@ -299,7 +299,7 @@ namespace Dynamsoft.ITA.Web
                     {
                         iCurrentUserId = AccountController.GetCurrentUser().GetUserId();
                     }
-                    Response.Write(homeTree.GetTree(Request.ApplicationPath.TrimEnd('/') + "/", iCurrentUserId));
+                    Response.Write(homeTree.GetTree(UrlHelper.GetApplicationPath() + "/", iCurrentUserId));
                 }
 			}
 			catch(System.Exception e)
@@ -367,7 +367,7 @@ namespace Dynamsoft.ITA.Web
             {
                 Response.Write("<ErrorType>2</ErrorType>");
                 string strLoginUrl = string.Format(
-                    "{0}/Login.aspx?action=timeout", Request.ApplicationPath.TrimEnd('/'));
+                    "{0}/Login.aspx?action=timeout", UrlHelper.GetApplicationPath());
                 Response.Write("<Body>");
                     Response.Write(
                         Common.EncodeValueInXml(strLoginUrl));
@@ -499,7 +499,7 @@ namespace Dynamsoft.ITA.Web
             {
                 Response.Write("<ErrorType>2</ErrorType>");
                 string strLoginUrl = string.Format(
-                    "{0}/Login.aspx?action=timeout", Request.ApplicationPath.TrimEnd('/'));
+                    "{0}/Login.aspx?action=timeout", UrlHelper.GetApplicationPath());
                 Response.Write("<Body>");
                 Response.Write(
                     Common.EncodeValueInXml(strLoginUrl));
@@ -653,7 +653,7 @@ namespace Dynamsoft.ITA.Web
             {
                 Response.Write("<ErrorType>2</ErrorType>");
                 string strLoginUrl = string.Format(
-                    "{0}/Login.aspx?action=timeout", Request.ApplicationPath.TrimEnd('/'));
+                    "{0}/Login.aspx?action=timeout", UrlHelper.GetApplicationPath());
                 Response.Write("<Body>");
                 Response.Write(
                     Common.EncodeValueInXml(strLoginUrl));
@@ -711,7 +711,7 @@ namespace Dynamsoft.ITA.Web
                     comment, alNewAttachmentId, arrFieldIds, arrValues);
 
                 string newIssueUrl = string.Format(
-                    "{0}/Issue/IssueInfo.aspx?IssueId={1}", Request.ApplicationPath.TrimEnd('/'), newIssueId);
+                    "{0}/Issue/IssueInfo.aspx?IssueId={1}", UrlHelper.GetApplicationPath(), newIssueId);
                 IssueGridParameter objIssueParm = new IssueGridParameter();
                 objIssueParm.Reset();
                 Response.Write("<ErrorType>0</ErrorType>");
@@ -747,7 +747,7 @@ namespace Dynamsoft.ITA.Web
             {
                 Response.Write("<ErrorType>2</ErrorType>");
                 string strLoginUrl = string.Format(
-                    "{0}/Login.aspx?action=timeout", Request.ApplicationPath.TrimEnd('/'));
+                    "{0}/Login.aspx?action=timeout", UrlHelper.GetApplicationPath());
                 Response.Write("<Body>");
                 Response.Write(
                     Common.EncodeValueInXml(strLoginUrl));
@@ -806,7 +806,7 @@ namespace Dynamsoft.ITA.Web
                     linkDescription, alDeleteLinkIds, isAddComment, comment,
                     alNewAttachmentId, alDeletedAttachmentId);
                 string issueUrl = string.Format(
-                    "{0}/Issue/IssueInfo.aspx?IssueId={1}", Request.ApplicationPath.TrimEnd('/'), iIssueId);
+                    "{0}/Issue/IssueInfo.aspx?IssueId={1}", UrlHelper.GetApplicationPath(), iIssueId);
                 Response.Write("<ErrorType>0</ErrorType>");
                 Response.Write("<Body>");
                 Response.Write(

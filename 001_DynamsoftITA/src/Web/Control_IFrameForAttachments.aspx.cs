@@ -28,7 +28,7 @@ namespace Dynamsoft.ITA.Web
 
 		protected string applicationPath
 		{
-			get { return Request.ApplicationPath.TrimEnd('/');}
+			get { return UrlHelper.GetApplicationPath();}
 		}
 		protected bool IsView
 		{

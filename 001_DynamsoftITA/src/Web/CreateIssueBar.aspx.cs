@@ -28,8 +28,8 @@ namespace Dynamsoft.ITA.Web
 			try
 			{
 				this.InitHelpLink();
-				// A trailing slash is trimmed first, so a root application path gives "/".
-				string strAppPath=Request.ApplicationPath.TrimEnd('/')+"/";
+				// GetApplicationPath is "" at a site root, so a root application path gives "/".
+				string strAppPath=UrlHelper.GetApplicationPath()+"/";
 				objDbProvider=new DbProvider();
 				int iProjectId=int.Parse(UrlHelper.GetParameter("ProjectId"));
 				// The raw parameter text is kept for page script, while iProjectId above is the

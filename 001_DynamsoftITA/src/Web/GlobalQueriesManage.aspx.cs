@@ -25,7 +25,7 @@ namespace Dynamsoft.ITA.Web {
             HomeInit(new HomeTreeParameter(EnumHomeTreeNodeType.Home_GlobalQueries));
             lblPageTitle.Text = "Queries";
 
-            path = Request.ApplicationPath.TrimEnd('/') + "/";
+            path = UrlHelper.GetApplicationPath() + "/";
 
             // The IsPublic values match the case-insensitive "True" check in QueryList.
             strNavText = UICommon.DrawNav("Queries/QueryList.aspx?IsPublic=True", "Public Queries", path);

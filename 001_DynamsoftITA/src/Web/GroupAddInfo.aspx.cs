@@ -23,7 +23,7 @@ namespace Dynamsoft.ITA.Web
         {
             
             // "/" at a site root; under a virtual directory it is "/app/".
-            string app_path=HttpContext.Current.Request.ApplicationPath.TrimEnd('/')+"/";
+            string app_path=UrlHelper.GetApplicationPath()+"/";
             // Each help link differs only in its Page number: 20 for users, 12 for global
             // permissions, 64 for project permissions.
             string strTempUrl=app_path+"Help/index.htm?Page=20";

@@ -25,7 +25,7 @@ namespace Dynamsoft.ITA.Web
 
                     // The application path plus "/" is the base that the relative node URLs are
                     // resolved against.
-                    this.litTree.InnerHtml = "<div id=\"tree\" class=\"treeC\">" + this.LoadTreeData(iCurrentUserId).RenderTree(Request.ApplicationPath.TrimEnd('/') + "/") + "</div>";
+                    this.litTree.InnerHtml = "<div id=\"tree\" class=\"treeC\">" + this.LoadTreeData(iCurrentUserId).RenderTree(UrlHelper.GetApplicationPath() + "/") + "</div>";
                 }
             }
             catch (ITAException)

@@ -35,7 +35,7 @@ namespace Dynamsoft.ITA.Web
 			String pageType  = this.PageType;
 			// The path ends with "/" so the markup can append relative resource paths. At the site
 			// root this gives "//".
-			this.pagePath = this.Request.ApplicationPath.TrimEnd('/') + "/";
+			this.pagePath = Dynamsoft.ITA.Framework.UrlHelper.GetApplicationPath() + "/";
 		}
 
 		#region Web Form Designer generated code

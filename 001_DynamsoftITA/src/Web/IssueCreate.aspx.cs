@@ -73,7 +73,7 @@ namespace Dynamsoft.ITA.Web
                     catch (System.Exception ex)
                     {
                         strErrMess = HttpUtility.HtmlEncode("Error adding issue: " + ex.Message);
-                        String strAppPath = System.Web.HttpContext.Current.Request.ApplicationPath.TrimEnd('/') + "/";
+                        String strAppPath = UrlHelper.GetApplicationPath() + "/";
                         String fieldMappingsPage = strAppPath + "ProjectManage/WorkflowManage/StateList.aspx?IssueTypeId=" + iIssueTypeId;
                         ITAException itaException = ex as ITAException;
                         // A state field with no values is the only error given the friendly page
@@ -102,7 +102,7 @@ namespace Dynamsoft.ITA.Web
                 if (enumFlag == EnumFlag.ITAException)
                 {
                     String toPageUrl = "HomeManage.aspx";
-                    String strAppPath = System.Web.HttpContext.Current.Request.ApplicationPath.TrimEnd('/') + "/";
+                    String strAppPath = UrlHelper.GetApplicationPath() + "/";
 
                     //点击Go to state management将会跳转到这个页面                    
                     String secondLinkUrl = strAppPath + "ProjectManage/WorkflowManage/StateList.aspx?IssueTypeId=" + iIssueTypeId;

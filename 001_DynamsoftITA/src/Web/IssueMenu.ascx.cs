@@ -34,12 +34,12 @@ public class IssueMenu : System.Web.UI.UserControl
 
 	private string GetPath()
 	{
-		return Request.ApplicationPath.TrimEnd('/')+"/";
+		return UrlHelper.GetApplicationPath()+"/";
 	}
 
 	private void Page_Load(object sender, System.EventArgs e)
 	{
-		strPath=Request.ApplicationPath.TrimEnd('/')+"/";
+		strPath=UrlHelper.GetApplicationPath()+"/";
 		strControlId=this.ID;
 	}
 

@@ -19,7 +19,7 @@ namespace Dynamsoft.ITA.Web
         {
             // Application root with a trailing slash, used by the footer markup to build its
             // links.
-            pagePath = Request.ApplicationPath.TrimEnd('/') + '/';
+            pagePath = UrlHelper.GetApplicationPath() + '/';
         }
 
 		#region Web Form Designer generated code

@@ -54,7 +54,7 @@ namespace Dynamsoft.ITA.Web
 
             // Gives the application root with a trailing slash, for example "/ita/". Logout.aspx
             // is resolved against it.
-            strPagePath = Request.ApplicationPath.TrimEnd('/') + '/';
+            strPagePath = UrlHelper.GetApplicationPath() + '/';
             try
             {
                 User objCurrentUser = AccountController.GetCurrentUser();

@@ -24,7 +24,7 @@ namespace Dynamsoft.ITA.Web
 
         private void Page_Load(object sender, System.EventArgs e)
         {
-            string strPath = System.Web.HttpContext.Current.Request.ApplicationPath.TrimEnd('/') +"/";   
+            string strPath = UrlHelper.GetApplicationPath() +"/";   
             if (Request.QueryString["IsTemplate"] != null && Request.QueryString["IsTemplate"].ToUpper() == "True".ToUpper())
             {
                 this.lblAddProject.InnerText =  "Add Project Template";

@@ -29,7 +29,7 @@ namespace Dynamsoft.ITA.Web {
 
                 // The application root with a trailing slash; DrawNav gets this as the base for
                 // the relative links.
-                path = Request.ApplicationPath.TrimEnd('/') + "/";
+                path = UrlHelper.GetApplicationPath() + "/";
 
                 int iProjectId = int.Parse(UrlHelper.GetParameter("ProjectId"));
                 HomeInit(new HomeTreeParameter(EnumHomeTreeNodeType.Home_Project, iProjectId, 0, 0));

@@ -32,7 +32,7 @@ namespace Dynamsoft.ITA.Web
 			{
                 InitHelpLink();
                 // The path always ends in a slash. An application path of /ita gives /ita/.
-                path = Request.ApplicationPath.TrimEnd('/') + "/";
+                path = UrlHelper.GetApplicationPath() + "/";
                 
 				int iProjectId=int.Parse(UrlHelper.GetParameter("ProjectId"));
 				HomeInit(new HomeTreeParameter(EnumHomeTreeNodeType.Home_Project_Queries,iProjectId,0,0));

@@ -70,7 +70,7 @@ public class QueryResult : HomeBasePage
 			}
 			InitGrid();
 
-			btnPrint.HRef = Request.ApplicationPath.TrimEnd('/')+"/Queries/IssueListPrint.aspx?QueryId="
+			btnPrint.HRef = UrlHelper.GetApplicationPath()+"/Queries/IssueListPrint.aspx?QueryId="
 							+UrlHelper.GetParameter("QueryId")
 							+"&SearchScope="+ddlSearchScope.SelectedValue
 							+"&SearchContent="+HttpUtility.UrlEncode(txtSearchContent.Value.Trim())
@@ -317,7 +317,7 @@ public class QueryResult : HomeBasePage
 			
 			#endregion
 
-			btnPrint.HRef = Request.ApplicationPath.TrimEnd('/')+"/Queries/IssueListPrint.aspx?QueryId="
+			btnPrint.HRef = UrlHelper.GetApplicationPath()+"/Queries/IssueListPrint.aspx?QueryId="
 				+UrlHelper.GetParameter("QueryId")
 				+"&SearchScope="+ddlSearchScope.SelectedValue
 				+"&SearchContent="+HttpUtility.UrlEncode(txtSearchContent.Value.Trim())

@@ -36,7 +36,7 @@ namespace Dynamsoft.ITA.Web
 			// unparsable id gives project 0.
 			HomeInit(new HomeTreeParameter(EnumHomeTreeNodeType.Home_Project_Report,GetProjectId(),0,0));
 
-			string appPath = Request.ApplicationPath.TrimEnd('/') + "/";
+			string appPath = UrlHelper.GetApplicationPath() + "/";
 			
 			// Each link carries the same ProjectId so the chart pages open for this project; the
 			// links are built relative to the application root.

@@ -41,7 +41,7 @@ namespace Dynamsoft.ITA.Web
 				if (m_objTree != null)
 				{
 					PerProcessing(ref m_objTree);
-					litTree.Text = m_objTree.RenderTree(this.Request.ApplicationPath.TrimEnd('/') + "/");
+					litTree.Text = m_objTree.RenderTree(UrlHelper.GetApplicationPath() + "/");
 				}
 			}
 			catch (ITAException exp)

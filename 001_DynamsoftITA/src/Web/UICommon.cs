@@ -799,9 +799,9 @@ namespace Dynamsoft.ITA.Web
 
             }
 
-            // Builds the link from the application root. Any trailing slash is trimmed before one
-            // is appended, so a root ApplicationPath of "/" produces "/Help/...".
-            string physicalAddress = System.Web.HttpContext.Current.Request.ApplicationPath.TrimEnd('/') + "/";  
+            // Builds the link from the application root. GetApplicationPath is "" at a site root,
+            // so a root ApplicationPath of "/" produces "/Help/...".
+            string physicalAddress = UrlHelper.GetApplicationPath() + "/";  
             string sHelpPageUrl = physicalAddress + "Help/index.htm?Page=";
             // PageId is never empty on the shown paths, so this always returns a help URL.
             if (PageId != string.Empty)

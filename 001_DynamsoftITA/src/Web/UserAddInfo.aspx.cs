@@ -21,7 +21,7 @@ namespace Dynamsoft.ITA.Web
 
 		private void Page_Load(object sender, System.EventArgs e)
 		{
-			string strHelpRoot = HttpContext.Current.Request.ApplicationPath.TrimEnd('/') + "/";
+			string strHelpRoot = Dynamsoft.ITA.Framework.UrlHelper.GetApplicationPath() + "/";
 			string strGroupAssignHelpLink = strHelpRoot + "Help/index.htm?Page=120";
 			string strGlobalPermissionLink = strHelpRoot + "Help/index.htm?Page=12";
 			string strProjectPermissionLink = strHelpRoot + "Help/index.htm?Page=64";

@@ -27,7 +27,7 @@ namespace Dynamsoft.ITA.Web
 
         private void Page_Load(object sender, System.EventArgs e)
         {
-            string appName = HttpContext.Current.Request.ApplicationPath.TrimEnd('/') + "/";
+            string appName = UrlHelper.GetApplicationPath() + "/";
 
             try
             {

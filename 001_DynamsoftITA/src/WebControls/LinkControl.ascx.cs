@@ -76,7 +76,7 @@ namespace Dynamsoft.ITA.WebControls
         {
             get
             {
-                return this.Request.ApplicationPath.TrimEnd('/');
+                return UrlHelper.GetApplicationPath();
             }
         }
 
