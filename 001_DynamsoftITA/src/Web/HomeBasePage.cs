@@ -135,7 +135,7 @@ namespace Dynamsoft.ITA.Web
 		/// <summary>
 		/// Escapes a value for use inside a quoted JavaScript string in an inline script block.
 		/// </summary>
-		private static string EncodeJsString(string value)
+		protected static string EncodeJsString(string value)
 		{
 			if (value == null)
 			{

@@ -29,7 +29,7 @@ namespace Dynamsoft.ITA.Web
 				string strUrl = UrlHelper.GetApplicationPath() + "/" + AccountController.GetCurrentUser().GetLastTreePath();
 				AccountController.ClearEnterHomeFirstTimeWhenLoginInfo();
 
-                string strHtml = @"<HTML><Body><script language='javascript'>top.HomeRightFrame.HomeContentFrame.location.href='" + JsEscape(strUrl) + @"'</script></Body></HTML>";
+                string strHtml = @"<HTML><Body><script language='javascript'>top.HomeRightFrame.HomeContentFrame.location.href='" + EncodeJsString(strUrl) + @"'</script></Body></HTML>";
                 Response.Write(strHtml);
                 Response.End();
 				return;
@@ -95,19 +95,6 @@ namespace Dynamsoft.ITA.Web
 
             }
             
-        }
-
-        private static string JsEscape(string s)
-        {
-            System.Text.StringBuilder sb = new System.Text.StringBuilder();
-            foreach(char c in s)
-            {
-                if(char.IsLetterOrDigit(c) || "/.?=&-_:%#+,;~".IndexOf(c) != -1)
-                    sb.Append(c);
-                else
-                    sb.Append("\\u" + ((int)c).ToString("x4"));
-            }
-            return sb.ToString();
         }
 
         override protected void OnInit(EventArgs e)
