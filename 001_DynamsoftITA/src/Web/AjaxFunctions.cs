@@ -128,16 +128,24 @@ namespace Dynamsoft.ITA.Web
             Response.Write(strOut);
         }
 
+        /// <summary>
+        /// The start-up wizard's calls are for the logged-in built-in administrator only.
+        /// </summary>
+        private static void CheckCurrentUserIsAdmin()
+        {
+            User currentUser = AccountController.GetCurrentUser();
+            if (currentUser == null || currentUser.GetUserName() != "Admin")
+            {
+                throw new ITAException(EnumITAException.enumUserNotLogin);
+            }
+        }
+
         private void CheckOldPassword()
         {
             DbProvider conn = null;
             try
             {
-                User currentUser = AccountController.GetCurrentUser();
-                if (currentUser == null || currentUser.GetUserName() != "Admin")
-                {
-                    throw new ITAException(EnumITAException.enumUserNotLogin);
-                }
+                CheckCurrentUserIsAdmin();
                 conn = new DbProvider();
                 string oldPass = Request.Form["OldPassword"];
                 oldPass = Common.DecodeValueInXml(oldPass);
@@ -169,11 +177,7 @@ namespace Dynamsoft.ITA.Web
             DbProvider conn = null;
             try
             {
-                User currentUser = AccountController.GetCurrentUser();
-                if (currentUser == null || currentUser.GetUserName() != "Admin")
-                {
-                    throw new ITAException(EnumITAException.enumUserNotLogin);
-                }
+                CheckCurrentUserIsAdmin();
                 conn = new DbProvider();
                 GeneralConfiguration gc = new GeneralConfiguration(conn);
                 gc.SetGeneralConfigurationInfo(false);
@@ -213,11 +217,7 @@ namespace Dynamsoft.ITA.Web
                 strNewProjectName = Common.DecodeValueInXml(strNewProjectName);
                 int iCreateProjectType = int.Parse(Request.Form["CreateProjectType"]);
 
-                User currentUser = AccountController.GetCurrentUser();
-                if (currentUser == null || currentUser.GetUserName() != "Admin")
-                {
-                    throw new ITAException(EnumITAException.enumUserNotLogin);
-                }
+                CheckCurrentUserIsAdmin();
                 conn = new DbProvider();
                 bool existError = false;
                 Dynamsoft.ITA.Business.User user = new Dynamsoft.ITA.Business.User("Admin", conn);
