@@ -128,6 +128,10 @@ namespace ITA.Tests
         {
             string title = "Watched " + Unique();
             long issueId = IssueTests.NewIssue(title);
+            int watcher = Site.AddUserBehindLicenceCheck("watcher" + Unique(), "pw");
+            var db = Database.Open();
+            try { new IssueWatches(db).Add(watcher, issueId); }
+            finally { db.CloseConnection(); }
             var session = Site.Admin();
             var watch = session.Get("Issue/IssueWatch.aspx?IssueId=" + issueId);
             Assert.Contains("Are you sure to start watching the issue &quot;" + title + "&quot;?", watch.Html);
@@ -138,6 +142,10 @@ namespace ITA.Tests
             Assert.Contains("Are you sure to stop watching the issue &quot;" + title + "&quot;?", watch.Html);
             info = session.Submit(watch, eventTarget: "btnYes");
             Assert.Contains(">Start Watch<", info.Html);
+            // Only the administrator's own watch stops.
+            db = Database.Open();
+            try { Assert.True(new IssueWatches(db).IsExist(watcher, issueId)); }
+            finally { db.CloseConnection(); }
         }
 
         [Fact]

@@ -178,7 +178,13 @@ namespace Dynamsoft.ITA.Web
                 IssueWatches objIssueWatches = new IssueWatches(objDb);
                 if (this.IsWatchExist())
                 {
-                    objIssueWatches.DeleteByIssueId(this.GetIssueId());
+                    foreach (Business.IssueWatch objIssueWatch in objIssueWatches.GetWatcherListByIssueId(this.GetIssueId()))
+                    {
+                        if (objIssueWatch.GetUserId() == AccountController.GetCurrentUserId())
+                        {
+                            objIssueWatches.DeleteByWatchId(objIssueWatch.GetWatchId());
+                        }
+                    }
                 }
                 else
                 {
