@@ -124,9 +124,10 @@ namespace ITA.Tests
             finally { hosted.CloseConnection(); }
             Assert.True(failures > 1 && lockTime > 0);
 
-            var session = new WebSession();
+            // Each attempt comes from a new session: the count belongs to the account.
             for (int i = 0; i < failures; i++)
-                Assert.Contains("invalid user name or password", LogIn(session, "1", "wrong").Html);
+                Assert.Contains("invalid user name or password", LogIn(new WebSession(), "1", "wrong").Html);
+            var session = new WebSession();
             var page = LogIn(session, "1", "admin");
             Assert.EndsWith("Login.aspx", page.Url.AbsolutePath);
             Assert.Contains("Your account has been locked", page.Html);

@@ -298,6 +298,13 @@ namespace Dynamsoft.ITA.Web
             return lOrganizationId;
 
         }
+        // The fail count and lock time are kept for the account typed in (organization and user
+        // name), not for the browser's session, so a new session does not start the count again.
+        private string LoginKey(string strName)
+        {
+            return strName + ":" + txtOrganizationId.Text.Trim().ToLower() + ":" + txtUserName.Text.Trim().ToLower();
+        }
+
         //Return true: Check pass
         //Return false: Lock pass
         private bool CheckFailLoginTime()
@@ -309,7 +316,7 @@ namespace Dynamsoft.ITA.Web
             {
                 if (IsHosted)
                 {
-                    if (Session["_Login_FailTime"] != null)
+                    if (Application[LoginKey("_Login_FailTime")] != null)
                     {
                         dbHosted = new Framework.DbProvider(Framework.CommonHosted.GetHostedDBConfig());
 
@@ -320,13 +327,13 @@ namespace Dynamsoft.ITA.Web
 
                         if (iHowManyFailedLogInTimesWillLockAccount != 0 && iHowManyFailedLogInTimesWillLockAccount != 1)
                         {
-                            if ((int)Session["_Login_FailTime"] >= iHowManyFailedLogInTimesWillLockAccount)
+                            if ((int)Application[LoginKey("_Login_FailTime")] >= iHowManyFailedLogInTimesWillLockAccount)
                             {
-                                if (Session["_Login_LockTime"] != null)
+                                if (Application[LoginKey("_Login_LockTime")] != null)
                                 {
-                                    if (Convert.ToDateTime((Session["_Login_LockTime"])).AddMinutes(iLockTimes) < DateTime.Now)
+                                    if (Convert.ToDateTime((Application[LoginKey("_Login_LockTime")])).AddMinutes(iLockTimes) < DateTime.Now)
                                     {
-                                        Session["_Login_FailTime"] = 0;
+                                        Application[LoginKey("_Login_FailTime")] = 0;
                                         bPass = true;
                                         return bPass;
                                     }
@@ -385,23 +392,23 @@ namespace Dynamsoft.ITA.Web
                 strRedirectUrl = objAC.Login(strUserName, strPassword, bRemember,false);
                 bRedirect = true;
                 // Reset fail count and lock time
-                Session["_Login_FailTime"] = null;
-                Session["_Login_LockTime"] = null;
+                Application[LoginKey("_Login_FailTime")] = null;
+                Application[LoginKey("_Login_LockTime")] = null;
 
             }
             catch(Framework.ITAException ex) 
             {
                 // Fail to login, increase fail count
 
-                if (Session["_Login_FailTime"] == null)
+                if (Application[LoginKey("_Login_FailTime")] == null)
                 {
-                    Session["_Login_FailTime"] = 1;
+                    Application[LoginKey("_Login_FailTime")] = 1;
                 }
                 else
                 {
-                    Session["_Login_FailTime"] = (int)Session["_Login_FailTime"] + 1;
+                    Application[LoginKey("_Login_FailTime")] = (int)Application[LoginKey("_Login_FailTime")] + 1;
                 }
-                Session["_Login_LockTime"] = DateTime.Now;
+                Application[LoginKey("_Login_LockTime")] = DateTime.Now;
                 lblMessage.Text =  System.Web.HttpUtility.HtmlEncode(ERRORPREFIX + ex.Message);
             }
             catch( Exception ex) 
