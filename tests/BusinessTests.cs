@@ -31,6 +31,29 @@ namespace ITA.Tests
         }
 
         [Fact]
+        public void LayoutListsGiveEachEntryItsStoredType()
+        {
+            var db = Database.Open();
+            try
+            {
+                int projectId = new Projects(db).CopyFromProjectTemplate(1, "Layout " + Guid.NewGuid().ToString("N"), "", 1);
+                var layout = new LayoutControls(new Project(projectId, db).GetIssueTypes().GetAllIssueTypes().Get(0).GetIssueTypeId(), db);
+                var controlIds = new System.Collections.Generic.List<int>();
+                foreach (LayoutControl control in layout.GetLayoutControlListOrderByPosition(EnumLayoutControlType.enumControl))
+                    controlIds.Add(control.GetLayoutControlId());
+                LayoutControlArray all = layout.GetLayoutControlListOrderByPosition();
+                Assert.True(all.Count > controlIds.Count);
+                foreach (LayoutControl entry in all)
+                    Assert.Equal(controlIds.Contains(entry.GetLayoutControlId()), entry.GetLayoutControlType() == EnumLayoutControlType.enumControl);
+                LayoutControlArray heights = layout.GetLayoutControlListForChangeHeight();
+                Assert.True(heights.Count > 0);
+                foreach (LayoutControl entry in heights)
+                    Assert.Equal(EnumLayoutControlType.enumControl, entry.GetLayoutControlType());
+            }
+            finally { db.CloseConnection(); }
+        }
+
+        [Fact]
         public void IssueFormXmlIsDecoded()
         {
             Func<string, string> b64 = text => Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(text));

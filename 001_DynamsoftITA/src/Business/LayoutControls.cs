@@ -84,7 +84,7 @@ namespace Dynamsoft.ITA.Business
 					{
 						iLayoutControlId = Convert.ToInt32( dr[LayoutControlAccess.LayoutControlId].ToString() );
 						iLayoutControlId2 = m_iIssueTypeId;
-						enumLayoutControlType = (EnumLayoutControlType)Convert.ToInt32( dr[LayoutControlAccess.LayoutControlId].ToString() );
+						enumLayoutControlType = (EnumLayoutControlType)Convert.ToInt32( dr[LayoutControlAccess.LayoutControlType].ToString() );
 
 						iParentControlId = Convert.ToInt32( dr[LayoutControlAccess.ParentLayoutControlId].ToString() );
 						iX_Position = Convert.ToInt32( dr[LayoutControlAccess.X_Position].ToString() );
@@ -145,7 +145,7 @@ namespace Dynamsoft.ITA.Business
 					{
 						iLayoutControlId = Convert.ToInt32( dr[LayoutControlAccess.LayoutControlId].ToString() );
 						iLayoutControlId2 = m_iIssueTypeId;
-						enumLayoutControlType = (EnumLayoutControlType)Convert.ToInt32( dr[LayoutControlAccess.LayoutControlId].ToString() );
+						enumLayoutControlType = (EnumLayoutControlType)Convert.ToInt32( dr[LayoutControlAccess.LayoutControlType].ToString() );
 
 						iParentControlId = Convert.ToInt32( dr[LayoutControlAccess.ParentLayoutControlId].ToString() );
 						iX_Position = Convert.ToInt32( dr[LayoutControlAccess.X_Position].ToString() );
