@@ -540,11 +540,11 @@ namespace Dynamsoft.ITA.Business
 							// A null or empty id list simply adds no watchers.
 							if(aryUserId != null && aryUserId.Length > 0)
 							{
-								// The try covers the whole loop, so the first watcher id that does
-								// not exist ends the loop and the ids after it are not added.
-								try
+								// Each watcher has its own try, so a watcher id that does not exist
+								// is skipped and the ids after it are still added.
+								foreach(int iUserId in aryUserId)
 								{
-									foreach(int iUserId in aryUserId)
+									try
 									{
 										User objUserWatcher = new User( iUserId, m_objDbProvider );
 										if ( objUserWatcher.GetIsActive() && !hashTable.Contains( objUserWatcher.GetEmail() ) )
@@ -554,12 +554,12 @@ namespace Dynamsoft.ITA.Business
 											emailArrayList.Add( objEmailAddress );
 										}
 									}
-								}
-								catch( ITAException exp )
-								{
-									if( exp.GetExceptionEnum() != EnumITAException.enumUserNotExist )
+									catch( ITAException exp )
 									{
-										throw;
+										if( exp.GetExceptionEnum() != EnumITAException.enumUserNotExist )
+										{
+											throw;
+										}
 									}
 								}
 							}
