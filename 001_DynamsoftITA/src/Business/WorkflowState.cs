@@ -75,10 +75,9 @@ namespace Dynamsoft.ITA.Business
 
 		}
 		/// <summary>
-		/// Loads the state by name within the issue type held in m_iIssueTypeId, and requires
-		/// exactly one match.
+		/// Loads the state by name within the given issue type, and requires exactly one match.
 		/// </summary>
-		public WorkflowState(string strStateName,DbProvider objDbProvider)
+		public WorkflowState(string strStateName,int iIssueTypeId,DbProvider objDbProvider)
 		{
 			try
 			{
@@ -86,6 +85,7 @@ namespace Dynamsoft.ITA.Business
 				AssertHelper.Assert(strStateName != null, "StateName cannot be null.");
 
 				this.m_objDbProvider = objDbProvider;
+				this.m_iIssueTypeId = iIssueTypeId;
 
 				DataResultTable drtWorkflowState = null;
 				WorkflowStateAccess objWorkflowStateAccess = new WorkflowStateAccess(this.m_objDbProvider);			
