@@ -186,6 +186,7 @@ namespace Dynamsoft.ITA.Business
 				m_iCurrentProjectId = drUser.GetInt32(UserAccess.CurrentProjectId);
 
 				m_isAdmin = drUser.GetBoolean(UserAccess.IsAdmin);		
+				m_dtPasswordLastModifiedDate = DateTimeHelper.ToDate(drUser.GetInt64(UserAccess.PasswordLastModifiedDate));
 				
 			}
 			catch( ITAException aITAExce)
@@ -250,6 +251,7 @@ namespace Dynamsoft.ITA.Business
 				m_iCurrentProjectId = drUser.GetInt32(UserAccess.CurrentProjectId);
 
 				m_isAdmin = drUser.GetBoolean(UserAccess.IsAdmin);				
+				m_dtPasswordLastModifiedDate = DateTimeHelper.ToDate(drUser.GetInt64(UserAccess.PasswordLastModifiedDate));
 			}
 			catch( ITAException aITAExce)
 			{
@@ -311,6 +313,7 @@ namespace Dynamsoft.ITA.Business
 				m_iCurrentProjectId = drUser.GetInt32(UserAccess.CurrentProjectId);
 
 				m_isAdmin = drUser.GetBoolean(UserAccess.IsAdmin);
+				m_dtPasswordLastModifiedDate = DateTimeHelper.ToDate(drUser.GetInt64(UserAccess.PasswordLastModifiedDate));
 			}
 			catch( ITAException aITAExce)
 			{
@@ -384,6 +387,7 @@ namespace Dynamsoft.ITA.Business
 				m_iCurrentProjectId = drUser.GetInt32(UserAccess.CurrentProjectId);
 
 				m_isAdmin = drUser.GetBoolean(UserAccess.IsAdmin);
+				m_dtPasswordLastModifiedDate = DateTimeHelper.ToDate(drUser.GetInt64(UserAccess.PasswordLastModifiedDate));
 			}
 			catch( ITAException aITAExce)
 			{

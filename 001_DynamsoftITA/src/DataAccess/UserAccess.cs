@@ -8,8 +8,8 @@ namespace Dynamsoft.ITA.DataAccess
 {
     /// <summary>
     /// The static strings serve both as column names and as parameter names, and they also name the
-    /// result columns. GetSelectStatement returns UserId through IsAdmin only. bDeleted, bDisabled
-    /// and PasswordLastModifiedDate are written here but never appear in query results.
+    /// result columns. GetSelectStatement returns UserId through IsAdmin and PasswordLastModifiedDate.
+    /// bDeleted and bDisabled are written here but never appear in query results.
     /// </summary>
     public class UserAccess
     {
@@ -271,7 +271,8 @@ namespace Dynamsoft.ITA.DataAccess
             sbColumns.AppendFormat("{0}.{1} AS {1},", GetTableName(), UserAccess.IsActive);
             sbColumns.AppendFormat("{0}.{1} AS {1},", GetTableName(), UserAccess.LastTreePath);
             sbColumns.AppendFormat("{0}.{1} AS {1},", GetTableName(), UserAccess.CurrentProjectId);
-            sbColumns.AppendFormat("{0}.{1} AS {1}", GetTableName(), UserAccess.IsAdmin);
+            sbColumns.AppendFormat("{0}.{1} AS {1},", GetTableName(), UserAccess.IsAdmin);
+            sbColumns.AppendFormat("{0}.{1} AS {1}", GetTableName(), UserAccess.PasswordLastModifiedDate);
             sbColumns.AppendFormat(" FROM {0} {1}", GetTableName(), sqlJoinFilter);
 
             SqlStatement objSqlStatement = new SqlStatement(sbColumns); return objSqlStatement;
